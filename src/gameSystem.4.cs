@@ -1,9 +1,5 @@
 using UnityEngine;
 using System;
-using game_main;
-using Binding;
-using Common;
-using Common.draw;
 
 public partial class gameSystem {
 	/// <summary>

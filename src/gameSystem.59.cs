@@ -1,5 +1,4 @@
 using UnityEngine;
-using MiniJSON_Ext;
 
 public partial class gameSystem {
 	/// <summary>
