@@ -153,7 +153,7 @@ public partial class gameSystem
 			{
 				app.back_cnt -= (sbyte)1;
 			}
-			base.area_data_del(app, idx);
+			this.area_data_del(app, idx);
 			if (!app.hoshoku_flg)
 			{
 				// Gold is scaled to 120% with integer division, so 7 gives 8 and 25 gives 30.

@@ -994,8 +994,8 @@ public partial class gameSystem {
 									}
 									if( app.scr_hensu[291 + py] != (short)app.msg_num[0] ) {
 										l = app.msg_num[0];
-										map_stop_set( app, app.gchr_x[l], app.gchr_y[l] );
-										scroll_base_pos_get( app, app.gchr_x[l], app.gchr_y[l] );
+										gctrl_map_stop_set( app, app.gchr_x[l], app.gchr_y[l] );
+										gctrl_scroll_base_pos_get( app, app.gchr_x[l], app.gchr_y[l] );
 										app.v2_scr_x[py] = app.scr_x;
 										app.v2_scr_y[py] = app.scr_y;
 										app.v2_mini_scr_x[py] = app.mini_scr_x;

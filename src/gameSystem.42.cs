@@ -179,7 +179,7 @@ public partial class gameSystem {
 			// view already follows that character.
 			if (app.scr_hensu[(291 + i) / 1] != ((short)(app.msg_num[0]))) {
 				j = app.msg_num[0];
-				map_stop_set(app, app.gchr_x[j], app.gchr_y[j]); scroll_base_pos_get(app, app.gchr_x[j], app.gchr_y[j]);
+				gctrl_map_stop_set(app, app.gchr_x[j], app.gchr_y[j]); gctrl_scroll_base_pos_get(app, app.gchr_x[j], app.gchr_y[j]);
 				app.v2_scr_x[i] = app.scr_x; app.v2_scr_y[i] = app.scr_y;
 				app.v2_mini_scr_x[i] = app.mini_scr_x; app.v2_mini_scr_y[i] = app.mini_scr_y;
 				app.scr_hensu[291 + i] = ((short)(j));

@@ -35,7 +35,7 @@ public partial class gameSystem{
 		//	判定技がOFFでプレイヤーは破片検出可
 		if( sub == 0 && ky == 0 ){
 			//		移動してみて攻撃判定を含んでいたら
-			work = gctrl_worp_hit_chk( app, num, x, y, 0 );		//使用場所
+			work = worp_hit_chk( app, num, x, y, 0 );		//使用場所
 			// A warp hit ends the search before any character is scanned. It returns 256 instead
 			// of an index when this character's type is 1.
 			if( work >= 0 ){

@@ -830,8 +830,8 @@ public partial class gameSystem
 
 				if (num == 201)
 				{
-					num9 = this.scroll_base_x_get(app, num9, 60);
-					num10 = this.scroll_base_y_get(app, num10, 60);
+					num9 = this.gctrl_scroll_base_x_get(app, num9, 60);
+					num10 = this.gctrl_scroll_base_y_get(app, num10, 60);
 				}
 
 				app.view_object_x = num9;

@@ -1,0 +1,259 @@
+using UnityEngine;
+
+public partial class gameSystem
+{
+	private void btl_main(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_init(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_char_disp(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_cock_draw(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_moji_disp(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_kazu_ani_draw(GameLib app, int idx, int x, int y, int keta, int draw_kind, int mode)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_map_png_set(GameLib app, int btl_field)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_material_load()
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_material_set(int obj_idx)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void set_3d_camera(GameLib app, int cam_type, int mode, int frames, int wait)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void gcam_rotate_ctrl(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private float emy_pos_get(GameLib app, int idx, int area, int comp)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int eishou_back_pos_get(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void rnd_mov_chk(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_ptn_chg_chk(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void chr_move_req(GameLib app, int idx, int x, int y, int home, int frames, int flag, int flag2)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void chr_move_set(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_alpha_req_set(GameLib app, int idx, int alpha, int frames, int wait)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_alpha_req_chk(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_color_req_set(GameLib app, int idx, int r, int g, int b, int frames, int wait)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_color_req_chk(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_trans_req_set(GameLib app, int idx, Vector3 pos, float fov, int frames, int wait)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_trans_req_chk(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_rotate_req_set(GameLib app, int idx, Vector3 rot, int frames, int wait)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_rotate_req_set2(GameLib app, int idx, Quaternion rot, int frames, int wait)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_rotate_req_chk(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_scale_req_set(GameLib app, int idx, int scale, int frames, int wait)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_scale_req_chk(GameLib app)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_stat_flg_set(GameLib app, int idx, int flg, int mode)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_flg_set(GameLib app, int idx, int flg)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void btl_chr_flg_set2(GameLib app, int idx, int flg)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int area_chr_chk(GameLib app, int area, int mode)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int area_emy_idx_get(GameLib app, int area)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void area_emy_idx_set(GameLib app, int area, int idx, int size_type)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void area_data_del(GameLib app, int idx)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int area_free_chk(GameLib app, int size_type, int emy_num)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int living_chr_get(GameLib app, int side)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void skl_target_set(GameLib app, int tag, int range)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int btl_chr_kabau_get(GameLib app, int target)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void kabau_set(GameLib app, int target, int kabau_idx)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void revival_set(GameLib app, int idx, int hp_rate)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void dcount_dat_set(GameLib app, int idx, int count)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int damage_counter_stop(GameLib app, int damage, int mode)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int add_para_hosei_dam_get(GameLib app, int use_idx, int target_idx, int damage, int mode)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int damage_bunkai_set(GameLib app, int req_idx, int damage)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int btl_nor_atk_efe_set(GameLib app, int idx, int target)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int now_get_skill_max(GameLib app, int idx)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int skill_use_chk(GameLib app, int chr, int skill, int sp, int mode)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void use_skill_list_set(GameLib app, int zoku, int chr, int mode)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private void Update_Counter(GameLib app, int hensu_idx, int value)
+	{
+		throw new System.NotImplementedException();
+	}
+
+	private int kazu_keta_get(GameLib app, int num)
+	{
+		throw new System.NotImplementedException();
+	}
+}
