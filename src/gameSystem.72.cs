@@ -612,7 +612,7 @@ public partial class gameSystem{
 	public void key_on_proc(int key_idx,int key_mode){
 		int f;
 		int i = 0;
-		gameSystem.gameWork.msg = string.Empty;
+		gameWork.msg = string.Empty;
 		f = 0;
 		switch(key_mode){
 			case 256:
@@ -710,7 +710,7 @@ public partial class gameSystem{
 				}
 				r = search_deg4096(t_x,t_y,gameSystem.sys_button_set_move[key_idx,_gage_idx,0],gameSystem.sys_button_set_move[key_idx,_gage_idx,1]);
 				shared_data.key_deg = r;
-				gameSystem.gameWork.key_dis = 1000;
+				gameWork.key_dis = 1000;
 				if(b == 4){
 					r += 512;
 					for(; r < 0;r += 4096){
