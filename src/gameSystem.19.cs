@@ -157,7 +157,7 @@ public partial class gameSystem
 						else
 						{
 							this.sel_ctrl_init(app, 1, app.selUse, (int)app.player_max);
-							if (gameSystem.touch_mode == 0)
+							if (touch_mode == 0)
 							{
 								this.snd_req_sub(app, KEY_DIR_1, 1);
 							}
@@ -951,7 +951,7 @@ public partial class gameSystem
 						if (app.item_use_mode == 5)
 						{
 							this.sel_ctrl_sub_init(app, 1, app.selUse, (int)app.player_max, 1, 1);
-							if (gameSystem.touch_mode == 0)
+							if (touch_mode == 0)
 							{
 								this.snd_req_sub(app, KEY_DIR_1, 1);
 							}
@@ -1187,18 +1187,18 @@ public partial class gameSystem
 					this.menu_exec(app, 2);
 					// menu_ret_snd_cancel_flg suppresses the cancel sound once and is then
 					// cleared.
-					if (gameSystem.menu_ret_snd_cancel_flg == 0)
+					if (menu_ret_snd_cancel_flg == 0)
 					{
 						this.snd_req_sub(app, KEY_DIR_3, 1);
 					}
 					else
 					{
-						gameSystem.menu_ret_snd_cancel_flg = 0;
+						menu_ret_snd_cancel_flg = 0;
 					}
 					// delegate_idx 0 means the submenu has fully backed out. The code then returns
 					// to battle, restores the cursors saved for a shop or review jump, or closes
 					// the menu.
-					if (gameSystem.delegate_idx == 0)
+					if (delegate_idx == 0)
 					{
 						if (app.gamPha == KEY_DIR_22)
 						{
@@ -1285,7 +1285,7 @@ public partial class gameSystem
 					this.sel_ctrl_sub_init(app, 2, app.selMnu, 10, 5, 1);
 					// Without touch mode, touching a new entry only moves the cursor: num is set,
 					// which blocks opening. In touch mode the entry opens straight away.
-					if (gameSystem.touch_mode == 0)
+					if (touch_mode == 0)
 					{
 						num = 1;
 						this.snd_req_sub(app, KEY_DIR_1, 1);
@@ -1300,7 +1300,7 @@ public partial class gameSystem
 					if ((int)app.show_chr != num2)
 					{
 						app.show_chr = (sbyte)num2;
-						if (gameSystem.touch_mode == 0)
+						if (touch_mode == 0)
 						{
 							this.snd_req_sub(app, KEY_DIR_1, 1);
 							num = 1;
@@ -1317,7 +1317,7 @@ public partial class gameSystem
 						app.selMnu = num2;
 						this.sel_ctrl_sub_init(app, 2, app.selMnu, 10, 5, 1);
 						app.show_chr_sel = 0;
-						if (gameSystem.touch_mode == 0)
+						if (touch_mode == 0)
 						{
 							num = 1;
 							this.snd_req_sub(app, KEY_DIR_1, 1);

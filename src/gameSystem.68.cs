@@ -461,7 +461,7 @@ public partial class gameSystem
         int num17;
         int num2 = app.scr_hensu[0x10d + app.show_chr];
         int num3 = num2;
-        if (this.menu_stat_img_set_flg != 0)
+        if (menu_stat_img_set_flg != 0)
         {
             this.__setColor(app, 0xffffff);
             this.setHutiColor(app, 0);

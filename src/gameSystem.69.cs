@@ -45,7 +45,7 @@ public partial class gameSystem
         chr = chrNo;
         // While the portrait image is still being set up, a text placeholder is drawn in its
         // place.
-        if (this.menu_stat_img_set_flg != 0)
+        if (menu_stat_img_set_flg != 0)
         {
             this.__setColor(app, 16777215);
             this.setHutiColor(app, 0);

@@ -931,7 +931,7 @@ public partial class gameSystem
         }
         this.movie_loop_cnt = 0f;
         this.back_draw_cnt = 0;
-        this.menu_stat_img_set_flg = 0;
+        menu_stat_img_set_flg = 0;
         // Binding values are read only between exe_plugin_init and exe_plugin_end.
         Binding.exe_plugin_init();
         this.sdcard_path = Binding.sdcard_path;
