@@ -45,7 +45,7 @@ public partial class GameLib
     public int menu_one_select_cnt;
     public int _offwidth;
     public int _offheight;
-    public int bold_flg;
+    public bool bold_flg;
     public int bold_col;
     public int bold_flg_type;
     public int width;

@@ -100,7 +100,7 @@ public partial class gameSystem
 			{
 				// The voice index is 36 + the start entry + a random offset below the count. For
 				// example, a start of 4 with a count of 3 gives 40 to 42.
-				base.voice_req(36 + this.btl_voi_start_tbl[7, num5 * 2] + base.srnd(app) % this.btl_voi_start_tbl[7, num5 * 2 + 1]);
+				this.voice_req(36 + this.btl_voi_start_tbl[7, num5 * 2] + this.srnd(app) % this.btl_voi_start_tbl[7, num5 * 2 + 1]);
 			}
 			app.death_voi_wait = 45;
 			if (app.btl_efe_obj_id[(int)app.scr_hensu[269 + idx]] != null)
@@ -128,20 +128,20 @@ public partial class gameSystem
 						UnityEngine.AnimationState animationState = GSYS.cobj_data_obj[8].animation[this.emy_anime_name_tbl[5]];
 						animationState.speed = 0.5f;
 					}
-					base.effect_request(2, array[0], array[1], array[2], idx + 1, 0, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
-					base.effect_request(2, array[0], array[1], array[2], idx + 1, 10, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
-					base.effect_request(2, array[0] + 20, array[1], array[2], idx + 1, 10, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
-					base.effect_request(2, array[0] + 10, array[1] - 20, array[2], idx + 1, 20, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
-					base.effect_request(2, array[0], array[1], array[2], idx + 1, 20, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
-					app.battle_efe_idx = (short)base.effect_request(2, array[0] - 10, array[1] + 20, array[2], idx + 1, 30, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
+					this.effect_request(2, array[0], array[1], array[2], idx + 1, 0, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
+					this.effect_request(2, array[0], array[1], array[2], idx + 1, 10, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
+					this.effect_request(2, array[0] + 20, array[1], array[2], idx + 1, 10, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
+					this.effect_request(2, array[0] + 10, array[1] - 20, array[2], idx + 1, 20, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
+					this.effect_request(2, array[0], array[1], array[2], idx + 1, 20, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
+					app.battle_efe_idx = (short)this.effect_request(2, array[0] - 10, array[1] + 20, array[2], idx + 1, 30, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
 				}
 				else if (!app.btl_auto_flg)
 				{
-					app.battle_efe_idx = (short)base.effect_request(2, array[0], array[1], array[2], idx + 1, 0, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
+					app.battle_efe_idx = (short)this.effect_request(2, array[0], array[1], array[2], idx + 1, 0, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
 				}
 				else
 				{
-					app.battle_efe_idx = (short)base.effect_request(300, array[0], array[1], array[2], idx + 1, 0, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
+					app.battle_efe_idx = (short)this.effect_request(300, array[0], array[1], array[2], idx + 1, 0, this.btl_efe_size_get(app, idx), new UnityEngine.Vector3(0f, 0f, 0f), new UnityEngine.Vector3(0f, 0f, 0f));
 				}
 			}
 			app.btl_mst_max -= (sbyte)1;
@@ -153,7 +153,7 @@ public partial class gameSystem
 			{
 				app.back_cnt -= (sbyte)1;
 			}
-			base.area_data_del(app, idx);
+			this.area_data_del(app, idx);
 			if (!app.hoshoku_flg)
 			{
 				// Gold is scaled to 120% with integer division, so 7 gives 8 and 25 gives 30.
@@ -318,11 +318,11 @@ public partial class gameSystem
 						{
 							num += (int)(app.over_kill_num[idx] - 1);
 						}
-						if (base.srnd(app) % 100 < num)
+						if (this.srnd(app) % 100 < num)
 						{
-							if (base.srnd(app) % 100 < 50)
+							if (this.srnd(app) % 100 < 50)
 							{
-								if (base.srnd(app) % 100 < 10 && app.monster_dat_tbl[idx - (int)app.btl_ply_max][14] != -1)
+								if (this.srnd(app) % 100 < 10 && app.monster_dat_tbl[idx - (int)app.btl_ply_max][14] != -1)
 								{
 									short[] array4 = app.getItem;
 									sbyte b;
@@ -344,9 +344,9 @@ public partial class gameSystem
 					// The rare chance is rolled only if nothing dropped yet. It favours column 13
 					// at 75%, else column 14, and rare_percentage_up is reset after every defeat
 					// under the cap.
-					if (!flag && (int)app.get_item_cnt < 12 && base.srnd(app) % 100 < (int)app.rare_percentage_up)
+					if (!flag && (int)app.get_item_cnt < 12 && this.srnd(app) % 100 < (int)app.rare_percentage_up)
 					{
-						if (app.monster_dat_tbl[idx - (int)app.btl_ply_max][13] != -1 && base.srnd(app) % 100 < 75)
+						if (app.monster_dat_tbl[idx - (int)app.btl_ply_max][13] != -1 && this.srnd(app) % 100 < 75)
 						{
 							short[] array6 = app.getItem;
 							sbyte b;
@@ -627,11 +627,11 @@ public partial class gameSystem
 			if (this.chr_amr_chk(app, idx, 195) != 0 || this.chr_amr_chk(app, idx, 196) != 0 || this.chr_amr_chk(app, idx, 197) != 0)
 			{
 				// Sets a count of 3 to 5.
-				this.dcount_dat_set(app, idx, 3 + base.srnd(app) % 3);
+				this.dcount_dat_set(app, idx, 3 + this.srnd(app) % 3);
 			}
 			if (this.ace_soubi_chk(app, idx, 253) != 0 || this.ace_soubi_chk(app, idx, 254) != 0)
 			{
-				this.dcount_dat_set(app, idx, 3 + base.srnd(app) % 3);
+				this.dcount_dat_set(app, idx, 3 + this.srnd(app) % 3);
 			}
 			if (this.chr_wep_chk(app, idx, 145) != 0)
 			{

@@ -222,8 +222,8 @@ public partial class gameSystem
             this.shared_data.key_disp_ofs[i] = new gameSystem.KeyOfs();
         }
 
-        // These fields belong to this object and get their own arrays, separate from the buffers
-        // of the same name on app allocated above.
+        // These names forward to the app fields of the same name, so the buffers allocated above
+        // are allocated again here; efe_ani_cnt/idx get their rows only here.
         for (i = 0; i < 100; i++)
         {
             efe_ani_cnt[i] = new sbyte[KEY_DIR_29];

@@ -924,18 +924,18 @@ public partial class gameSystem
 		public short[][][] ply_si_data = new short[1][][];
 		public short[][][] ply_km_data = new short[1][][];
 		public short[][][] ply_lip_data = new short[1][][];
-		public sbyte[][][] ply_img_no = new sbyte[1][][];
-		public sbyte[][][] ply_cut_no = new sbyte[1][][];
+		public sbyte[][] ply_img_no = new sbyte[1][];
+		public sbyte[][] ply_cut_no = new sbyte[1][];
 		public short[][][] line_cnt_keep = new short[1][][];
-		public sbyte[][][] ply_efe_size = new sbyte[1][][];
-		public sbyte[][][] ply_img_size = new sbyte[1][][];
-		public sbyte[][][] ply_mov_size = new sbyte[1][][];
-		public sbyte[][][] ply_rol_size = new sbyte[1][][];
-		public sbyte[][][] ply_li_size = new sbyte[1][][];
-		public sbyte[][][] ply_en_size = new sbyte[1][][];
-		public sbyte[][][] ply_si_size = new sbyte[1][][];
-		public sbyte[][][] ply_km_size = new sbyte[1][][];
-		public sbyte[][][] ply_lip_size = new sbyte[1][][];
+		public sbyte[][] ply_efe_size = new sbyte[1][];
+		public sbyte[][] ply_img_size = new sbyte[1][];
+		public sbyte[][] ply_mov_size = new sbyte[1][];
+		public sbyte[][] ply_rol_size = new sbyte[1][];
+		public sbyte[][] ply_li_size = new sbyte[1][];
+		public sbyte[][] ply_en_size = new sbyte[1][];
+		public sbyte[][] ply_si_size = new sbyte[1][];
+		public sbyte[][] ply_km_size = new sbyte[1][];
+		public sbyte[][] ply_lip_size = new sbyte[1][];
 
 		//----------------------
 		//＜エフェクト管理部＞
@@ -962,11 +962,11 @@ public partial class gameSystem
 		/// </summary>
 		public sbyte[] efe_ply_mode = new sbyte[100];
 		/// <summary>
-		/// These have the same single outer slot as the ply_* tables. efe_ani_cnt[0] and
-		/// efe_ani_idx[0] start as null.
+		/// One row per effect buffer (100, as efe_buff_*); app_mem_init allocates the rows of
+		/// KEY_DIR_29 entries.
 		/// </summary>
-		public sbyte[][][] efe_ani_cnt = new sbyte[1][][];
-		public sbyte[][][] efe_ani_idx = new sbyte[1][][];
+		public sbyte[][] efe_ani_cnt = new sbyte[100][];
+		public sbyte[][] efe_ani_idx = new sbyte[100][];
 
 		//-------------------
 		//　ＰＴＮ基本
