@@ -129,9 +129,9 @@ public partial class gameSystem
         else
           itemNo = (int) app.use_item_num;
         if (this.japan)
-          str1 = $"{this.item_nam_tbl[itemNo]}を";
+          str1 = $"{item_nam_tbl[itemNo]}を";
         else
-          str1 = $"{this.e_item_nam_tbl[itemNo]}";
+          str1 = $"{e_item_nam_tbl[itemNo]}";
       }
       this.__setColor(app, 16777215);
       if (app.use_item_wait_cnt != 0)
@@ -141,9 +141,9 @@ public partial class gameSystem
         {
           string str2;
           if (this.japan)
-            str2 = $"{this.item_nam_tbl[(int) app.use_item_num]}を使い切りました｡";
+            str2 = $"{item_nam_tbl[(int) app.use_item_num]}を使い切りました｡";
           else
-            str2 = $"{this.e_item_nam_tbl[(int) app.use_item_num]} is all used up.";
+            str2 = $"{e_item_nam_tbl[(int) app.use_item_num]} is all used up.";
           this.drawStringCenter(str2, 480, 276);
         }
         else if (this.japan)
@@ -480,7 +480,7 @@ public partial class gameSystem
                 if ((int) app.getItem[item] == (int) app.getItem[other])
                   ++sameCnt;
               }
-              string str = !this.japan ? $"{this.e_item_nam_tbl[(int) app.getItem[item]]}　x{sameCnt}" : $"{this.item_nam_tbl[(int) app.getItem[item]]}　x{sameCnt}";
+              string str = !this.japan ? $"{e_item_nam_tbl[(int) app.getItem[item]]}　x{sameCnt}" : $"{item_nam_tbl[(int) app.getItem[item]]}　x{sameCnt}";
               if (sameCnt == 1)
               {
                 this.drawStringCenter(str, 480, 290 + (line << 5) + itemOfsY);
@@ -784,9 +784,9 @@ public partial class gameSystem
               for (int descLine = 0; descLine < 2; ++descLine)
               {
                 if (this.japan)
-                  this._code_drawString2(app, this.item_setumei_tbl[((int) app.shop_item_list[(int) app.menu_csr] << 1) + descLine], 480, 448 + descLine * KEY_DIR_12 + this.screen_ofy, 0, 1);
+                  this._code_drawString2(app, item_setumei_tbl[((int) app.shop_item_list[(int) app.menu_csr] << 1) + descLine], 480, 448 + descLine * KEY_DIR_12 + this.screen_ofy, 0, 1);
                 else
-                  this._code_drawString2(app, this.e_item_setumei_tbl[((int) app.shop_item_list[(int) app.menu_csr] << 1) + descLine], 480, 448 + descLine * KEY_DIR_12 + this.screen_ofy, 0, 1);
+                  this._code_drawString2(app, e_item_setumei_tbl[((int) app.shop_item_list[(int) app.menu_csr] << 1) + descLine], 480, 448 + descLine * KEY_DIR_12 + this.screen_ofy, 0, 1);
               }
               this.__setColor(app, 16777215);
               this.setFont(0, KEY_DIR_10);
@@ -814,12 +814,12 @@ public partial class gameSystem
           {
             // In reinforce mode the result is the item two entries after the one listed.
             if ((int) app.shop_sel_flg == 9)
-              message = $"{this.item_nam_tbl[(int) app.shop_item_list[(int) app.menu_csr]]}を生成しますか？";
+              message = $"{item_nam_tbl[(int) app.shop_item_list[(int) app.menu_csr]]}を生成しますか？";
             else
-              message = $"{this.item_nam_tbl[(int) app.shop_item_list[(int) app.menu_csr] + 2]}に強化しますか？";
+              message = $"{item_nam_tbl[(int) app.shop_item_list[(int) app.menu_csr] + 2]}に強化しますか？";
           }
           else
-            message = (int) app.shop_sel_flg != 9 ? $"Reinforce {this.e_item_nam_tbl[(int) app.shop_item_list[(int) app.menu_csr] + 2]}?" : $"Craft a {this.e_item_nam_tbl[(int) app.shop_item_list[(int) app.menu_csr]]}?";
+            message = (int) app.shop_sel_flg != 9 ? $"Reinforce {e_item_nam_tbl[(int) app.shop_item_list[(int) app.menu_csr] + 2]}?" : $"Craft a {e_item_nam_tbl[(int) app.shop_item_list[(int) app.menu_csr]]}?";
           this.drawStringCenter(message, 480, 188);
           for (int button = 0; button < 2; ++button)
           {
@@ -980,14 +980,14 @@ public partial class gameSystem
           if (this.japan)
           {
             if ((int) app.shop_sel_flg == KEY_DIR_7)
-              message = $"{this.item_nam_tbl[(int) app.shop_all_price]}を生成しました｡";
+              message = $"{item_nam_tbl[(int) app.shop_all_price]}を生成しました｡";
             else if ((int) app.shop_sel_flg == KEY_DIR_1)
-              message = $"{this.item_nam_tbl[(int) app.shop_all_price]}に強化しました｡";
+              message = $"{item_nam_tbl[(int) app.shop_all_price]}に強化しました｡";
           }
           else if ((int) app.shop_sel_flg == KEY_DIR_7)
-            message = $"Crafted {this.e_item_nam_tbl[(int) app.shop_all_price]}.";
+            message = $"Crafted {e_item_nam_tbl[(int) app.shop_all_price]}.";
           else if ((int) app.shop_sel_flg == KEY_DIR_1)
-            message = $"Reinforced {this.e_item_nam_tbl[(int) app.shop_all_price]}.";
+            message = $"Reinforced {e_item_nam_tbl[(int) app.shop_all_price]}.";
           this.drawStringCenter(message, 480, 268);
           this.draw_ptn(app, 196, 790, 328 + app.sysTim / 4 % 5);
           this.sys_key_req(KEY_DIR_0, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 1, 2);
