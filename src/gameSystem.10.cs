@@ -675,7 +675,7 @@ public partial class gameSystem
 			img = (int)app.all_idx[ptn];
 		}
 		app.draw_tex_scale = scale;
-		app.cut_cancel_flg = (short)1;
+		app.cut_cancel_flg = (sbyte)1;
 		int d = 0;
 		switch ((int)app.trans_mode)
 		{

@@ -78,7 +78,7 @@ public partial class gameSystem
 				app.gchr_muki[num] &= 3;
 				if (app.gchr_talk_flg[num] != -1)
 				{
-					app.gchr_talk_flg[num] = (int)app.gchr_muki[num];
+					app.gchr_talk_flg[num] = app.gchr_muki[num];
 				}
 				// gchr_rot_muki was set to the facing at the start of the turn, so a spin ends
 				// after a full turn of 4 steps.
@@ -312,7 +312,7 @@ public partial class gameSystem
 								app.gchr_muki[num] = (sbyte)((deg + 45) / 90 & 3);
 								if (app.gchr_talk_flg[num] != -1)
 								{
-									app.gchr_talk_flg[num] = (int)app.gchr_muki[num];
+									app.gchr_talk_flg[num] = app.gchr_muki[num];
 								}
 								this.gctrl_play_muki_set(app, num);
 								changed = 1;
@@ -323,7 +323,7 @@ public partial class gameSystem
 							app.gchr_muki[num] = app.move_muki[moveIdx][app.move_pos_idx[moveIdx]];
 							if (app.gchr_talk_flg[num] != -1)
 							{
-								app.gchr_talk_flg[num] = (int)app.gchr_muki[num];
+								app.gchr_talk_flg[num] = app.gchr_muki[num];
 							}
 							this.gctrl_play_muki_set(app, num);
 							changed = 1;
@@ -363,7 +363,7 @@ public partial class gameSystem
 					else if (app.move_pyon_rot[moveIdx][app.move_pos_idx[moveIdx]] != 0)
 					{
 						app.gchr_rot_add[num] = app.move_pyon_rot[moveIdx][app.move_pos_idx[moveIdx]];
-						app.gchr_rot_muki[num] = (int)app.gchr_muki[num];
+						app.gchr_rot_muki[num] = app.gchr_muki[num];
 						app.gchr_rot_add_frame[num] = 0;
 						if (app.move_pyon_rot_frame[moveIdx][app.move_pos_idx[moveIdx]] != 0)
 						{
@@ -423,7 +423,7 @@ public partial class gameSystem
 					}
 					if (app.move_blend_add[moveIdx][app.move_pos_idx[moveIdx]] != -1)
 					{
-						app.move_blend_add_base[moveIdx] = (int)app.move_blend_add[moveIdx][app.move_pos_idx[moveIdx]];
+						app.move_blend_add_base[moveIdx] = app.move_blend_add[moveIdx][app.move_pos_idx[moveIdx]];
 						frames = (int)app.move_blend_add_time[moveIdx][app.move_pos_idx[moveIdx]];
 						app.move_blend_add_cnt_max[moveIdx] = (int)app.move_blend_add_cnt[moveIdx][app.move_pos_idx[moveIdx]] << 12;
 						app.move_blend_add_cnt_now[moveIdx] = 0;
@@ -735,7 +735,7 @@ public partial class gameSystem
 				if (num == app.plyIdx)
 				{
 					app.movKey = 0;
-					int talkIdx = this.talk_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], (int)app.gchr_muki[app.plyIdx], 1);
+					int talkIdx = this.talk_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx], 1);
 					if (talkIdx != -1 && (app.gchr_flg[app.plyIdx] & 192) == 0)
 					{
 						if (app.gchr_char_type[talkIdx] == 1 && app.gchr_hp[talkIdx] > 0)
@@ -760,10 +760,10 @@ public partial class gameSystem
 							disX += disY;
 							if ((int)disX <= 60)
 							{
-								short plyX = this.muki_pos_get(app, 0, app.gchr_x[app.plyIdx], (int)code, 60);
-								short plyY = this.muki_pos_get(app, 1, app.gchr_y[app.plyIdx], (int)code, 60);
-								targetX = this.muki_pos_get(app, 0, app.gchr_x[talkIdx], (int)code, 60);
-								targetY = this.muki_pos_get(app, 1, app.gchr_y[talkIdx], (int)code, 60);
+								short plyX = this.muki_pos_get(app, 0, app.gchr_x[app.plyIdx], code, 60);
+								short plyY = this.muki_pos_get(app, 1, app.gchr_y[app.plyIdx], code, 60);
+								targetX = this.muki_pos_get(app, 0, app.gchr_x[talkIdx], code, 60);
+								targetY = this.muki_pos_get(app, 1, app.gchr_y[talkIdx], code, 60);
 								hitAtr = this.hit_chk(app, targetX, targetY, 0, 0);
 								if (hitAtr == 0)
 								{
@@ -879,8 +879,8 @@ public partial class gameSystem
 	private int hit_chk2(gameSystem.GameLib app, short x, short y, sbyte muki, short chrDis)
 	{
 		// Works in cells, so with a cell size of 60, x 125 becomes cell 2 and hitX becomes 120.
-		x = this.muki_pos_get(app, 0, (short)((int)x / app.map_cel_size), (int)muki, (short)((int)chrDis / app.map_cel_size));
-		y = this.muki_pos_get(app, 1, (short)((int)y / app.map_cel_size), (int)muki, (short)((int)chrDis / app.map_cel_size));
+		x = this.muki_pos_get(app, 0, (short)((int)x / app.map_cel_size), muki, (short)((int)chrDis / app.map_cel_size));
+		y = this.muki_pos_get(app, 1, (short)((int)y / app.map_cel_size), muki, (short)((int)chrDis / app.map_cel_size));
 		app.hitX = (short)((int)x * app.map_cel_size);
 		app.hitY = (short)((int)y * app.map_cel_size);
 		if ((int)x < 0 || (int)x >= app.map_size_x || (int)y < 0 || (int)y >= app.map_size_y)

@@ -129,7 +129,7 @@ public partial class gameSystem
 	private void worp_hit_para_set(gameSystem.GameLib app)
 	{
 		int num = (int)app.worp_hit_idx;
-		app.gchr_flg[(int)app.worp_chr_idx] = 1u;
+		app.gchr_flg[(int)app.worp_chr_idx] = 1;
 		// All four position arrays get the same value, so no movement is interpolated onto the
 		// warp.
 		app.gchr_make_x[(int)app.worp_chr_idx] = (app.gchr_old_x[(int)app.worp_chr_idx] = (app.gchr_object_x[(int)app.worp_chr_idx] = (app.gchr_x[(int)app.worp_chr_idx] = app.worp_x[num])));
@@ -166,7 +166,7 @@ public partial class gameSystem
 	{
 		if (app.worp_chr_idx > 0 && app.worp_chr_idx < 150)
 		{
-			app.gchr_flg[(int)app.worp_chr_idx] = (app.gchr_flg[(int)app.worp_chr_idx] | 16u);
+			app.gchr_flg[(int)app.worp_chr_idx] = (app.gchr_flg[(int)app.worp_chr_idx] | 16);
 		}
 	}
 	private int chr_idx_search(gameSystem.GameLib app, int my, short x, short y, int mode)
@@ -504,7 +504,7 @@ public partial class gameSystem
 				app.scr_hensu[251] = app.gchr_x[(int)app.plyIdx];
 				app.scr_hensu[252] = app.gchr_y[(int)app.plyIdx];
 			}
-			app.gchr_flg[(int)app.plyIdx] &= 4294967167u;
+			app.gchr_flg[(int)app.plyIdx] &= -129;
 			app.scr_flg[10] = 0;
 			if (app.iniMesFlg != 0)
 			{
@@ -807,7 +807,7 @@ public partial class gameSystem
 					}
 					else if (app.movKey == 1 || num7 != 0)
 					{
-						app.gchr_flg[(int)app.plyIdx] |= 192u;
+						app.gchr_flg[(int)app.plyIdx] |= 192;
 						num13 = (int)app.gchr_muki[(int)app.plyIdx];
 						num12 *= 2;
 					}

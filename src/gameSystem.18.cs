@@ -115,7 +115,7 @@ public partial class gameSystem
       string str1;
       if ((flg & 8192) != 0)
       {
-        if (this.japan)
+        if (japan)
           str1 = $"{this.skill_name_tbl[(int) app.have_item_list[app.itemIdx]]}を";
         else
           str1 = $"{this.e_skill_name_tbl[(int) app.have_item_list[app.itemIdx]]}";
@@ -128,7 +128,7 @@ public partial class gameSystem
           itemNo = (int) app.have_item_list[app.itemIdx];
         else
           itemNo = (int) app.use_item_num;
-        if (this.japan)
+        if (japan)
           str1 = $"{item_nam_tbl[itemNo]}を";
         else
           str1 = $"{e_item_nam_tbl[itemNo]}";
@@ -140,13 +140,13 @@ public partial class gameSystem
         if (app.item_use_mode == 1 || app.item_use_mode == 2)
         {
           string str2;
-          if (this.japan)
+          if (japan)
             str2 = $"{item_nam_tbl[(int) app.use_item_num]}を使い切りました｡";
           else
             str2 = $"{e_item_nam_tbl[(int) app.use_item_num]} is all used up.";
           this.drawStringCenter(str2, 480, 276);
         }
-        else if (this.japan)
+        else if (japan)
           this.drawStringCenter("ＭＰが足りなくなりました｡", 480, 276);
         else
           this.drawStringCenter("Not enough MP.", 480, 276);
@@ -157,7 +157,7 @@ public partial class gameSystem
         // notice.
         this.sys_key_req(KEY_DIR_1, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 1, 2);
       }
-      else if (this.japan)
+      else if (japan)
       {
         this.drawStringCenter(str1, 480, 246);
         this.drawStringCenter("誰に使いますか？", 480, 276);
@@ -299,7 +299,7 @@ public partial class gameSystem
           // Stored skill numbers are 1-based, hence the - 1 into the name tables.
           if ((int) app.lvup_ani[0][ply] >= 8)
           {
-            string str = !this.japan ? $"Learned {this.e_skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply]] - 1]}!" : $"{this.skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply]] - 1]}を習得！";
+            string str = !japan ? $"Learned {this.e_skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply]] - 1]}!" : $"{this.skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply]] - 1]}を習得！";
             this.__setColor(app, (int) byte.MaxValue);
             this._fillRect(baseX + 384, baseY + KEY_DIR_ANA_ALL2, 518, KEY_DIR_ANA_ALL);
             this.window_draw3(app, baseX + 384, baseY + KEY_DIR_ANA_ALL2, 518, KEY_DIR_ANA_ALL, 128 /*0x80*/);
@@ -308,7 +308,7 @@ public partial class gameSystem
           }
           else if ((int) app.get_skill_tbl_idx[ply] - 1 != -1)
           {
-            string str = !this.japan ? $"Learned {this.e_skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply] - 1] - 1]}!" : $"{this.skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply] - 1] - 1]}を習得！";
+            string str = !japan ? $"Learned {this.e_skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply] - 1] - 1]}!" : $"{this.skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply] - 1] - 1]}を習得！";
             this.__setColor(app, (int) byte.MaxValue);
             this._fillRect(baseX + 384, baseY + KEY_DIR_ANA_ALL2, 518, KEY_DIR_ANA_ALL);
             this.window_draw3(app, baseX + 384, baseY + KEY_DIR_ANA_ALL2, 518, KEY_DIR_ANA_ALL, 128 /*0x80*/);
@@ -409,7 +409,7 @@ public partial class gameSystem
             this.setClip(baseX, baseY, 940, 106);
             if ((int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply]] != -1 && (int) app.lvup_ani[0][ply] < 8)
             {
-              string str = !this.japan ? $"Learned {this.e_skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply]] - 1]}!" : $"{this.skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply]] - 1]}を習得！";
+              string str = !japan ? $"Learned {this.e_skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply]] - 1]}!" : $"{this.skill_name_tbl[(int) app.btl_get_skill[ply][(int) app.get_skill_tbl_idx[ply]] - 1]}を習得！";
               this.__setColor(app, (int) byte.MaxValue);
               // The banner slides down 6 pixels per frame from KEY_DIR_SHARP above its rest
               // position. Drawing is clipped to the member's panel, so it never spills over
@@ -458,7 +458,7 @@ public partial class gameSystem
             this.window_draw3(app, 80, 236 + itemOfsY, 800, KEY_DIR_ANA_ALL + itemRows * KEY_DIR_24 - openStep * (4 - app.btlaniTime) + 3, 128 /*0x80*/);
             this.set_font_type2(KEY_DIR_24);
             this.__setColor(app, 16776960 /*0xFFFF00*/);
-            if (this.japan)
+            if (japan)
               this.drawStringCenter("獲得アイテム", 480, 240 + itemOfsY);
             else
               this.drawStringCenter("Got Items", 480, 240 + itemOfsY);
@@ -480,7 +480,7 @@ public partial class gameSystem
                 if ((int) app.getItem[item] == (int) app.getItem[other])
                   ++sameCnt;
               }
-              string str = !this.japan ? $"{e_item_nam_tbl[(int) app.getItem[item]]}　x{sameCnt}" : $"{item_nam_tbl[(int) app.getItem[item]]}　x{sameCnt}";
+              string str = !japan ? $"{e_item_nam_tbl[(int) app.getItem[item]]}　x{sameCnt}" : $"{item_nam_tbl[(int) app.getItem[item]]}　x{sameCnt}";
               if (sameCnt == 1)
               {
                 this.drawStringCenter(str, 480, 290 + (line << 5) + itemOfsY);
@@ -530,7 +530,7 @@ public partial class gameSystem
           {
             if (((int) app.rune_lvup_chr & 1 << ((int) app.scr_hensu[269 + ply] & 31 /*0x1F*/)) != 0)
             {
-              string str = !this.japan ? $"New slots available for {this.get_chr_name(app, (int) app.scr_hensu[269 + ply])}'s RUNE!" : $"{this.get_chr_name(app, (int) app.scr_hensu[269 + ply])}のRUNEの制限箇所が解放されました！";
+              string str = !japan ? $"New slots available for {this.get_chr_name(app, (int) app.scr_hensu[269 + ply])}'s RUNE!" : $"{this.get_chr_name(app, (int) app.scr_hensu[269 + ply])}のRUNEの制限箇所が解放されました！";
               this.drawStringCenter(str, 480, 308 + line * KEY_DIR_20 - lineOfs);
               ++line;
             }
@@ -634,7 +634,7 @@ public partial class gameSystem
       }
       else if (app.shop_mode == (sbyte) 4)
       {
-        if (this.japan)
+        if (japan)
         {
           this._drawString("コイン所持数", 670 + this.screen_ofx, 10);
           this.draw_kazu_str(app, (int) app.scr_hensu[255], 1, 940 + this.screen_ofx, 0 - this.screen_ofy + 10);
@@ -654,12 +654,12 @@ public partial class gameSystem
       this.setHutiColor(app, 0);
       if (app.shop_mode == (sbyte) 8)
       {
-        if (this.japan)
+        if (japan)
           this.drawString_sub(app, "特殊アイテムの購入", 100, 14 - this.screen_ofy, 4);
         else
           this.drawString_sub(app, "Purchase Special Items", 100, 14 - this.screen_ofy, 4);
       }
-      else if (this.japan)
+      else if (japan)
         this.drawString_sub(app, jpTargets[(int) app.shop_mode][(int) app.scr_hensu[303]] + jpVerbs[(int) app.shop_mode], 100, 14 - this.screen_ofy, 4);
       else
         this.drawString_sub(app, enVerbs[(int) app.shop_mode] + " " + enTargets[(int) app.shop_mode][(int) app.scr_hensu[303]], 100, 14 - this.screen_ofy, 4);
@@ -699,7 +699,7 @@ public partial class gameSystem
         // The icon is dimmed when the price is negative, the total is unaffordable, or the stock
         // would reach the cap. The cap is 99, except in mode 8, where it comes from
         // have_item_list.
-        if ((int) app.shop_price_list[itemIdx] < 0 || (int) app.shop_mode == 0 && (this.sint_cmp(app, app.scr_hensu, 308, app.shop_all_price + (int) app.shop_price_list[itemIdx]) < 0 || this.get_have_item_num(app, (int) app.shop_item_list[itemIdx], 0) + (int) app.shop_buy_num_list[itemIdx] >= 99) || (int) app.shop_mode == 4 && ((int) app.scr_hensu[255] - (app.shop_all_price + (int) app.shop_price_list[itemIdx]) < 0 || this.get_have_item_num(app, (int) app.shop_item_list[itemIdx], 0) + (int) app.shop_buy_num_list[itemIdx] >= 99) || (int) app.shop_mode == 8 && (this.sint_get(app, app.kakin_hensu, 0) - (app.shop_all_price + (int) app.shop_price_list[itemIdx]) < 0 || this.get_have_item_num(app, (int) app.shop_item_list[itemIdx], 0) + (int) app.shop_buy_num_list[itemIdx] >= (int) app.have_item_list[itemIdx]))
+        if ((int) app.shop_price_list[itemIdx] < 0 || (int) app.shop_mode == 0 && (this.sint_cmp(app, app.scr_hensu, 308, app.shop_all_price + (int) app.shop_price_list[itemIdx]) < 0 || this.get_have_item_num(app, app.shop_item_list[itemIdx], 0) + (int) app.shop_buy_num_list[itemIdx] >= 99) || (int) app.shop_mode == 4 && ((int) app.scr_hensu[255] - (app.shop_all_price + (int) app.shop_price_list[itemIdx]) < 0 || this.get_have_item_num(app, app.shop_item_list[itemIdx], 0) + (int) app.shop_buy_num_list[itemIdx] >= 99) || (int) app.shop_mode == 8 && (this.sint_get(app, app.kakin_hensu, 0) - (app.shop_all_price + (int) app.shop_price_list[itemIdx]) < 0 || this.get_have_item_num(app, app.shop_item_list[itemIdx], 0) + (int) app.shop_buy_num_list[itemIdx] >= (int) app.have_item_list[itemIdx]))
           alpha = KEY_DIR_ANA_ALL;
         // Icons below 196 come from one sheet, 14 per row with a 73-pixel pitch. Example: icon 30
         // reads from (146, 146). Higher numbers are rebased onto the second sheet.
@@ -718,7 +718,7 @@ public partial class gameSystem
           this.draw_kazu(app, (int) app.scr_flg[660 + (int) app.shop_item_list[itemIdx]], 1, cellX + KEY_DIR_MAX - KEY_DIR_30, cellY + KEY_DIR_ANA_ALL);
           this.draw_ptn_sub(app, KEY_DIR_0, cellX + KEY_DIR_MAX - KEY_DIR_16, cellY + KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0);
         }
-        this.draw_kazu(app, this.get_have_item_num(app, (int) app.shop_item_list[itemIdx], 0), 1, cellX + KEY_DIR_MAX, cellY + KEY_DIR_ANA_ALL);
+        this.draw_kazu(app, this.get_have_item_num(app, app.shop_item_list[itemIdx], 0), 1, cellX + KEY_DIR_MAX, cellY + KEY_DIR_ANA_ALL);
         if ((int) app.shop_sel_flg == 0)
           this.sys_key_req(KEY_DIR_0 + cell, drawX, drawY, keyWidth, keyHeight, 1, 2);
         if ((int) app.shop_mode == 0 || (int) app.shop_mode == 1 || (int) app.shop_mode == 4 || (int) app.shop_mode == 8)
@@ -754,14 +754,14 @@ public partial class gameSystem
         {
           // In mode 8, an item already at its limit shows the limit notice instead of the
           // description.
-          if ((int) app.shop_mode == 8 && this.get_have_item_num(app, (int) app.shop_item_list[(int) app.menu_csr], 0) >= (int) app.have_item_list[(int) app.menu_csr])
+          if ((int) app.shop_mode == 8 && this.get_have_item_num(app, app.shop_item_list[(int) app.menu_csr], 0) >= (int) app.have_item_list[(int) app.menu_csr])
           {
             this.__setColor(app, 16776704);
             this.drawStringCenter(app.menu_one_page_data[(int) app.menu_csr], 480, 422 + this.screen_ofy);
             this.__setColor(app, 16711680 /*0xFF0000*/);
             if ((int) app.shop_item_list[(int) app.menu_csr] < 295)
             {
-              if (this.japan)
+              if (japan)
               {
                 this.drawStringCenter("所持限界数を超えるため購入する事が出来ません。", 480, 448 + this.screen_ofy);
                 this.drawStringCenter("再度購入するには一定個数を売却または消費する必要があります。", 480, 472 + this.screen_ofy);
@@ -783,7 +783,7 @@ public partial class gameSystem
               // Each item has two description lines, at item * 2 and item * 2 + 1.
               for (int descLine = 0; descLine < 2; ++descLine)
               {
-                if (this.japan)
+                if (japan)
                   this._code_drawString2(app, item_setumei_tbl[((int) app.shop_item_list[(int) app.menu_csr] << 1) + descLine], 480, 448 + descLine * KEY_DIR_12 + this.screen_ofy, 0, 1);
                 else
                   this._code_drawString2(app, e_item_setumei_tbl[((int) app.shop_item_list[(int) app.menu_csr] << 1) + descLine], 480, 448 + descLine * KEY_DIR_12 + this.screen_ofy, 0, 1);
@@ -798,7 +798,7 @@ public partial class gameSystem
       else
       {
         this.__setColor(app, 16777215);
-        if (this.japan)
+        if (japan)
           this.drawStringCenter("売却できる物がありません。", 480, 240);
         else
           this.drawStringCenter("Nothing to sell.", 480, 240);
@@ -810,7 +810,7 @@ public partial class gameSystem
         {
           this.window_draw3(app, 80, 160, 800, 240, 8);
           this.__setColor(app, 16777215);
-          if (this.japan)
+          if (japan)
           {
             // In reinforce mode the result is the item two entries after the one listed.
             if ((int) app.shop_sel_flg == 9)
@@ -833,7 +833,7 @@ public partial class gameSystem
         {
           this.window_draw3(app, 80, 140 - dialogOfs, 800, 280 + dialogOfs, 8);
           this.__setColor(app, 16777215);
-          if (this.japan)
+          if (japan)
           {
             message = (int) app.shop_mode != 8 ? $"いくつ{jpVerbs[(int) app.shop_mode]}しますか？" : "いくつ購入しますか？";
           }
@@ -843,7 +843,7 @@ public partial class gameSystem
           }
           this.drawStringCenter(message, 480, 170 - dialogOfs);
           this.draw_kazu_img(app, (int) app.shop_buy_num_list[(int) app.menu_csr], 1, 480, 226 + countOfs, 0, 2);
-          if (this.japan)
+          if (japan)
           {
             if ((int) app.shop_mode == 0 || (int) app.shop_mode == 1)
             {
@@ -920,20 +920,20 @@ public partial class gameSystem
               }
               if ((int) app.shop_mode == 0)
               {
-                if (this.sint_cmp(app, app.scr_hensu, 308, app.shop_all_price + (int) app.shop_price_list[(int) app.menu_csr] * addNum) >= 0 && this.get_have_item_num(app, (int) app.shop_item_list[(int) app.menu_csr], 0) + ((int) app.shop_buy_num_list[(int) app.menu_csr] + addNum) <= 99)
+                if (this.sint_cmp(app, app.scr_hensu, 308, app.shop_all_price + (int) app.shop_price_list[(int) app.menu_csr] * addNum) >= 0 && this.get_have_item_num(app, app.shop_item_list[(int) app.menu_csr], 0) + ((int) app.shop_buy_num_list[(int) app.menu_csr] + addNum) <= 99)
                   enable = 1;
               }
               else if ((int) app.shop_mode == 1)
               {
-                if (this.get_have_item_num(app, (int) app.shop_item_list[(int) app.menu_csr], 1) - ((int) app.shop_buy_num_list[(int) app.menu_csr] + addNum) >= 0)
+                if (this.get_have_item_num(app, app.shop_item_list[(int) app.menu_csr], 1) - ((int) app.shop_buy_num_list[(int) app.menu_csr] + addNum) >= 0)
                   enable = 1;
               }
               else if ((int) app.shop_mode == 4)
               {
-                if ((int) app.scr_hensu[255] >= app.shop_all_price + (int) app.shop_price_list[(int) app.menu_csr] * addNum && this.get_have_item_num(app, (int) app.shop_item_list[(int) app.menu_csr], 0) + ((int) app.shop_buy_num_list[(int) app.menu_csr] + addNum) <= 99)
+                if ((int) app.scr_hensu[255] >= app.shop_all_price + (int) app.shop_price_list[(int) app.menu_csr] * addNum && this.get_have_item_num(app, app.shop_item_list[(int) app.menu_csr], 0) + ((int) app.shop_buy_num_list[(int) app.menu_csr] + addNum) <= 99)
                   enable = 1;
               }
-              else if ((int) app.shop_mode == 8 && this.sint_get(app, app.kakin_hensu, 0) >= app.shop_all_price + (int) app.shop_price_list[(int) app.menu_csr] && this.get_have_item_num(app, (int) app.shop_item_list[(int) app.menu_csr], 0) + ((int) app.shop_buy_num_list[(int) app.menu_csr] + stepNum) <= limitNum)
+              else if ((int) app.shop_mode == 8 && this.sint_get(app, app.kakin_hensu, 0) >= app.shop_all_price + (int) app.shop_price_list[(int) app.menu_csr] && this.get_have_item_num(app, app.shop_item_list[(int) app.menu_csr], 0) + ((int) app.shop_buy_num_list[(int) app.menu_csr] + stepNum) <= limitNum)
                 enable = 1;
               if (enable != 0)
               {
@@ -955,7 +955,7 @@ public partial class gameSystem
               this.window_draw3(app, 97 + button * 520, 317, -1, -1, on_off_img_pos);
               this.sys_key_req(KEY_DIR_4 + button, 97 + button * 520, 317, this.get_ptn_width(app, 238), this.get_ptn_height(app, 238), 1, 2);
               string str2;
-              if (this.japan)
+              if (japan)
               {
                 if (button == 0)
                   str2 = "キャンセル";
@@ -977,7 +977,7 @@ public partial class gameSystem
           this.__setColor(app, 16777215);
           // In these result states, shop_all_price holds the number of the resulting item, not a
           // price.
-          if (this.japan)
+          if (japan)
           {
             if ((int) app.shop_sel_flg == KEY_DIR_7)
               message = $"{item_nam_tbl[(int) app.shop_all_price]}を生成しました｡";

@@ -185,12 +185,12 @@ public partial class gameSystem
 						app.joy_wait = 2L;
 						// Byte 0 of the item entry holds flags, where KEY_DIR_4 marks use from the
 						// menu. Byte 2 holds the effect id that picks the branch below.
-						sbyte num8 = (sbyte)gameSystem.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][0];
+						sbyte num8 = (sbyte)item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][0];
 						if (app.item_use_mode != 4)
 						{
 							if ((num8 & KEY_DIR_4) != 0)
 							{
-								int num9 = gameSystem.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2];
+								int num9 = item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2];
 								int num12 = (int)app.scr_hensu[269 + (int)app.selUse];
 								// Effects 1 to 8 restore HP, and effects 6 to 8 cover the whole
 								// party. The table index is num9 - 1. Members at 0 HP are skipped.
@@ -877,7 +877,7 @@ public partial class gameSystem
 								this.item_reset(app, 3, 7, 1);
 								// Only item types that set num6 wait and then leave item-use mode
 								// once the last one is gone. The other types stay in the mode.
-								if (this.get_have_item_num(app, (int)app.use_item_num, 0) == 0 && num6 != 0)
+								if (this.get_have_item_num(app, app.use_item_num, 0) == 0 && num6 != 0)
 								{
 									app.use_item_wait_cnt = KEY_DIR_8;
 								}

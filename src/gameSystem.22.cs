@@ -532,7 +532,7 @@ public partial class gameSystem
                app.efe_draw_flg == KEY_DIR_3 ||
                app.efe_draw_flg == KEY_DIR_7)
             {
-                app.scr_flg[59] = (byte)0;
+                app.scr_flg[59] = (sbyte)0;
             }
         }
         app.efe_draw_time--;
@@ -554,11 +554,11 @@ public partial class gameSystem
                 app.not_flip_cnt = 1;
                 if(app.efe_draw_flg != KEY_DIR_4)
                 {
-                    app.scr_flg[59] = (byte)1;
+                    app.scr_flg[59] = (sbyte)1;
                 }
                 else
                 {
-                    app.scr_flg[59] = (byte)3;
+                    app.scr_flg[59] = (sbyte)3;
                 }
             }
             else if(app.efe_draw_flg == KEY_DIR_9)

@@ -296,7 +296,7 @@ public partial class gameSystem
 							short[] array2 = app.getItem;
 							sbyte b;
 							app.get_item_cnt = (sbyte)((int)(b = app.get_item_cnt) + 1);
-							array2[(int)b] = app.monster_dat_tbl[idx - (int)app.btl_ply_max][14];
+							array2[(int)b] = (short)app.monster_dat_tbl[idx - (int)app.btl_ply_max][14];
 							flag = true;
 						}
 						else if (app.monster_dat_tbl[idx - (int)app.btl_ply_max][13] != -1)
@@ -304,7 +304,7 @@ public partial class gameSystem
 							short[] array3 = app.getItem;
 							sbyte b;
 							app.get_item_cnt = (sbyte)((int)(b = app.get_item_cnt) + 1);
-							array3[(int)b] = app.monster_dat_tbl[idx - (int)app.btl_ply_max][13];
+							array3[(int)b] = (short)app.monster_dat_tbl[idx - (int)app.btl_ply_max][13];
 							flag = true;
 						}
 					}
@@ -327,7 +327,7 @@ public partial class gameSystem
 									short[] array4 = app.getItem;
 									sbyte b;
 									app.get_item_cnt = (sbyte)((int)(b = app.get_item_cnt) + 1);
-									array4[(int)b] = app.monster_dat_tbl[idx - (int)app.btl_ply_max][14];
+									array4[(int)b] = (short)app.monster_dat_tbl[idx - (int)app.btl_ply_max][14];
 									flag = true;
 								}
 							}
@@ -336,7 +336,7 @@ public partial class gameSystem
 								short[] array5 = app.getItem;
 								sbyte b;
 								app.get_item_cnt = (sbyte)((int)(b = app.get_item_cnt) + 1);
-								array5[(int)b] = app.monster_dat_tbl[idx - (int)app.btl_ply_max][13];
+								array5[(int)b] = (short)app.monster_dat_tbl[idx - (int)app.btl_ply_max][13];
 								flag = true;
 							}
 						}
@@ -351,7 +351,7 @@ public partial class gameSystem
 							short[] array6 = app.getItem;
 							sbyte b;
 							app.get_item_cnt = (sbyte)((int)(b = app.get_item_cnt) + 1);
-							array6[(int)b] = app.monster_dat_tbl[idx - (int)app.btl_ply_max][13];
+							array6[(int)b] = (short)app.monster_dat_tbl[idx - (int)app.btl_ply_max][13];
 							flag = true;
 						}
 						else if (app.monster_dat_tbl[idx - (int)app.btl_ply_max][14] != -1)
@@ -359,7 +359,7 @@ public partial class gameSystem
 							short[] array7 = app.getItem;
 							sbyte b;
 							app.get_item_cnt = (sbyte)((int)(b = app.get_item_cnt) + 1);
-							array7[(int)b] = app.monster_dat_tbl[idx - (int)app.btl_ply_max][14];
+							array7[(int)b] = (short)app.monster_dat_tbl[idx - (int)app.btl_ply_max][14];
 							flag = true;
 						}
 					}

@@ -441,9 +441,9 @@ public partial class gameSystem {
         if (!app.btl_auto_flg && app.sys_save[22] == 1) {
             app.btl_acm_mov_wait = 32;
             sbyte act_num = 0;
-            this.skl_item_act_set(app, 0, (int)act_num, (int)this.item_effect_no_tbl[app.have_item_list[i_idx]][1], 0);
-            this.skl_item_act_set(app, 1, (int)act_num, (int)this.item_effect_no_tbl[app.have_item_list[i_idx]][1], 0);
-            this.skl_item_act_set(app, 2, (int)act_num, (int)this.item_effect_no_tbl[app.have_item_list[i_idx]][1], 32);
+            this.skl_item_act_set(app, 0, (byte)act_num, (int)this.item_effect_no_tbl[app.have_item_list[i_idx]][1], 0);
+            this.skl_item_act_set(app, 1, (byte)act_num, (int)this.item_effect_no_tbl[app.have_item_list[i_idx]][1], 0);
+            this.skl_item_act_set(app, 2, (byte)act_num, (int)this.item_effect_no_tbl[app.have_item_list[i_idx]][1], 32);
         }
         if (skill_data_tbl[app.skillIdxSta][2] == 1) {
             int skl_atk_num = this.skl_atk_num_get(app, app.skillIdxSta, (int)app.btl_chr_hp_write[app.btl_act_que_tbl[0]], (int)app.btl_chr_sp_write[app.btl_act_que_tbl[0]]);

@@ -116,7 +116,7 @@ public partial class gameSystem
         int hensu_chk_data_get(GameLib app, int hensu_no, int num)
         {
                 int i;
-                var ret = app.scr_hensu[hensu_no];
+                int ret = app.scr_hensu[hensu_no];
                 
                 switch (hensu_no)
                 {

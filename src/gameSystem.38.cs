@@ -213,7 +213,7 @@ public partial class gameSystem {
 				app.shop_item_list[(int)app.mnuMax] = (short)this.kakin_item_para[up, 2];
 				app.shop_price_list[(int)app.mnuMax] = (int)this.kakin_item_para[up, 0];
 				app.shop_buy_num_list[(int)app.mnuMax] = 0;
-				app.have_item_list[(int)app.mnuMax] = (int)this.kakin_item_para[up, 4];
+				app.have_item_list[(int)app.mnuMax] = (short)this.kakin_item_para[up, 4];
 				app.mnuMax += 1;
 				up++;
 			}
@@ -299,7 +299,7 @@ public partial class gameSystem {
 				// with no 192 flag bits and an image number of 0..35.
 				if (app.eve_chr_num != (int)app.plyIdx && (app.gchr_flg[app.eve_chr_num] & 192) == 0 && app.gchr_image_num[app.eve_chr_num] >= 0 && (int)app.gchr_image_num[app.eve_chr_num] <= 35)
 				{
-					app.gchr_muki[app.eve_chr_num] = (int)app.gchr_make_muki[app.eve_chr_num];
+					app.gchr_muki[app.eve_chr_num] = app.gchr_make_muki[app.eve_chr_num];
 				}
 				if (app.gamPha == 10)
 				{
@@ -338,7 +338,7 @@ public partial class gameSystem {
 					this.game_save(app, this.now_get_game_time(app), 3);
 				}
 				app.player_walk_end_flg_bk = (app.player_walk_end_flg = 0);
-				app.bk_talk_id = (short)this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_move_muki[(int)app.plyIdx], 0);
+				app.bk_talk_id = (short)this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 0);
 			}
 			// Runs after the end-of-scene cleanup, so a jump can still set a new message index.
 			this.mes_worp_chk(app);

@@ -151,7 +151,7 @@ public partial class gameSystem {
 										app.not_flip_cnt = 1;
 										if (app.shop_sel_wait != 0)
 										{
-											app.not_flip_cnt = (int)app.shop_sel_wait;
+											app.not_flip_cnt = (short)app.shop_sel_wait;
 										}
 									}
 									else if (next == 67)
@@ -1390,7 +1390,7 @@ public partial class gameSystem {
 						}
 						else
 						{
-							itemNo = gameSystem.item_base_tbl[kind] + subNo;
+							itemNo = item_base_tbl[kind] + subNo;
 							app.item_col_idx2 = (int)this.item_icon_ptn_get(app, itemNo);
 							app.item_col_idx = 10 + kind;
 							this.item_chk(app, itemNo, 2);

@@ -275,7 +275,7 @@ public partial class gameSystem
 							int target = 1;
 							if (app.gchr_move_muki[app.chr_mov_num] != app.gchr_muki[app.chr_mov_num])
 							{
-								app.gchr_muki[app.chr_mov_num] = (sbyte)move_muki_get(app, (int)app.gchr_x[app.plyIdx], (int)app.gchr_y[app.plyIdx], (int)app.gchr_x[(int)target], (int)app.gchr_y[(int)target]);
+								app.gchr_muki[app.chr_mov_num] = (sbyte)move_muki_get(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_x[(int)target], app.gchr_y[(int)target]);
 							}
 
 							app.chr_mov_x = app.gchr_object_x[(int)target];

@@ -622,7 +622,7 @@ public partial class gameSystem
                                                 }
                                             }
                                         }
-                                        gameSystem.SprReqSub(this.shared_data.sys_tex_font[num8], num2, num3, -1, -1, -1, -1, 0, 0, num6, num6, 0, -1, 0, num, 100);
+                                        SprReqSub(this.shared_data.sys_tex_font[num8], num2, num3, -1, -1, -1, -1, 0, 0, num6, num6, 0, -1, 0, num, 100);
                                         num4 = 1;
                                         break;
                                     }
@@ -632,7 +632,7 @@ public partial class gameSystem
                             // sprite in slot 2 is drawn.
                             if (num4 == 0)
                             {
-                                gameSystem.SprReqSub(this.shared_data.sys_tex_font[2], num2, num3, -1, -1, -1, -1, 0, 0, num6, num6, 0, -1, 0, num, 100);
+                                SprReqSub(this.shared_data.sys_tex_font[2], num2, num3, -1, -1, -1, -1, 0, 0, num6, num6, 0, -1, 0, num, 100);
                             }
                         }
                         if (app.sys_save[KEY_DIR_18] != 0)
@@ -668,8 +668,8 @@ public partial class gameSystem
                             // The hit areas use the same 80 percent as the drawn buttons so taps
                             // line up with the sprites. The area for key 15 is 20 pixels wider
                             // than its sprite.
-                            gameSystem.sys_key_req(12, 890 + this.disp_size_ofs, 250, this.get_ptn_width(app, 118) * 80 / 100, this.get_ptn_height(app, 118) * 80 / 100, 1, 2);
-                            gameSystem.sys_key_req(13, 890 + this.disp_size_ofs, 350, this.get_ptn_width(app, 119) * 80 / 100, this.get_ptn_height(app, 119) * 80 / 100, 1, 2);
+                            sys_key_req(12, 890 + this.disp_size_ofs, 250, this.get_ptn_width(app, 118) * 80 / 100, this.get_ptn_height(app, 118) * 80 / 100, 1, 2);
+                            sys_key_req(13, 890 + this.disp_size_ofs, 350, this.get_ptn_width(app, 119) * 80 / 100, this.get_ptn_height(app, 119) * 80 / 100, 1, 2);
                             this.icase_joy_act_req(107, 0);
                             this.icase_joy_act_req(108, 0);
                         }
@@ -681,7 +681,7 @@ public partial class gameSystem
                         if (app.sys_save[KEY_DIR_17] != 0)
                         {
                             this.draw_ptn_sub2(app, 67, 10 - this.disp_size_ofs, 118, 70, 70, 0, num, 100, 0, 0, 0, 0, 0, 0);
-                            gameSystem.sys_key_req(15, 0 - this.disp_size_ofs, 118, this.get_ptn_width(app, 67) * 70 / 100 + 20, this.get_ptn_height(app, 67) * 70 / 100, 1, 2);
+                            sys_key_req(15, 0 - this.disp_size_ofs, 118, this.get_ptn_width(app, 67) * 70 / 100 + 20, this.get_ptn_height(app, 67) * 70 / 100, 1, 2);
                         }
                         this.pad_chg_draw(app, num);
                     }
@@ -765,7 +765,7 @@ public partial class gameSystem
                         this.draw_ptn(app, 196, 790, 328 + app.sysTim / 4 % 5);
                         // The tap area covers the whole screen, offset by screen_ofx and
                         // screen_ofy.
-                        gameSystem.sys_key_req(16, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 1, 2);
+                        sys_key_req(16, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 1, 2);
                     }
                 }
             }

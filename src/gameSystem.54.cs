@@ -480,7 +480,7 @@ public partial class gameSystem
                                         app.gchr_move_muki[app.ply_act_num] =
                                             (sbyte)(app.gchr_muki[app.ply_act_num] = app.gchr_muki[num]);
                                     }
-                                    app.ply_sub_jmp_vec = (int)app.gchr_muki[num];
+                                    app.ply_sub_jmp_vec = app.gchr_muki[num];
                                     ply_status_init(app);
                                     ply_act_init(app, app.plyIdx, 10);
                                 }
@@ -747,7 +747,7 @@ public partial class gameSystem
         // While think_cnt counts down, a pushed block holds still and reports that it is moving.
         if (app.pshChr == num && app.gchr_think_cnt[num] != 0)
         {
-            app.gchr_think_cnt[num] = (short)(app.gchr_think_cnt[num] - 1);
+            app.gchr_think_cnt[num] = (sbyte)(app.gchr_think_cnt[num] - 1);
             return (255);
         }
 

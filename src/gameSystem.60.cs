@@ -232,12 +232,12 @@ public partial class gameSystem
 			app.gchr_x[num] = (short)(app.gchr_object_x[num] -= (short)modX);
 			// 65536 is one whole pixel in the fixed-point position. Since gchr_x is a short, the
 			// int product cannot overflow: at most 32767 * 65536.
-			app.ply_fmov_x[num] = (long)((long)((int)app.gchr_x[num] * 65536));
+			app.ply_fmov_x[num] = (int)((long)((int)app.gchr_x[num] * 65536));
 		}
 		if (modY != 0)
 		{
 			app.gchr_y[num] = (short)(app.gchr_object_y[num] -= (short)modY);
-			app.ply_fmov_y[num] = (long)((long)((int)app.gchr_y[num] * 65536));
+			app.ply_fmov_y[num] = (int)((long)((int)app.gchr_y[num] * 65536));
 		}
 	}
 	/// <summary>
@@ -510,7 +510,7 @@ public partial class gameSystem
 				{
 					app.worpPosX = (short)chipX;
 					app.worpPosY = (short)chipY;
-					app.worpMuki = (short)app.gchr_muki[num];
+					app.worpMuki = app.gchr_muki[num];
 					app.worpMap = (short)app.scr_hensu[1424 + app.plyIdx];
 					app.scr_hensu[6] = 6;
 					app.local_map_jmp = -1;
@@ -564,8 +564,8 @@ public partial class gameSystem
 		short entY;
 		if (num < 2)
 		{
-			app.ply_fmov_x[num] = (long)((long)((int)app.gchr_x[num] * 65536));
-			app.ply_fmov_y[num] = (long)((long)((int)app.gchr_y[num] * 65536));
+			app.ply_fmov_x[num] = (int)((long)((int)app.gchr_x[num] * 65536));
+			app.ply_fmov_y[num] = (int)((long)((int)app.gchr_y[num] * 65536));
 			// With bit 2048 clear, the new spot is saved. With it set, players are put back at
 			// their saved spot and facing instead.
 			if ((int)(app.scr_hensu[1394] & 2048) == 0)
@@ -778,8 +778,8 @@ public partial class gameSystem
 					app.gchr_muki[app.ply_act_num] = app.gchr_move_muki[app.ply_act_num] = (sbyte)muki;
 					if (app.ply_act_num < 2)
 					{
-						app.ply_fmov_x[app.ply_act_num] = (long)((long)((int)app.gchr_x[app.ply_act_num] * 65536));
-						app.ply_fmov_y[app.ply_act_num] = (long)((long)((int)app.gchr_y[app.ply_act_num] * 65536));
+						app.ply_fmov_x[app.ply_act_num] = (int)((long)((int)app.gchr_x[app.ply_act_num] * 65536));
+						app.ply_fmov_y[app.ply_act_num] = (int)((long)((int)app.gchr_y[app.ply_act_num] * 65536));
 						app.ply_fmov_muki[app.ply_act_num] = (sbyte)app.gchr_muki[app.ply_act_num];
 					}
 				}
@@ -848,8 +848,8 @@ public partial class gameSystem
 			app.move_lop_chr = -1;
 			if (num < 2)
 			{
-				app.ply_fmov_x[num] = (long)((long)((int)app.gchr_x[num] * 65536));
-				app.ply_fmov_y[num] = (long)((long)((int)app.gchr_y[num] * 65536));
+				app.ply_fmov_x[num] = (int)((long)((int)app.gchr_x[num] * 65536));
+				app.ply_fmov_y[num] = (int)((long)((int)app.gchr_y[num] * 65536));
 			}
 		}
 	}

@@ -256,8 +256,8 @@ public partial class gameSystem
         {
             if ((int)this.map_floor_num_sp_tbl[i][0] == mapNum)
             {
-                app.map_floor_num_typ = (int)this.map_floor_num_sp_tbl[i][1];
-                app.map_floor_num_idx = (int)this.map_floor_num_sp_tbl[i][2];
+                app.map_floor_num_typ = (short)this.map_floor_num_sp_tbl[i][1];
+                app.map_floor_num_idx = (short)this.map_floor_num_sp_tbl[i][2];
                 return;
             }
         }
@@ -295,8 +295,8 @@ public partial class gameSystem
         }
         if (sel >= 0 && sel < count)
         {
-            app.map_floor_num_flo = (int)this.map_floor_num_sp_data[idx][sel][0];
-            app.map_floor_num_nam = (int)this.map_floor_num_sp_data[idx][sel][1];
+            app.map_floor_num_flo = (short)this.map_floor_num_sp_data[idx][sel][0];
+            app.map_floor_num_nam = (short)this.map_floor_num_sp_data[idx][sel][1];
         }
     }
 

@@ -419,7 +419,7 @@ public partial class gameSystem {
                                 while(i < 8) 
                                 {
                                     if(i < app.mnuMax)
-                                        app.scr_hensu[gem_equ_idx_tbl[o_no] + i] = (int)app.shop_item_list[i];
+                                        app.scr_hensu[gem_equ_idx_tbl[o_no] + i] = app.shop_item_list[i];
                                     else
                                         app.scr_hensu[gem_equ_idx_tbl[o_no] + i] = -1;
                                     i++;
@@ -437,7 +437,7 @@ public partial class gameSystem {
                                 while(i < 8) 
                                 {
                                     if(i < app.mnuMax)
-                                        app.scr_hensu[gem_equ_idx_tbl[o_no] + i] = (int)app.shop_item_list[i];
+                                        app.scr_hensu[gem_equ_idx_tbl[o_no] + i] = app.shop_item_list[i];
                                     else
                                         app.scr_hensu[gem_equ_idx_tbl[o_no] + i] = -1;
                                     i++;
@@ -564,7 +564,7 @@ public partial class gameSystem {
                         while(i < 8) 
                         {
                             if(i < app.mnuMax)
-                                app.scr_hensu[gem_equ_idx_tbl[o_no] + i] = (int)app.shop_item_list[i];
+                                app.scr_hensu[gem_equ_idx_tbl[o_no] + i] = app.shop_item_list[i];
                             else
                                 app.scr_hensu[gem_equ_idx_tbl[o_no] + i] = -1;
                             i++;

@@ -120,7 +120,7 @@ public partial class gameSystem
             // Trial-equips the highlighted entry so the stat sums below show the result of the
             // change. The previous piece was captured in equipped first because this call replaces
             // it, and it is put back further down.
-            gameSystem.item_soubi(app, (int)app.selEqu, (int)app.have_item_list[(int)app.itemIdx], (int)app.scr_hensu[269 + (int)app.show_chr], -1, 1);
+            item_soubi(app, (int)app.selEqu, (int)app.have_item_list[(int)app.itemIdx], (int)app.scr_hensu[269 + (int)app.show_chr], -1, 1);
             for (i = 0; i < 4; i++)
             {
                 value = (int)(app.scr_hensu[paraIdxTbl[i][0] + chr] + app.scr_hensu[paraIdxTbl[i][1] + chr] + app.scr_hensu[paraIdxTbl[i][2] + chr]);
@@ -133,7 +133,7 @@ public partial class gameSystem
                     // The arrow shifts 5 px every 4 sysTim ticks: ticks 0-3 give offset 0, ticks
                     // 4-7 give offset 5.
                     this.draw_ptn(app, 195, 416 + i / 2 * 240 + ((int)(app.sysTim / 4L) & 1) * 5, 430 + i % 2 * 40);
-                    gameSystem.para_num_draw(app, value, (int)baseStat[i], 480 + i / 2 * 240, 430 + i % 2 * 40);
+                    para_num_draw(app, value, (int)baseStat[i], 480 + i / 2 * 240, 430 + i % 2 * 40);
                 }
             }
             stat = (int)(app.scr_hensu[474 + chr] + app.scr_hensu[562 + chr] + app.scr_hensu[928 + chr] + app.scr_hensu[968 + chr]);
@@ -148,7 +148,7 @@ public partial class gameSystem
             if (stat != baseStat[4])
             {
                 this.draw_ptn(app, 195, 416 + ((int)(app.sysTim / 4L) & 1) * 5, 530);
-                gameSystem.para_num_draw(app, stat, (int)baseStat[4], 480, 530);
+                para_num_draw(app, stat, (int)baseStat[4], 480, 530);
             }
             stat = (int)(app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[936 + chr] + app.scr_hensu[976 + chr]);
             if (app.scr_hensu[522 + chr] >= 150)
@@ -162,29 +162,29 @@ public partial class gameSystem
             if (stat != baseStat[5])
             {
                 this.draw_ptn(app, 195, 656 + ((int)(app.sysTim / 4L) & 1) * 5, 530);
-                gameSystem.para_num_draw(app, stat, (int)baseStat[5], 720, 530);
+                para_num_draw(app, stat, (int)baseStat[5], 720, 530);
             }
             stat = (int)(app.scr_hensu[402 + chr] + app.scr_hensu[546 + chr] + app.scr_hensu[722 + chr]);
             if (stat != baseStat[6])
             {
                 this.draw_ptn(app, 195, 176 + ((int)(app.sysTim / 4L) & 1) * 5, 430);
-                gameSystem.para_num_draw(app, stat, (int)baseStat[6], 240, 430);
+                para_num_draw(app, stat, (int)baseStat[6], 240, 430);
             }
             stat = (int)(app.scr_hensu[418 + chr] + app.scr_hensu[554 + chr] + app.scr_hensu[730 + chr]);
             if (stat != baseStat[7])
             {
                 this.draw_ptn(app, 195, 176 + ((int)(app.sysTim / 4L) & 1) * 5, 470);
-                gameSystem.para_num_draw(app, stat, (int)baseStat[7], 240, 470);
+                para_num_draw(app, stat, (int)baseStat[7], 240, 470);
             }
             // Restores what was equipped before the trial. A negative slot value means nothing was
             // equipped, and 9999 is passed in that case.
             if (equipped >= 0)
             {
-                gameSystem.item_soubi(app, (int)app.selEqu, equipped, (int)app.scr_hensu[269 + (int)app.show_chr], -1, 1);
+                item_soubi(app, (int)app.selEqu, equipped, (int)app.scr_hensu[269 + (int)app.show_chr], -1, 1);
             }
             else
             {
-                gameSystem.item_soubi(app, (int)app.selEqu, 9999, (int)app.scr_hensu[269 + (int)app.show_chr], -1, 1);
+                item_soubi(app, (int)app.selEqu, 9999, (int)app.scr_hensu[269 + (int)app.show_chr], -1, 1);
             }
             // Called after the restore, so the list is rebuilt from the real equipment.
             this.soubi_list_set(app, (int)app.scr_hensu[269 + (int)app.show_chr], (int)app.selEqu);
@@ -292,7 +292,7 @@ public partial class gameSystem
                 keyH = 94;
                 if (app.sys_save[31] != 0)
                 {
-                    colorPar = gameSystem.icade_col_par_get();
+                    colorPar = icade_col_par_get();
                 }
             }
             // Icons below 196 come from sheet 34, the rest from sheet 8 after subtracting 196.
@@ -415,7 +415,7 @@ public partial class gameSystem
             int colorPar = 100;
             if (i == app.selSys && app.sys_save[31] != 0)
             {
-                colorPar = gameSystem.icade_col_par_get();
+                colorPar = icade_col_par_get();
             }
             this.draw_menu_icon_button(app, iconTbl[i], x, y, 100, 12 + i, 100, colorPar, 0, 0, 0, 0);
         }
@@ -883,7 +883,7 @@ public partial class gameSystem
             }
             else
             {
-                value = gameSystem.sint_get(app, app.scr_hensu, hensuTbl[i][0]);
+                value = sint_get(app, app.scr_hensu, hensuTbl[i][0]);
             }
             this.draw_kazu_img(app, value, 1, 740, 140 + i * 36, 0, 1);
         }

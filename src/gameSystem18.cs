@@ -80,7 +80,7 @@ public partial class gameSystem
 			// degrees and genCnt 1 gives 81.
 			bgRotate = (10 - (int)app.genCnt) * 9;
 		}
-		gameSystem.SprReqSub(this.shared_data.all_img[1], 480 + this.screen_ofx, 36, -1, -1, -1, -1, 256, 256, 100, 100, bgRotate, -1, 0, 100, 100);
+		SprReqSub(this.shared_data.all_img[1], 480 + this.screen_ofx, 36, -1, -1, -1, -1, 256, 256, 100, 100, bgRotate, -1, 0, 100, 100);
 		this.setClipPush();
 		this.setClip(-this.screen_ofx, 0, this.screen_width, 640);
 		this.menu_bup_draw(app, (int)bupPos[chr, 0], (int)bupPos[chr, 1], chr, 100);
