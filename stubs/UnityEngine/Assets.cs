@@ -198,6 +198,7 @@ public class Texture : Object {
 public sealed class Texture2D : Texture {
 	internal TextureFormat format;
 	internal bool mipmap;
+	internal Font atlas_of;		// the font whose glyph atlas this is
 
 	public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 	{
@@ -282,6 +283,7 @@ public sealed class Font : Object {
 		this.name = name;
 		atlas = new Texture2D(256, 256, TextureFormat.ARGB32, false);
 		atlas.name = "Font Texture";
+		atlas.atlas_of = this;
 		material_ = new Material("Shader \"Font\" { Properties { _MainTex (\"Font Texture\", 2D) = \"white\" {} _Color (\"Text Color\", Color) = (1,1,1,1) } }");
 		material_.mainTexture = atlas;
 	}
@@ -317,7 +319,16 @@ public sealed class Font : Object {
 		return true;
 	}
 
-	static float advance(char c)
+	// the glyph whose atlas cell holds uv (the smallest corner of a drawn glyph quad)
+	internal char glyph_at(Vector2 uv)
+	{
+		int per_row = atlas.width_ / cell;
+		int slot = (int)(uv.x * atlas.width_ / cell + 0.01f) + per_row * (int)(uv.y * atlas.height_ / cell + 0.01f);
+		foreach (KeyValuePair<char, int> s in slots) if (s.Value == slot) return s.Key;
+		return '?';
+	}
+
+	internal static float advance(char c)
 	{
 		if (c < 0x20 || c == 0x7F) return 0f;
 		bool full = (c >= 0x0370 && c < 0x0500) || (c >= 0x2000 && !(c >= 0xFF61 && c <= 0xFFDC) && !(c >= 0xFFE8 && c <= 0xFFEE));

@@ -95,6 +95,54 @@ public static class StandIn {
 	public static IReadOnlyList<string> movie_requests => Handheld.movies;
 	public static IReadOnlyList<Exception> exceptions => exceptions_;
 
+	// the text on screen: the glyph quads of font atlases in the active meshes (as the last flush
+	// left them), one string per line, top to bottom, words split where the gap is wider than a space
+	public static List<string> drawn_text()
+	{
+		List<(float x, float y, float r, char c)> glyphs = new List<(float, float, float, char)>();
+		foreach (GameObject g in objects) {
+			if (g.destroyed || g.asset || !g.active_in_hierarchy) continue;
+			MeshFilter f = g.GetComponent<MeshFilter>();
+			MeshRenderer mr = g.GetComponent<MeshRenderer>();
+			if (f == null || mr == null) continue;
+			Mesh m = f.mesh;
+			for (int k = 0; k < m.triangles.Count && k < mr.mats.Length; k++) {
+				Texture2D atlas = mr.mats[k] == null ? null : mr.mats[k].mainTexture as Texture2D;
+				if (atlas == null || atlas.atlas_of == null) continue;
+				int[] tri = m.triangles[k];
+				for (int i = 0; i + 5 < tri.Length; i += 6) {
+					int v = tri[i];
+					if (v + 3 >= m.vertices_.Length || v + 3 >= m.uv_.Length) continue;
+					float x = float.MaxValue, y = float.MaxValue, r = float.MinValue, u = float.MaxValue, w = float.MaxValue;
+					for (int j = 0; j < 4; j++) {
+						x = Math.Min(x, m.vertices_[v + j].x);
+						y = Math.Min(y, m.vertices_[v + j].y);
+						r = Math.Max(r, m.vertices_[v + j].x);
+						u = Math.Min(u, m.uv_[v + j].x);
+						w = Math.Min(w, m.uv_[v + j].y);
+					}
+					glyphs.Add((x, y, r, atlas.atlas_of.glyph_at(new Vector2(u, w))));
+				}
+			}
+		}
+		glyphs.Sort((a, b) => a.y.CompareTo(b.y));
+		List<string> lines = new List<string>();
+		for (int s = 0; s < glyphs.Count;) {
+			int e = s;
+			while (e < glyphs.Count && glyphs[e].y - glyphs[s].y <= 8f) e++;
+			var row = glyphs.GetRange(s, e - s);
+			row.Sort((a, b) => a.x.CompareTo(b.x));
+			System.Text.StringBuilder line = new System.Text.StringBuilder();
+			for (int i = 0; i < row.Count; i++) {
+				if (i > 0 && row[i].x - row[i - 1].r > 12f) line.Append(' ');
+				line.Append(row[i].c);
+			}
+			lines.Add(line.ToString());
+			s = e;
+		}
+		return lines;
+	}
+
 	// destroys every scene object and restores the start state (settings are kept)
 	public static void reset()
 	{
