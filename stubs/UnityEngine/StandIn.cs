@@ -133,9 +133,13 @@ public static class StandIn {
 			var row = glyphs.GetRange(s, e - s);
 			row.Sort((a, b) => a.x.CompareTo(b.x));
 			System.Text.StringBuilder line = new System.Text.StringBuilder();
+			int last = -1;
 			for (int i = 0; i < row.Count; i++) {
-				if (i > 0 && row[i].x - row[i - 1].r > 12f) line.Append(' ');
+				// outlined text is drawn several times a pixel or two apart: keep one copy
+				if (last >= 0 && row[i].c == row[last].c && row[i].x - row[last].x <= 3f) continue;
+				if (last >= 0 && row[i].x - row[last].r > 12f) line.Append(' ');
 				line.Append(row[i].c);
+				last = i;
 			}
 			lines.Add(line.ToString());
 			s = e;
