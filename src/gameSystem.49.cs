@@ -308,7 +308,7 @@ public partial class gameSystem {
 	 */
 	//--------------------------------------------------------------
 	public IEnumerator coroutine_data_download(GameLib app) {
-		string url = "http://downloads.example/apk_files/AD00760000/";
+		string url = data_url + "apk_files/AD00760000/";
 		string path;
 		if(storage_mode == 1) {
 			path = sdcard_path;
@@ -398,7 +398,7 @@ public partial class gameSystem {
 	 */
 	//--------------------------------------------------------------
 	public IEnumerator coroutine_data_chk(GameLib app) {
-		string url = "http://downloads.example/apk_files/AD00760000/";
+		string url = data_url + "apk_files/AD00760000/";
 		string fname       = string.Format("{0}{1, 2:d2}_hs.bin", dl_fname, data_download_idx);
 		string local_fname = string.Format("{0}{1, 2:d2}_hs.bin", "data",   data_download_idx);
 		WWW www = new WWW( url + fname);

@@ -18,6 +18,8 @@ private int data_download_retry_cnt;
 private short data_download_progress;
 private short data_download_progress_add;
 private string dl_fname;
+// ダウンロード元のサーバ ($GAME_DATA_URL、/ で終わる。既定はこの機械の server/serve.sh)
+public static string data_url = System.Environment.GetEnvironmentVariable("GAME_DATA_URL") ?? "http://127.0.0.1:8000/";
 private int dl_all_size;	// MB
 private int coroutine_pha;
 private int coroutine_make_flg;

@@ -7,7 +7,7 @@ using System.IO;
 
 public static class Binding {
 	public static string mem_path { get { return save_dir(); } }
-	public static string sdcard_path { get { return save_dir(); } }
+	public static string sdcard_path { get { return null; } }	// no external storage
 	public static string package_name { get { return "game"; } }
 
 	static string save_dir() {
