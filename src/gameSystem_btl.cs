@@ -37,14 +37,52 @@ public partial class gameSystem
 		throw new System.NotImplementedException();
 	}
 
+	// The party models are tinted and faded through Material.color (g3d_col_set_chr), so they
+	// wear a lit material whose colour, alpha included, multiplies their texture.
+	Material btl_chr_mtl;
+
 	private void btl_chr_material_load()
 	{
-		throw new System.NotImplementedException();
+		if (btl_chr_mtl != null)
+		{
+			return;
+		}
+		btl_chr_mtl = new Material(
+			"Shader \"btl_chr\" {" +
+			"\tProperties {" +
+			"\t\t_Color (\"Main Color\", Color) = (1,1,1,1)" +
+			"\t\t_MainTex (\"Base (RGB) Trans (A)\", 2D) = \"white\" {}" +
+			"\t}" +
+			"\tSubShader {" +
+			"\t\tTags { \"Queue\"=\"Transparent\" }" +
+			"\t\tPass {" +
+			"\t\t\tZWrite On" +
+			"\t\t\tBlend SrcAlpha OneMinusSrcAlpha" +
+			"\t\t\tMaterial { Diffuse [_Color] Ambient [_Color] }" +
+			"\t\t\tLighting On" +
+			"\t\t\tSetTexture [_MainTex] { combine texture * primary DOUBLE, texture * primary }" +
+			"\t\t}" +
+			"\t} }");
 	}
 
+	// Every material of the model becomes a copy of the battle material over its own texture.
 	private void btl_chr_material_set(int obj_idx)
 	{
-		throw new System.NotImplementedException();
+		if (GSYS.cobj_data_obj[obj_idx] == null)
+		{
+			return;
+		}
+		foreach (Renderer ren in GSYS.cobj_data_obj[obj_idx].GetComponentsInChildren<Renderer>())
+		{
+			Material[] mats = ren.materials;
+			for (int i = 0; i < mats.Length; i++)
+			{
+				Texture tex = mats[i].mainTexture;
+				mats[i] = (Material)Object.Instantiate(btl_chr_mtl);
+				mats[i].mainTexture = tex;
+			}
+			ren.materials = mats;
+		}
 	}
 
 	private void set_3d_camera(GameLib app, int cam_type, int mode, int frames, int wait)

@@ -29,12 +29,44 @@ public static class GSYS {
 	}
 
 	// モデル
+	// Puts a copy of the model asset path in slot obj_idx (gobj3d_tbl keeps the asset). A slot
+	// that still holds the same model is not read again; an unknown name leaves the slot empty.
 	public static void fbx_data_read(int obj_idx, string path) {
-		throw new System.NotImplementedException();
+		if (cobj_data_obj[obj_idx] != null && keep_read_fbx_name[obj_idx] == path) {
+			return;
+		}
+		if (cobj_data_obj[obj_idx] != null) {
+			Object.Destroy(cobj_data_obj[obj_idx]);
+		}
+		cobj_data_obj[obj_idx] = null;
+		keep_read_fbx_name[obj_idx] = "\0";
+		cobj_ply_motion_name[obj_idx] = "\0";
+		gobj3d_tbl[obj_idx] = Resources.Load(path) as GameObject;
+		if (gobj3d_tbl[obj_idx] == null) {
+			return;
+		}
+		cobj_data_obj[obj_idx] = (GameObject)Object.Instantiate(gobj3d_tbl[obj_idx]);
+		cobj_data_obj[obj_idx].name = gobj3d_tbl[obj_idx].name;
+		keep_read_fbx_name[obj_idx] = path;
 	}
 
+	// Hangs the child model on the node of that name inside the parent model (the parent itself
+	// when there is none), at the node's position and rotation.
 	public static void obj_parent_set(int parent, int child, string node) {
-		throw new System.NotImplementedException();
+		if (cobj_data_obj[parent] == null || cobj_data_obj[child] == null) {
+			return;
+		}
+		Transform dst = cobj_data_obj[parent].transform;
+		foreach (Transform t in cobj_data_obj[parent].GetComponentsInChildren<Transform>()) {
+			if (t.name == node) {
+				dst = t;
+				break;
+			}
+		}
+		Transform tf = cobj_data_obj[child].transform;
+		tf.parent = dst;
+		tf.position = dst.position;
+		tf.rotation = dst.rotation;
 	}
 
 	public static void set_material(int obj_idx, int tex_idx, int blend, int flg, int reset_mode) {
