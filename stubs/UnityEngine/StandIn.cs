@@ -136,7 +136,7 @@ public static class StandIn {
 			int last = -1;
 			for (int i = 0; i < row.Count; i++) {
 				// outlined text is drawn several times a pixel or two apart: keep one copy
-				if (last >= 0 && row[i].c == row[last].c && row[i].x - row[last].x <= 3f) continue;
+				if (last >= 0 && row[i].c == row[last].c && row[i].x - row[last].x <= 4f) continue;
 				if (last >= 0 && row[i].x - row[last].r > 12f) line.Append(' ');
 				line.Append(row[i].c);
 				last = i;
