@@ -60,6 +60,8 @@ public class Host
 
 	public void frame()
 	{
+		// while a download is under way, frames take real time, as on the device
+		if (StandIn.loading) System.Threading.Thread.Sleep((int)(frame_time * 1000));
 		StandIn.frame(frame_time);
 		frame_no++;
 		List<Action> pending = new List<Action>(next_frame);

@@ -15,6 +15,7 @@ public partial class gameSystem
 			shared_data.key_disp_ofs[i] = new KeyOfs();
 		}
 		sysFile = new SysFile();
+		touch_mode = 1;			// タッチ端末
 		canvas_scale = 1f;
 		canvas_rotate = 0;
 		touch_offwidth = touch_offheight = 0;

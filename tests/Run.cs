@@ -1,6 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,10 +16,13 @@ public class Run : IDisposable
 	public readonly string save_dir;
 	public Host host;
 
-	public Run(string save = null)
+	public Run(string from = null)
 	{
-		save_dir = save ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(save_dir);
+		save_dir = Directory.CreateTempSubdirectory("game-test-").FullName;
+		if (from != null)
+		{
+			foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(save_dir, Path.GetFileName(f)));
+		}
 		Environment.SetEnvironmentVariable("GAME_SAVE_DIR", save_dir);
 		host = new Host(null);
 	}
@@ -24,15 +32,20 @@ public class Run : IDisposable
 	// runs frames until cond holds; fails after limit frames
 	public void until(Func<bool> cond, int limit = 600)
 	{
-		for (int i = 0; i < limit; i++)
-		{
-			if (cond()) return;
-			host.frame();
-		}
+		for (int i = 0; i < limit && !cond(); i++) host.frame();
 		Assert.True(cond(), "not reached in " + limit + " frames; phase " + app.gamPha + "/" + app.gamMod + ", text: " + host.text());
 	}
 
 	public void frames(int n) { for (int i = 0; i < n; i++) host.frame(); }
+
+	// taps (x, y) once button slot is on screen
+	public void tap_when(int slot, int x, int y)
+	{
+		host.frame();
+		until(() => (" " + host.buttons()).Contains(" " + slot + "["));
+		host.tap(x, y);
+		host.frame();
+	}
 
 	// the save file savedataN as the game wrote it
 	public byte[] record(int n) => File.ReadAllBytes(Path.Combine(save_dir, "savedata" + n));
@@ -46,5 +59,76 @@ public class Run : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
 		try { Directory.Delete(save_dir, true); } catch (IOException) { }
+	}
+
+	// python3's http.server on a free port serving server/, with gameSystem.data_url pointing at it
+	public static Process serve()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		gameSystem.data_url = "http://127.0.0.1:" + port + "/";
+		string dir = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(dir, "server", "serve.sh"))) dir = Path.GetDirectoryName(dir);
+		ProcessStartInfo psi = new ProcessStartInfo("python3", "-m http.server " + port + " --bind 127.0.0.1 --directory " + Path.Combine(dir, "server"));
+		psi.RedirectStandardOutput = psi.RedirectStandardError = true;
+		Process p = Process.Start(psi);
+		p.BeginOutputReadLine();
+		p.BeginErrorReadLine();
+		using (HttpClient client = new HttpClient())
+		{
+			for (int i = 0; i < 100; i++)
+			{
+				try { client.GetAsync(gameSystem.data_url).Result.Dispose(); return p; }
+				catch (AggregateException) { Thread.Sleep(100); }
+			}
+		}
+		return p;
+	}
+
+	// the first start as a player makes it: notice, consent Yes, data download, Start Game
+	public void first_start()
+	{
+		tap_when(12, 480, 300);
+		tap_when(13, 480, 490);
+		until(() => app.gamMod == gameSystem.KEY_DIR_14 && host.buttons().Contains("12["));
+		host.tap(480, 338);
+		until(() => app.gamMod == gameSystem.KEY_DIR_19, 100000);
+		tap_when(12, 480, 420);
+	}
+
+	static string installed_dir;
+
+	// a save folder as the first start leaves it (consent given, data downloaded)
+	public static string installed()
+	{
+		if (installed_dir != null) return installed_dir;
+		Process server = serve();
+		try
+		{
+			using (Run run = new Run())
+			{
+				run.first_start();
+				run.until(() => run.app.gamPha == 9);
+				installed_dir = Directory.CreateTempSubdirectory("game-installed-").FullName;
+				foreach (string f in Directory.GetFiles(run.save_dir)) File.Copy(f, Path.Combine(installed_dir, Path.GetFileName(f)));
+			}
+		}
+		finally
+		{
+			server.Kill();
+			server.WaitForExit();
+		}
+		return installed_dir;
+	}
+
+	// a started game on the title screen
+	public static Run at_title()
+	{
+		Run run = new Run(installed());
+		run.until(() => run.app.gamPha == 7 && run.host.buttons().Contains("12["));
+		run.frames(10);	// the title fades in before it takes taps
+		return run;
 	}
 }

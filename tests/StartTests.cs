@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-// J01 boot, J02 notice and consent, J24 pause; the save layer they rest on.
+// J01 boot, J02 notice and consent, J06 title, J24 quit and pause; the save layer they rest on.
 public class StartTests
 {
 	[Fact]
@@ -24,10 +24,8 @@ public class StartTests
 	{
 		using (Run run = new Run())
 		{
-			run.until(() => run.app.gamPha == 79 && run.host.buttons().Contains("12["));
-			run.host.tap(480, 300);
-			run.until(() => run.app.gamPha == 111 && run.host.buttons().Contains("13["));
-			run.host.tap(480, y);
+			run.tap_when(12, 480, 300);
+			run.tap_when(13, 480, y);
 			run.until(() => run.app.gamPha == 60);
 			Assert.Equal(stored, run.record(0)[gameSystem.KEY_DIR_SHARP]);
 			Assert.Equal(1, run.record(0)[gameSystem.KEY_DIR_MOVE]);
@@ -49,6 +47,62 @@ public class StartTests
 			Assert.Equal(data.Length * 2, Run.call(run.host.game, "data_idx_load_short", run.app, back, 6, data.Length * 2));
 			Assert.Equal(data, back);
 			Assert.Equal(-1, Run.call(run.host.game, "data_idx_load", run.app, new sbyte[16], 3, 16));
+		}
+	}
+
+	[Theory]
+	[InlineData(333, 437, 57)]	// NEW GAME
+	[InlineData(333, 557, 14)]	// HELP
+	[InlineData(653, 557, 17)]	// OPTION
+	[InlineData(866, 24, 106)]	// Contact
+	public void each_title_button_leads_to_its_phase(int x, int y, int phase)
+	{
+		using (Run run = Run.at_title())
+		{
+			Assert.Equal("Contact | NEW GAME LOAD GAME | HELP OPTION", run.host.text());
+			run.host.tap(x, y);
+			run.until(() => run.app.gamPha == phase, 5);
+		}
+	}
+
+	[Fact]
+	public void continue_shows_with_a_quick_save_and_load_waits_for_a_save()
+	{
+		using (Run run = Run.at_title())
+		{
+			run.host.tap(653, 437);
+			run.frames(5);
+			Assert.Equal(7, run.app.gamPha);
+			File.WriteAllBytes(Path.Combine(run.save_dir, "savedata5"), new byte[6000]);
+			run.host = new Host(null);
+			run.until(() => run.app.gamPha == 7 && run.host.text().Contains("CONTINUE"));
+		}
+	}
+
+	[Fact]
+	public void escape_opens_the_quit_dialog_and_yes_quits()
+	{
+		using (Run run = Run.at_title())
+		{
+			run.host.key("Escape");
+			run.until(() => run.host.text() == "End game?", 5);
+			run.tap_when(12, 300, 290);
+			Assert.True(run.host.quit);
+		}
+	}
+
+	[Fact]
+	public void pause_and_resume_black_out_one_frame()
+	{
+		using (Run run = Run.at_title())
+		{
+			string title = run.host.text();
+			run.host.pause();
+			run.frames(1);
+			Assert.Equal("", run.host.text());
+			run.host.resume();
+			run.frames(1);
+			Assert.Equal(title, run.host.text());
 		}
 	}
 }

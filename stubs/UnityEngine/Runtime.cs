@@ -114,8 +114,11 @@ public sealed class WWW : IDisposable {
 	byte[] data = new byte[0];
 	string error_;
 
+	internal static int pending;	// requests not yet done
+
 	public WWW(string url)
 	{
+		Interlocked.Increment(ref pending);
 		Task.Run(() => fetch(url));
 	}
 
@@ -143,6 +146,7 @@ public sealed class WWW : IDisposable {
 			error_ = e is OperationCanceledException ? "aborted" : e.Message;
 		}
 		done = true;
+		Interlocked.Decrement(ref pending);
 	}
 
 	public bool isDone => done;

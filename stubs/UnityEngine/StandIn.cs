@@ -91,6 +91,8 @@ public static class StandIn {
 
 	// ---- readbacks
 	public static bool quit_requested => Application.quit;
+	// a WWW request is under way (the host may pace its frames to real time meanwhile)
+	public static bool loading => WWW.pending > 0;
 	public static IReadOnlyList<string> opened_urls => Application.urls;
 	public static IReadOnlyList<string> movie_requests => Handheld.movies;
 	public static IReadOnlyList<Exception> exceptions => exceptions_;
