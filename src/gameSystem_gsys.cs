@@ -103,42 +103,42 @@ public static class GSYS {
 		throw new System.NotImplementedException();
 	}
 
-	// Web view
+	// Web view (l, t, r, d: margins in pixels from the screen edges)
 	public static void webViewReq(string url, int l, int t, int r, int d) {
-		throw new System.NotImplementedException();
+		WebView.open(url, l, t, r, d);
 	}
 
 	public static void webViewExit() {
-		throw new System.NotImplementedException();
+		WebView.close();
 	}
 
 	public static void webViewPageUp() {
-		throw new System.NotImplementedException();
+		WebView.page_up();
 	}
 
 	public static void webViewPageDown() {
-		throw new System.NotImplementedException();
+		WebView.page_down();
 	}
 
-	// Play-games sign-in
+	// Play-games sign-in; true while signed in
 	public static bool gpg_stat_chk() {
-		throw new System.NotImplementedException();
+		return PlayGames.signed_in;
 	}
 
 	public static void gpg_sign_in() {
-		throw new System.NotImplementedException();
+		PlayGames.sign_in();
 	}
 
 	public static void gpg_sign_out() {
-		throw new System.NotImplementedException();
+		PlayGames.sign_out();
 	}
 
 	public static void gpg_achievement_set(string id, float percent) {
-		throw new System.NotImplementedException();
+		PlayGames.report(id, percent);
 	}
 
 	public static void gpg_achievement_show() {
-		throw new System.NotImplementedException();
+		PlayGames.show_achievements();
 	}
 }
 
