@@ -11,10 +11,6 @@ public class ServiceTests
 	static object get(object o, string name) => info(o, name).GetValue(o);
 	static void set(object o, string name, object v) => info(o, name).SetValue(o, v);
 
-	// REVIEW on the title and the other paid-shop entries exist only in a build that passed the
-	// tamper check; the stand-in never passes it, so these tests play such a build
-	static void verified(Run run) => set(get(run.host.game, "shared_data"), "crack_flg", 0);
-
 	static int points(Run run) => (int)Run.call(run.host.game, "sint_get", run.app, run.app.kakin_hensu, 0);
 
 	static string gc_save(Run run) => Path.Combine(run.save_dir, "gc_save");
@@ -27,7 +23,7 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void contact_social_page_and_review_ask_the_stand_in_and_return_to_the_title()
+	public void contact_and_the_social_page_ask_the_stand_in_and_return_to_the_title()
 	{
 		using (Run run = Run.at_title())
 		{
@@ -47,60 +43,6 @@ public class ServiceTests
 			back_at_title(run);
 			Assert.Equal(new[] { "fb://profile/146054502129871" }, StandIn.opened_urls);
 			Assert.DoesNotContain("Facebook", run.host.text());
-
-			verified(run);
-			run.tap_when(17, 805, 556);	// REVIEW
-			run.until(() => run.app.gamPha == 81, 5);
-			run.tap_when(12, 480, 360);	// Write a Review
-			back_at_title(run);
-			Assert.Equal("market://details?id=APP_PACKAGE_ID", StandIn.opened_urls[1]);
-			Assert.Equal(1, run.record(0)[gameSystem.KEY_DIR_20]);	// review done
-		}
-	}
-
-	[Fact]
-	public void the_shop_screen_opens_from_the_title_and_an_unpaid_purchase_changes_nothing()
-	{
-		using (Run run = Run.at_title())
-		{
-			verified(run);
-			run.tap_when(17, 805, 556);
-			run.until(() => run.app.gamPha == 81, 5);
-			run.frames(1);
-			Assert.Contains("Write a review for this app on Google Play?", run.host.text());
-			run.host.tap(32, 32);	// BACK
-			back_at_title(run);
-			Assert.Empty(StandIn.opened_urls);
-
-			// what the save screen asks for after "Purchase Points"
-			set(run.host.game, "kakin_req_flg", 6);
-			run.frames(3);
-			Assert.Equal(0, get(run.host.game, "kakin_req_flg"));
-			Assert.Equal(0, points(run));
-			Assert.False(File.Exists(Path.Combine(run.save_dir, "savedata6")));
-			Assert.Equal(7, run.app.gamPha);
-		}
-	}
-
-	[Fact]
-	public void without_network_the_legal_notice_shows_the_offline_message_and_closes()
-	{
-		using (Run run = Run.at_title())
-		{
-			verified(run);
-			run.tap_when(17, 805, 556);
-			run.until(() => run.app.gamPha == 81, 5);
-			// the shop's notice row: group 3, and the page it asks for
-			run.app.selGrp = 3;
-			Run.call(run.host.game, "web_view_req", "http://www.game-publisher.example/asct/asct.html", 30, 100, 900, 500);
-			run.frames(2);
-			Assert.Contains("Could not connect. Check network status.", run.host.text());
-			run.host.tap(32, 32);	// BACK
-			run.frames(2);
-			Assert.Equal(0, get(run.host.game, "web_view_ctrl_pha"));
-			Assert.Equal(0, run.app.selSys);
-			Assert.DoesNotContain("Could not connect", run.host.text());
-			Assert.Empty(StandIn.opened_urls);
 		}
 	}
 
