@@ -950,6 +950,8 @@ public partial class gameSystem {
 			snd_req_sub(app, KEY_DIR_3, 1);
 			app.selOpt    = app.selOption = 0;
 			app.gamPha    = KEY_DIR_5;
+			// Back to the options: the field keys shown here would take the option rows' key numbers.
+			shared_data.key_spr_not_draw = 1;
 			if(app.sys_save[iw] != 0) {
 				icade_active = true;
 			} else {

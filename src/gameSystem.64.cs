@@ -299,6 +299,15 @@ public partial class gameSystem
                                         app.selSubMnu = 1;
                                         app.selAsk = 0;
                                     }
+                                    else if (app.selOpt == 7)
+                                    {
+                                        // The pad button screen (phases 58/59) is a title phase
+                                        // and returns to 17, so it opens from the title only.
+                                        if (app.title_jump != 0)
+                                        {
+                                            app.gamPha = 58;
+                                        }
+                                    }
                                     else if (app.selOpt != KEY_DIR_0 || (app.btl_jump == 0))
                                     {
                                         f = opt_dat_idx[app.selOpt];

@@ -73,9 +73,14 @@ public static class GSYS {
 		throw new System.NotImplementedException();
 	}
 
-	// ルート (mode 0 clear, 1 map change, 3 check); nonzero when a route was active
+	public static int route_num;	// steps left on the tap-to-move route (0 = none)
+
+	// ルート (mode 0 clear, 1 map change, 3 check); nonzero when a route was active. Each mode ends
+	// the route being walked.
 	public static int route_ctrl_init(int mode) {
-		throw new System.NotImplementedException();
+		int ret = route_num != 0 ? 1 : 0;
+		route_num = 0;
+		return ret;
 	}
 
 	public static void route_ctrl_exec() {
