@@ -924,7 +924,306 @@ private sbyte[][] encount_hosuu_tbl;
 
 private static String[] map_str;
 private static String[] e_map_str;
-private short[] item_base_tbl;
-private int[][] item_dat_tbl;
+// [category 0 items, 1 weapons, 2 armour, 3 gems and accessories, 4 key items] first item number
+private short[] item_base_tbl = { 0, 50, 150, 200, 264 };
+// [item 0..294] 0 kind bits (1 weapon, 2 armour, 4 accessory, 256 gem; 16 field use, 32 battle use), 1 weapon type / armour kind,
+// 2 effect number (consumables) or equip limit (gems), 3 characters that may equip (bit per character) or gem shape << 8 | pattern
+private int[][] item_dat_tbl = {
+	new int[] { 48, 0, 1, 0 },	// 0 Potion
+	new int[] { 48, 0, 2, 0 },	// 1 Hi-Potion
+	new int[] { 0, 0, 0, 0 },	// 2
+	new int[] { 0, 0, 0, 0 },	// 3
+	new int[] { 0, 0, 0, 0 },	// 4
+	new int[] { 48, 0, 9, 0 },	// 5 Ether
+	new int[] { 0, 0, 0, 0 },	// 6
+	new int[] { 0, 0, 0, 0 },	// 7
+	new int[] { 0, 0, 0, 0 },	// 8
+	new int[] { 0, 0, 0, 0 },	// 9
+	new int[] { 48, 0, 14, 0 },	// 10 Elixir
+	new int[] { 0, 0, 0, 0 },	// 11
+	new int[] { 0, 0, 0, 0 },	// 12
+	new int[] { 0, 0, 0, 0 },	// 13
+	new int[] { 48, 0, 18, 0 },	// 14 Remedy
+	new int[] { 0, 0, 0, 0 },	// 15
+	new int[] { 0, 0, 0, 0 },	// 16
+	new int[] { 0, 0, 0, 0 },	// 17
+	new int[] { 0, 0, 0, 0 },	// 18
+	new int[] { 0, 0, 0, 0 },	// 19
+	new int[] { 0, 0, 0, 0 },	// 20
+	new int[] { 0, 0, 0, 0 },	// 21
+	new int[] { 0, 0, 0, 0 },	// 22
+	new int[] { 0, 0, 0, 0 },	// 23
+	new int[] { 0, 0, 0, 0 },	// 24
+	new int[] { 32, 0, 25, 0 },	// 25 Phoenix Down
+	new int[] { 0, 0, 0, 0 },	// 26
+	new int[] { 0, 0, 0, 0 },	// 27
+	new int[] { 0, 0, 0, 0 },	// 28
+	new int[] { 0, 0, 0, 0 },	// 29
+	new int[] { 0, 0, 0, 0 },	// 30
+	new int[] { 0, 0, 0, 0 },	// 31
+	new int[] { 0, 0, 0, 0 },	// 32
+	new int[] { 0, 0, 0, 0 },	// 33
+	new int[] { 0, 0, 0, 0 },	// 34
+	new int[] { 0, 0, 0, 0 },	// 35
+	new int[] { 0, 0, 0, 0 },	// 36
+	new int[] { 0, 0, 0, 0 },	// 37
+	new int[] { 0, 0, 0, 0 },	// 38
+	new int[] { 0, 0, 0, 0 },	// 39
+	new int[] { 0, 0, 0, 0 },	// 40
+	new int[] { 0, 0, 0, 0 },	// 41
+	new int[] { 0, 0, 0, 0 },	// 42
+	new int[] { 0, 0, 0, 0 },	// 43
+	new int[] { 0, 0, 0, 0 },	// 44
+	new int[] { 0, 0, 0, 0 },	// 45
+	new int[] { 0, 0, 0, 0 },	// 46
+	new int[] { 0, 0, 0, 0 },	// 47
+	new int[] { 0, 0, 0, 0 },	// 48
+	new int[] { 0, 0, 0, 0 },	// 49
+	new int[] { 1, 0, 0, 33 },	// 50 Bronze Sword
+	new int[] { 1, 0, 0, 33 },	// 51 Iron Sword
+	new int[] { 0, 0, 0, 0 },	// 52
+	new int[] { 1, 2, 0, 2 },	// 53 Short Bow
+	new int[] { 0, 0, 0, 0 },	// 54
+	new int[] { 1, 3, 0, 132 },	// 55 Oak Staff
+	new int[] { 1, 1, 0, 72 },	// 56 Bronze Spear
+	new int[] { 0, 0, 0, 0 },	// 57
+	new int[] { 1, 4, 0, 16 },	// 58 Leather Knuckle
+	new int[] { 0, 0, 0, 0 },	// 59
+	new int[] { 0, 0, 0, 0 },	// 60
+	new int[] { 0, 0, 0, 0 },	// 61
+	new int[] { 0, 0, 0, 0 },	// 62
+	new int[] { 0, 0, 0, 0 },	// 63
+	new int[] { 0, 0, 0, 0 },	// 64
+	new int[] { 0, 0, 0, 0 },	// 65
+	new int[] { 0, 0, 0, 0 },	// 66
+	new int[] { 0, 0, 0, 0 },	// 67
+	new int[] { 0, 0, 0, 0 },	// 68
+	new int[] { 0, 0, 0, 0 },	// 69
+	new int[] { 0, 0, 0, 0 },	// 70
+	new int[] { 0, 0, 0, 0 },	// 71
+	new int[] { 0, 0, 0, 0 },	// 72
+	new int[] { 0, 0, 0, 0 },	// 73
+	new int[] { 0, 0, 0, 0 },	// 74
+	new int[] { 0, 0, 0, 0 },	// 75
+	new int[] { 0, 0, 0, 0 },	// 76
+	new int[] { 0, 0, 0, 0 },	// 77
+	new int[] { 0, 0, 0, 0 },	// 78
+	new int[] { 0, 0, 0, 0 },	// 79
+	new int[] { 0, 0, 0, 0 },	// 80
+	new int[] { 0, 0, 0, 0 },	// 81
+	new int[] { 0, 0, 0, 0 },	// 82
+	new int[] { 0, 0, 0, 0 },	// 83
+	new int[] { 0, 0, 0, 0 },	// 84
+	new int[] { 0, 0, 0, 0 },	// 85
+	new int[] { 0, 0, 0, 0 },	// 86
+	new int[] { 0, 0, 0, 0 },	// 87
+	new int[] { 0, 0, 0, 0 },	// 88
+	new int[] { 0, 0, 0, 0 },	// 89
+	new int[] { 0, 0, 0, 0 },	// 90
+	new int[] { 0, 0, 0, 0 },	// 91
+	new int[] { 0, 0, 0, 0 },	// 92
+	new int[] { 0, 0, 0, 0 },	// 93
+	new int[] { 0, 0, 0, 0 },	// 94
+	new int[] { 0, 0, 0, 0 },	// 95
+	new int[] { 0, 0, 0, 0 },	// 96
+	new int[] { 0, 0, 0, 0 },	// 97
+	new int[] { 0, 0, 0, 0 },	// 98
+	new int[] { 0, 0, 0, 0 },	// 99
+	new int[] { 0, 0, 0, 0 },	// 100
+	new int[] { 0, 0, 0, 0 },	// 101
+	new int[] { 0, 0, 0, 0 },	// 102
+	new int[] { 0, 0, 0, 0 },	// 103
+	new int[] { 0, 0, 0, 0 },	// 104
+	new int[] { 0, 0, 0, 0 },	// 105
+	new int[] { 0, 0, 0, 0 },	// 106
+	new int[] { 0, 0, 0, 0 },	// 107
+	new int[] { 0, 0, 0, 0 },	// 108
+	new int[] { 0, 0, 0, 0 },	// 109
+	new int[] { 0, 0, 0, 0 },	// 110
+	new int[] { 0, 0, 0, 0 },	// 111
+	new int[] { 0, 0, 0, 0 },	// 112
+	new int[] { 0, 0, 0, 0 },	// 113
+	new int[] { 0, 0, 0, 0 },	// 114
+	new int[] { 0, 0, 0, 0 },	// 115
+	new int[] { 0, 0, 0, 0 },	// 116
+	new int[] { 0, 0, 0, 0 },	// 117
+	new int[] { 0, 0, 0, 0 },	// 118
+	new int[] { 0, 0, 0, 0 },	// 119
+	new int[] { 0, 0, 0, 0 },	// 120
+	new int[] { 0, 0, 0, 0 },	// 121
+	new int[] { 0, 0, 0, 0 },	// 122
+	new int[] { 0, 0, 0, 0 },	// 123
+	new int[] { 0, 0, 0, 0 },	// 124
+	new int[] { 0, 0, 0, 0 },	// 125
+	new int[] { 0, 0, 0, 0 },	// 126
+	new int[] { 0, 0, 0, 0 },	// 127
+	new int[] { 0, 0, 0, 0 },	// 128
+	new int[] { 0, 0, 0, 0 },	// 129
+	new int[] { 0, 0, 0, 0 },	// 130
+	new int[] { 0, 0, 0, 0 },	// 131
+	new int[] { 0, 0, 0, 0 },	// 132
+	new int[] { 0, 0, 0, 0 },	// 133
+	new int[] { 0, 0, 0, 0 },	// 134
+	new int[] { 0, 0, 0, 0 },	// 135
+	new int[] { 0, 0, 0, 0 },	// 136
+	new int[] { 0, 0, 0, 0 },	// 137
+	new int[] { 0, 0, 0, 0 },	// 138
+	new int[] { 0, 0, 0, 0 },	// 139
+	new int[] { 0, 0, 0, 0 },	// 140
+	new int[] { 0, 0, 0, 0 },	// 141
+	new int[] { 0, 0, 0, 0 },	// 142
+	new int[] { 0, 0, 0, 0 },	// 143
+	new int[] { 0, 0, 0, 0 },	// 144
+	new int[] { 0, 0, 0, 0 },	// 145
+	new int[] { 0, 0, 0, 0 },	// 146
+	new int[] { 0, 0, 0, 0 },	// 147
+	new int[] { 0, 0, 0, 0 },	// 148
+	new int[] { 0, 0, 0, 0 },	// 149
+	new int[] { 2, 0, 0, 255 },	// 150 Cloth Tunic
+	new int[] { 2, 0, 0, 255 },	// 151 Leather Armor
+	new int[] { 2, 1, 0, 105 },	// 152 Chain Mail
+	new int[] { 0, 0, 0, 0 },	// 153
+	new int[] { 0, 0, 0, 0 },	// 154
+	new int[] { 0, 0, 0, 0 },	// 155
+	new int[] { 0, 0, 0, 0 },	// 156
+	new int[] { 0, 0, 0, 0 },	// 157
+	new int[] { 0, 0, 0, 0 },	// 158
+	new int[] { 0, 0, 0, 0 },	// 159
+	new int[] { 0, 0, 0, 0 },	// 160
+	new int[] { 0, 0, 0, 0 },	// 161
+	new int[] { 0, 0, 0, 0 },	// 162
+	new int[] { 0, 0, 0, 0 },	// 163
+	new int[] { 0, 0, 0, 0 },	// 164
+	new int[] { 0, 0, 0, 0 },	// 165
+	new int[] { 0, 0, 0, 0 },	// 166
+	new int[] { 0, 0, 0, 0 },	// 167
+	new int[] { 0, 0, 0, 0 },	// 168
+	new int[] { 0, 0, 0, 0 },	// 169
+	new int[] { 0, 0, 0, 0 },	// 170
+	new int[] { 0, 0, 0, 0 },	// 171
+	new int[] { 0, 0, 0, 0 },	// 172
+	new int[] { 0, 0, 0, 0 },	// 173
+	new int[] { 0, 0, 0, 0 },	// 174
+	new int[] { 0, 0, 0, 0 },	// 175
+	new int[] { 0, 0, 0, 0 },	// 176
+	new int[] { 0, 0, 0, 0 },	// 177
+	new int[] { 0, 0, 0, 0 },	// 178
+	new int[] { 0, 0, 0, 0 },	// 179
+	new int[] { 0, 0, 0, 0 },	// 180
+	new int[] { 0, 0, 0, 0 },	// 181
+	new int[] { 0, 0, 0, 0 },	// 182
+	new int[] { 0, 0, 0, 0 },	// 183
+	new int[] { 0, 0, 0, 0 },	// 184
+	new int[] { 0, 0, 0, 0 },	// 185
+	new int[] { 0, 0, 0, 0 },	// 186
+	new int[] { 0, 0, 0, 0 },	// 187
+	new int[] { 0, 0, 0, 0 },	// 188
+	new int[] { 0, 0, 0, 0 },	// 189
+	new int[] { 0, 0, 0, 0 },	// 190
+	new int[] { 0, 0, 0, 0 },	// 191
+	new int[] { 0, 0, 0, 0 },	// 192
+	new int[] { 0, 0, 0, 0 },	// 193
+	new int[] { 0, 0, 0, 0 },	// 194
+	new int[] { 0, 0, 0, 0 },	// 195
+	new int[] { 0, 0, 0, 0 },	// 196
+	new int[] { 0, 0, 0, 0 },	// 197
+	new int[] { 0, 0, 0, 0 },	// 198
+	new int[] { 0, 0, 0, 0 },	// 199
+	new int[] { 0, 0, 0, 0 },	// 200
+	new int[] { 0, 0, 0, 0 },	// 201
+	new int[] { 0, 0, 0, 0 },	// 202
+	new int[] { 0, 0, 0, 0 },	// 203
+	new int[] { 0, 0, 0, 0 },	// 204
+	new int[] { 0, 0, 0, 0 },	// 205
+	new int[] { 0, 0, 0, 0 },	// 206
+	new int[] { 0, 0, 0, 0 },	// 207
+	new int[] { 0, 0, 0, 0 },	// 208
+	new int[] { 0, 0, 0, 0 },	// 209
+	new int[] { 0, 0, 0, 0 },	// 210
+	new int[] { 0, 0, 0, 0 },	// 211
+	new int[] { 0, 0, 0, 0 },	// 212
+	new int[] { 256, 0, 0, 0 },	// 213 Garnet
+	new int[] { 256, 0, 0, 257 },	// 214 Sapphire
+	new int[] { 0, 0, 0, 0 },	// 215
+	new int[] { 0, 0, 0, 0 },	// 216
+	new int[] { 0, 0, 0, 0 },	// 217
+	new int[] { 0, 0, 0, 0 },	// 218
+	new int[] { 0, 0, 0, 0 },	// 219
+	new int[] { 0, 0, 0, 0 },	// 220
+	new int[] { 0, 0, 0, 0 },	// 221
+	new int[] { 0, 0, 0, 0 },	// 222
+	new int[] { 0, 0, 0, 0 },	// 223
+	new int[] { 0, 0, 0, 0 },	// 224
+	new int[] { 0, 0, 0, 0 },	// 225
+	new int[] { 0, 0, 0, 0 },	// 226
+	new int[] { 0, 0, 0, 0 },	// 227
+	new int[] { 0, 0, 0, 0 },	// 228
+	new int[] { 0, 0, 0, 0 },	// 229
+	new int[] { 0, 0, 0, 0 },	// 230
+	new int[] { 0, 0, 0, 0 },	// 231
+	new int[] { 0, 0, 0, 0 },	// 232
+	new int[] { 0, 0, 0, 0 },	// 233
+	new int[] { 0, 0, 0, 0 },	// 234
+	new int[] { 4, 0, 0, 255 },	// 235 Power Ring
+	new int[] { 4, 0, 0, 255 },	// 236 Guard Ring
+	new int[] { 0, 0, 0, 0 },	// 237
+	new int[] { 0, 0, 0, 0 },	// 238
+	new int[] { 0, 0, 0, 0 },	// 239
+	new int[] { 0, 0, 0, 0 },	// 240
+	new int[] { 0, 0, 0, 0 },	// 241
+	new int[] { 0, 0, 0, 0 },	// 242
+	new int[] { 0, 0, 0, 0 },	// 243
+	new int[] { 0, 0, 0, 0 },	// 244
+	new int[] { 0, 0, 0, 0 },	// 245
+	new int[] { 0, 0, 0, 0 },	// 246
+	new int[] { 0, 0, 0, 0 },	// 247
+	new int[] { 0, 0, 0, 0 },	// 248
+	new int[] { 0, 0, 0, 0 },	// 249
+	new int[] { 0, 0, 0, 0 },	// 250
+	new int[] { 0, 0, 0, 0 },	// 251
+	new int[] { 0, 0, 0, 0 },	// 252
+	new int[] { 0, 0, 0, 0 },	// 253
+	new int[] { 0, 0, 0, 0 },	// 254
+	new int[] { 0, 0, 0, 0 },	// 255
+	new int[] { 0, 0, 0, 0 },	// 256
+	new int[] { 0, 0, 0, 0 },	// 257
+	new int[] { 0, 0, 0, 0 },	// 258
+	new int[] { 0, 0, 0, 0 },	// 259
+	new int[] { 0, 0, 0, 0 },	// 260
+	new int[] { 0, 0, 0, 0 },	// 261
+	new int[] { 0, 0, 0, 0 },	// 262
+	new int[] { 0, 0, 0, 0 },	// 263
+	new int[] { 0, 0, 0, 0 },	// 264 Old Key
+	new int[] { 0, 0, 0, 0 },	// 265
+	new int[] { 0, 0, 0, 0 },	// 266
+	new int[] { 0, 0, 0, 0 },	// 267
+	new int[] { 0, 0, 0, 0 },	// 268
+	new int[] { 0, 0, 0, 0 },	// 269
+	new int[] { 0, 0, 0, 0 },	// 270
+	new int[] { 0, 0, 0, 0 },	// 271
+	new int[] { 0, 0, 0, 0 },	// 272
+	new int[] { 0, 0, 0, 0 },	// 273
+	new int[] { 0, 0, 0, 0 },	// 274
+	new int[] { 0, 0, 0, 0 },	// 275
+	new int[] { 0, 0, 0, 0 },	// 276
+	new int[] { 0, 0, 0, 0 },	// 277
+	new int[] { 0, 0, 0, 0 },	// 278
+	new int[] { 0, 0, 0, 0 },	// 279
+	new int[] { 0, 0, 0, 0 },	// 280
+	new int[] { 0, 0, 0, 0 },	// 281
+	new int[] { 0, 0, 0, 0 },	// 282
+	new int[] { 0, 0, 0, 0 },	// 283
+	new int[] { 0, 0, 0, 0 },	// 284
+	new int[] { 0, 0, 0, 0 },	// 285
+	new int[] { 0, 0, 0, 0 },	// 286
+	new int[] { 0, 0, 0, 0 },	// 287
+	new int[] { 0, 0, 0, 0 },	// 288
+	new int[] { 0, 0, 0, 0 },	// 289
+	new int[] { 0, 0, 0, 0 },	// 290
+	new int[] { 0, 0, 0, 0 },	// 291
+	new int[] { 0, 0, 0, 0 },	// 292
+	new int[] { 0, 0, 0, 0 },	// 293
+	new int[] { 0, 0, 0, 0 },	// 294
+};
 
 }

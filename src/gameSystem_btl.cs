@@ -222,7 +222,24 @@ public partial class gameSystem
 
 	private int living_chr_get(GameLib app, int side)
 	{
-		throw new System.NotImplementedException();
+		// Side 0 counts the party (0 .. btl_ply_max - 1), side 1 the enemies after it.
+		int i;
+		int num = 0;
+		int start = 0;
+		int end = app.btl_ply_max;
+		if (side != 0)
+		{
+			start = app.btl_ply_max;
+			end = app.btl_chr_max;
+		}
+		for (i = start; i < end; i++)
+		{
+			if (app.btl_chr_hp[i] > 0)
+			{
+				num++;
+			}
+		}
+		return num;
 	}
 
 	private void skl_target_set(GameLib app, int tag, int range)
@@ -272,17 +289,71 @@ public partial class gameSystem
 
 	private int now_get_skill_max(GameLib app, int idx)
 	{
-		throw new System.NotImplementedException();
+		// Skills learned this battle fill btl_get_skill[idx] from the front; 0 is a free entry.
+		int i = 0;
+		while (i < app.btl_get_skill[idx].Length && app.btl_get_skill[idx][i] != 0)
+		{
+			i++;
+		}
+		return i;
 	}
 
 	private int skill_use_chk(GameLib app, int chr, int skill, int sp, int mode)
 	{
-		throw new System.NotImplementedException();
+		// 0 when character chr can use skill with sp points: 1 for too few points, 2 for a skill
+		// that does nothing here. The field (mode 0) carries out only heals, cures and the field
+		// effects 117 and 133; in battle (mode 1) passive skills (types 12..17) are not used.
+		short[] dat = skill_data_tbl[skill];
+		if (ace_shouhi_sp_get(app, btl_narabi_idx_get(app, chr), dat[0], skill) > sp)
+		{
+			return 1;
+		}
+		if (mode == 0)
+		{
+			if (dat[2] != 9 && dat[8] != KEY_DIR_5 && dat[8] != KEY_DIR_6 && dat[9] != KEY_DIR_5 && dat[9] != KEY_DIR_6
+				&& dat[8] != 133 && dat[8] != 117 && dat[9] != 117)
+			{
+				return 2;
+			}
+		}
+		else if (dat[2] >= 12 && dat[2] <= 17)
+		{
+			return 2;
+		}
+		return 0;
 	}
 
 	private void use_skill_list_set(GameLib app, int zoku, int chr, int mode)
 	{
-		throw new System.NotImplementedException();
+		// The skills chr has learned (bit skill + 1 of the 15 words at 602 + chr * 15) into
+		// have_item_list. Modes 0..2 (menu, battle, status) list magic, zoku bit 0 white 0..18,
+		// bit 1 black 19..37, bit 2 mix 38..54. Mode 3 lists weapon skills 55..114, zoku bit n the
+		// n-th family (4 ranks each) of a weapon type; -1 takes every group.
+		int i;
+		int grp;
+		int start = 0;
+		int end = KEY_DIR_ALL;
+		if (mode == 3)
+		{
+			start = KEY_DIR_ALL;
+			end = 115;
+		}
+		app.have_item_list_max = 0;
+		for (i = start; i < end; i++)
+		{
+			if (mode == 3)
+			{
+				grp = (i - KEY_DIR_ALL) / 4 % 3;
+			}
+			else
+			{
+				grp = skill_zoku_get(i);
+			}
+			if ((zoku & (1 << grp)) != 0 && sint_bit_get(app, app.scr_hensu, 602 + chr * 15, 15, i + 1) != 0)
+			{
+				app.have_item_list[app.have_item_list_max++] = (short)i;
+			}
+		}
 	}
 
 	private void Update_Counter(GameLib app, int hensu_idx, int value)
