@@ -1174,7 +1174,7 @@ public partial class gameSystem
 
 	// ---- Skills: rows are skill numbers 0..239 (learned: bit skill + 1 of the 15 words at scr_hensu[602 + character * 15])
 
-	// [skill 0..239: 0..18 white, 19..37 black, 38..54 mix, 55..114 weapon (5 types x 3 families x 4 ranks), 115.. monster] 0 SP, 1 element bits, 2 type (0 magic, 1 multi-hit, 3 physical, 9 heal, 10 support, 12..17 passive), 3 range (0 one, 1 whole side), 4 cast effect (10 none), 6 learn level (999 never), 7 power %, 8 effect, 9 effect 2, 11 heal cap (-1 none) or count, 12, 13 heal minimum
+	// [skill 0..239: 0..18 white, 19..37 black, 38..54 mix, 55..114 weapon (5 types x 3 families x 4 ranks), 115.. monster] 0 SP, 1 element bits, 2 type (0 magic, 1 multi-hit, 3 physical, 9 heal, 10 support, 12..17 passive), 3 range (0 one, 1 whole side), 4 cast effect (10 none), 6 learn level (learned once element level + 1, for weapon skills character level + 1, reaches it; 999 never), 7 power %, 8 effect, 9 effect 2, 11 heal cap (-1 none) or count, 12, 13 heal minimum
 	private static short[][] skill_data_tbl = {
 		new short[] { 4, 1, 9, 0, 0, 0, 1, 150, 0, 0, 0, -1, 0, 10 },	// 0 Heal
 		new short[] { 3, 1, 9, 0, 0, 0, 3, 0, 17, 0, 0, -1, 0, 0 },	// 1 Cure
@@ -1216,7 +1216,7 @@ public partial class gameSystem
 		new short[] { 0, 0, 0, 0, 0, 0, 999, 0, 0, 0, 0, 0, 0, 0 },	// 37
 		new short[] { 0, 0, 0, 0, 0, 0, 999, 0, 0, 0, 0, 0, 0, 0 },	// 38
 		new short[] { 0, 0, 0, 0, 0, 0, 999, 0, 0, 0, 0, 0, 0, 0 },	// 39
-		new short[] { 12, 1, 9, 1, 0, 0, 0, 100, 0, 0, 0, -1, 0, 10 },	// 40 Heal All
+		new short[] { 12, 1, 9, 1, 0, 0, 999, 100, 0, 0, 0, -1, 0, 10 },	// 40 Heal All
 		new short[] { 0, 0, 0, 0, 0, 0, 999, 0, 0, 0, 0, 0, 0, 0 },	// 41
 		new short[] { 0, 0, 0, 0, 0, 0, 999, 0, 0, 0, 0, 0, 0, 0 },	// 42
 		new short[] { 0, 0, 0, 0, 0, 0, 999, 0, 0, 0, 0, 0, 0, 0 },	// 43
@@ -1820,7 +1820,7 @@ public partial class gameSystem
 		/* 224 */ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
 	};
 
-	// [mix skill 38..54 - 38][element 0, 1] element level + 1 needed in both (999 never)
+	// [mix skill 38..54 - 38][element 0, 1] learned once both element levels + 1 reach these (999 never)
 	private short[][] special_skill_lv = {
 		new short[] { 999, 999 },	// 0
 		new short[] { 999, 999 },	// 1
