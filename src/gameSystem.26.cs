@@ -918,12 +918,80 @@ public const int KEY_ALL_WORK_IDX = 120;
 
 public static bool japan;
 
-private short[][] map_mon_png_tbl;
-private short[][] map_monster_group_tbl;
-private sbyte[][] encount_hosuu_tbl;
+private short[][] map_mon_png_tbl = {	// [map] image, put value, palette triples (-1 ends)
+	new short[] { -1 },	// 0
+	new short[] { -1 },	// 1
+	new short[] { -1 },	// 2
+	new short[] { -1 },	// 3
+	new short[] { -1 },	// 4
+	new short[] { -1 },	// 5
+	new short[] { -1 },	// 6
+	new short[] { -1 },	// 7
+	new short[] { -1 },	// 8
+	new short[] { -1 },	// 9
+	new short[] { -1 },	// 10
+	new short[] { -1 },	// 11
+	new short[] { -1 },	// 12
+	new short[] { -1 },	// 13
+	new short[] { -1 },	// 14
+	new short[] { -1 },	// 15
+	new short[] { -1 },	// 16
+	new short[] { -1 },	// 17
+	new short[] { -1 },	// 18
+	new short[] { -1 },	// 19
+	new short[] { -1 },	// 20
+	new short[] { -1 },	// 21
+	new short[] { -1 },	// 22
+	new short[] { -1 },	// 23
+	new short[] { -1 },	// 24
+	new short[] { -1 },	// 25
+	new short[] { -1 },	// 26
+	new short[] { -1 },	// 27
+	new short[] { -1 },	// 28
+	new short[] { -1 },	// 29
+	new short[] { -1 },	// 30
+	new short[] { -1 },	// 31
+};
+private short[][] map_monster_group_tbl = {	// [encounter area] monster groups
+	new short[] { 0, 1 },	// 0 Whisper Field
+};
+private sbyte[][] encount_hosuu_tbl = {	// [map] encounter steps, minimum steps
+	new sbyte[] { 30, 10 },	// 0
+	new sbyte[] { 2, 1 },	// 1
+	new sbyte[] { 30, 10 },	// 2
+	new sbyte[] { 30, 10 },	// 3
+	new sbyte[] { 30, 10 },	// 4
+	new sbyte[] { 30, 10 },	// 5
+	new sbyte[] { 30, 10 },	// 6
+	new sbyte[] { 30, 10 },	// 7
+	new sbyte[] { 30, 10 },	// 8
+	new sbyte[] { 30, 10 },	// 9
+	new sbyte[] { 30, 10 },	// 10
+	new sbyte[] { 30, 10 },	// 11
+	new sbyte[] { 30, 10 },	// 12
+	new sbyte[] { 30, 10 },	// 13
+	new sbyte[] { 30, 10 },	// 14
+	new sbyte[] { 30, 10 },	// 15
+	new sbyte[] { 30, 10 },	// 16
+	new sbyte[] { 30, 10 },	// 17
+	new sbyte[] { 30, 10 },	// 18
+	new sbyte[] { 30, 10 },	// 19
+	new sbyte[] { 30, 10 },	// 20
+	new sbyte[] { 30, 10 },	// 21
+	new sbyte[] { 30, 10 },	// 22
+	new sbyte[] { 30, 10 },	// 23
+	new sbyte[] { 30, 10 },	// 24
+	new sbyte[] { 30, 10 },	// 25
+	new sbyte[] { 30, 10 },	// 26
+	new sbyte[] { 30, 10 },	// 27
+	new sbyte[] { 30, 10 },	// 28
+	new sbyte[] { 30, 10 },	// 29
+	new sbyte[] { 30, 10 },	// 30
+	new sbyte[] { 30, 10 },	// 31
+};
 
-private static String[] map_str;
-private static String[] e_map_str;
+private static String[] map_str = { "", "アーデル", "ささやきの野" };	// [scr_hensu[260]] map name
+private static String[] e_map_str = { "", "Ardel", "Whisper Field" };
 private short[] item_base_tbl;
 private int[][] item_dat_tbl;
 

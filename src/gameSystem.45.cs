@@ -47,6 +47,8 @@ public partial class gameSystem {
                 new int[]{ -1,	-1,		-1,	},	/*  予約 */
                 new int[]{ -1,	-1,		-1,	},	/*  予約 */
                 new int[]{ -1,	-1,		-1,	},	/*  予約 */
+                new int[]{ -1,	-1,		-1,	},	/*  予約 */
+                new int[]{ 309,	309,	-1,	},	/*  マップボタン */
         };
 
         int   c;

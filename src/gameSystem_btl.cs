@@ -285,9 +285,26 @@ public partial class gameSystem
 		throw new System.NotImplementedException();
 	}
 
+	// Play record counters (shown by menu_rireki_draw): 1009 and 1012 keep the highest value, 1105
+	// counts in one slot, the others count in two slots (sint); all stop at their display limit.
 	private void Update_Counter(GameLib app, int hensu_idx, int value)
 	{
-		throw new System.NotImplementedException();
+		switch (hensu_idx)
+		{
+			case 1009:
+			case 1012:
+				if (value > app.scr_hensu[hensu_idx])
+				{
+					app.scr_hensu[hensu_idx] = (short)System.Math.Min(value, 9999);
+				}
+				break;
+			case 1105:
+				app.scr_hensu[hensu_idx] = (short)System.Math.Min(app.scr_hensu[hensu_idx] + value, 9999);
+				break;
+			default:
+				sint_set(app, app.scr_hensu, hensu_idx, (int)System.Math.Min((long)sint_get(app, app.scr_hensu, hensu_idx) + value, 99999999L));
+				break;
+		}
 	}
 
 	private int kazu_keta_get(GameLib app, int num)

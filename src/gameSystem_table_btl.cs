@@ -366,7 +366,7 @@ public partial class gameSystem
 	private string[] hako_name_tbl = { "", "", "", "", "", "" };
 
 	// [area] party level at which the area stops giving encounters
-	private int[] map_monster_lv_tbl = { 0 };
+	private int[] map_monster_lv_tbl = { 99 };
 
 	// [monster_dat_tbl[][15]] [0] row of btl_mon_tag_thk_tbl
 	private short[][] btl_mon_thk_tbl = {
