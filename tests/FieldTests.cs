@@ -1,0 +1,281 @@
+using UnityEngine;
+using Xunit;
+
+// J07 new game, J13 map load and area change, J14 field walking, J15 events, J19 world map; the
+// wall and floor checks, route search, chest and choice rules they rest on.
+public class FieldTests
+{
+	// maps: 22 Ardel (the start town), 1 Whisper Field, 0 the world map
+	const int ARDEL = 22, FIELD = 1, WORLD = 0;
+
+	// a new game from the title, standing in Ardel; texts show at once
+	static Run new_game(int x = 333)
+	{
+		Run run = Run.at_title();
+		run.host.tap(333, 437);
+		run.until(() => run.app.gamPha == 57);
+		run.frames(10);
+		run.host.tap(x, 437);
+		run.until(() => idle(run));
+		run.app.sys_save[6] = 2;
+		return run;
+	}
+
+	static bool idle(Run run)
+	{
+		gameSystem.GameLib a = run.app;
+		return a.gamPha == 13 && a.eveChrCnt > 0 && a.joy_wait == 0 && a.ply_next_pos_wait == 0 && a.ply_next_pos_set_wait == 0 && a.ply_next_pos_x == -1 && a.efe_draw_flg == 0 && a.scr_msg_wait == 0
+			&& a.scr_hensu[0] == 0 && a.scr_hensu[3] == 0 && a.scr_flg[36] == 0
+			&& a.gchr_x[a.plyIdx] == a.gchr_object_x[a.plyIdx] && a.gchr_y[a.plyIdx] == a.gchr_object_y[a.plyIdx];
+	}
+
+	// taps tile (tx, ty) of the map on screen and lets the party go there
+	static void walk(Run run, int tx, int ty)
+	{
+		run.host.tap(tx * 60 + 30 - run.app.scr_x, ty * 60 + 30 - run.app.scr_y);
+		run.frames(2);
+		run.until(() => idle(run) || run.app.scr_msg_wait != 0 || run.app.gamPha != 13);
+	}
+
+	// taps through the message window until it closes
+	static void read(Run run)
+	{
+		run.until(() => run.app.scr_msg_wait != 0);
+		for (int i = 0; i < 20 && !idle(run); i++)
+		{
+			run.frames(6);
+			if (run.app.scr_msg_wait == 1) run.host.tap(480, 300);
+		}
+		run.until(() => idle(run));
+	}
+
+	static (int, int) tile(Run run) => (run.app.gchr_x[run.app.plyIdx] / 60, run.app.gchr_y[run.app.plyIdx] / 60);
+
+	static void no_encounters(Run run) => run.app.scr_hensu[1106] = run.app.scr_hensu[1092] = 30000;
+
+	[Fact]
+	public void new_game_builds_the_party_and_starts_in_ardel()
+	{
+		foreach (int x in new[] { 333, 653 })	// EASY, NORMAL
+		{
+			using (Run run = new_game(x))
+			{
+				gameSystem.GameLib a = run.app;
+				Assert.Equal(x == 333 ? 1 : 0, a.scr_flg[140]);
+				Assert.Equal(ARDEL, a.scr_hensu[299]);
+				Assert.Equal((7, 10), tile(run));
+				Assert.Equal(0, a.scr_hensu[269]);
+				Assert.Equal(-1, a.scr_hensu[270]);
+				Assert.Equal(1, a.scr_hensu[738]);
+				Assert.True(a.scr_hensu[394] > 0 && a.scr_hensu[394] == a.scr_hensu[402] + a.scr_hensu[546] + a.scr_hensu[722]);
+				Assert.Equal(300, a.scr_hensu[308]);
+				Assert.Equal(50, a.scr_hensu[514]);
+				Assert.Equal(7, a.eveChrCnt);
+			}
+		}
+	}
+
+	[Fact]
+	public void the_north_gate_loads_whisper_field_and_its_gate_leads_back()
+	{
+		using (Run run = new_game())
+		{
+			walk(run, 7, 3);
+			walk(run, 7, 0);
+			run.until(() => run.app.gamPha == 11, 5);
+			run.until(() => idle(run));
+			Assert.Equal(FIELD, run.app.scr_hensu[299]);
+			Assert.Equal((10, 14), tile(run));
+			no_encounters(run);
+			walk(run, 10, 15);
+			run.until(() => idle(run) && run.app.scr_hensu[299] == ARDEL);
+			Assert.Equal((7, 1), tile(run));
+		}
+	}
+
+	[Fact]
+	public void the_party_walks_by_pad_and_tap_finds_the_chest_once_and_meets_monsters()
+	{
+		using (Run run = new_game())
+		{
+			run.app.sys_save[28] = 1;	// the pad (option)
+			run.frames(2);
+			Assert.Contains(" 49[", " " + run.host.buttons());
+			StandIn.touch(0, 40, 640 - 370, TouchPhase.Began);	// right of the pad's centre
+			for (int i = 0; i < 40; i++)
+			{
+				run.host.frame();
+				StandIn.touch(0, 40, 640 - 370, TouchPhase.Stationary);
+			}
+			StandIn.touch(0, 40, 640 - 370, TouchPhase.Ended);
+			run.frames(2);
+			Assert.Equal((14, 10), tile(run));	// the town wall stops it
+			run.app.sys_save[28] = 0;
+
+			walk(run, 7, 3);
+			walk(run, 7, 0);
+			run.until(() => idle(run) && run.app.scr_hensu[299] == FIELD);
+			no_encounters(run);
+			walk(run, 15, 8);
+			walk(run, 15, 3);
+			read(run);
+			Assert.Equal(400, run.app.scr_hensu[308]);	// 100 gold
+			walk(run, 15, 3);
+			run.frames(30);
+			Assert.Equal(400, run.app.scr_hensu[308]);
+			Assert.Equal(0, run.app.scr_msg_wait);
+
+			run.app.scr_hensu[1106] = 4;
+			run.app.scr_hensu[1092] = 40;
+			walk(run, 5, 4);
+			run.until(() => run.app.gamPha == 32);
+		}
+	}
+
+	[Fact]
+	public void the_townsperson_talks_and_her_question_sets_a_flag()
+	{
+		using (Run run = new_game())
+		{
+			walk(run, 4, 6);
+			run.until(() => run.app.scr_msg_wait == 2 || run.app.scr_msg_wait == 1 && run.app.scr_msg_put_cnt >= run.app.scr_msg_cnt_max);
+			Assert.Contains("Welcome to Ardel! | Do you like our little town?", run.host.text());
+			run.frames(6);
+			run.host.tap(480, 300);
+			run.until(() => run.app.scr_msg_wait == 2 && run.host.buttons().Contains("12["));
+			Assert.Contains("Yes  |  No", run.host.text());
+			run.frames(10);
+			run.host.tap(480, 517);	// Yes
+			run.until(() => run.host.text().Contains("I knew you would!"));
+			read(run);
+			Assert.Equal(1, run.app.scr_flg[500]);
+		}
+	}
+
+	[Fact]
+	public void the_world_map_opens_and_travel_to_whisper_field_loads_its_map()
+	{
+		using (Run run = new_game(653))
+		{
+			run.tap_when(9, 930, 150);	// the map soft key
+			run.until(() => run.app.gamPha == 41 && run.host.text().Contains("World Map"));
+			Assert.Contains("Ardel", run.host.text());
+			run.frames(10);
+			run.host.tap(30, 30);	// BACK
+			run.until(() => idle(run));
+
+			walk(run, 7, 13);
+			run.until(() => idle(run) && run.app.scr_hensu[299] == WORLD);
+			Assert.Equal((15, 15), tile(run));
+			walk(run, 21, 15);
+			walk(run, 24, 14);
+			run.until(() => idle(run) && run.app.scr_hensu[299] == FIELD);
+			Assert.Equal((1, 8), tile(run));
+			Assert.Equal(1, Run.call(run.host.game, "sint_bit_get", run.app, run.app.scr_hensu, 312, 3, 2));	// its mark
+		}
+	}
+
+	[Fact]
+	public void walls_and_the_map_edge_stop_a_move_and_floor_lets_it()
+	{
+		using (Run run = new_game())
+		{
+			gameSystem game = run.host.game;
+			gameSystem.GameLib a = run.app;
+			int wall = a.atrWlk[1];
+			Assert.True(game.map_hit_get(a, 0, 7, 9) < wall);	// floor
+			Assert.True(game.map_hit_get(a, 0, 0, 9) >= wall);	// the town wall
+			Assert.True(game.map_hit_get(a, 0, 12, 8) >= wall);	// the wall in the square
+			Assert.True((bool)Run.call(game, "map_over_chk", a, 0, 16, 5));
+			Assert.True((bool)Run.call(game, "map_over_chk", a, 0, -1, 5));
+			Assert.False((bool)Run.call(game, "map_over_chk", a, 0, 15, 13));
+			// from (7, 10): a step up is free, and (11, 9) up into the wall at (11, 8) is not
+			Assert.True((int)Run.call(game, "mov_hit_chk", a, 0, (short)420, (short)585, (sbyte)1, 1) < wall);
+			a.gchr_object_x[0] = a.gchr_x[0] = 660;
+			a.gchr_object_y[0] = a.gchr_y[0] = 540;
+			Assert.True((int)Run.call(game, "mov_hit_chk", a, 0, (short)660, (short)525, (sbyte)1, 1) >= wall);
+			Assert.Equal(1, gameSystem.GSYS.easy_map_chk(660, 540, -1, 0));
+			Assert.Equal(0, gameSystem.GSYS.easy_map_chk(660, 540, 0, -1));
+			// a character stands in the way; a type 2 area (the gate) does not
+			Assert.Equal(2, Run.call(game, "chr_hit_chk", a, 0, (short)250, (short)370, 2));
+			Assert.Equal(-1, Run.call(game, "chr_hit_chk", a, 0, (short)430, (short)10, 2));
+			Assert.Equal(5, Run.call(game, "chr_hit_chk", a, 0, (short)430, (short)10, 0));
+		}
+	}
+
+	[Fact]
+	public void the_route_goes_round_walls_and_stops_short_of_what_cannot_be_reached()
+	{
+		using (Run run = new_game())
+		{
+			// from (12, 10) to (12, 7): the wall at (10..15, 8) is passed on its left
+			Pnt.Point2D goal = gameSystem.GSYS.next_map_posi_get(720, 600, 720, 420, -1);
+			Assert.Equal((720, 420), (goal.x, goal.y));
+			int x = 720, y = 600, steps = 0;
+			for (Pnt.Point2D p = gameSystem.GSYS.next_map_posi_ctrl(x, y); p.x != -1; p = gameSystem.GSYS.next_map_posi_ctrl(x, y))
+			{
+				Assert.Equal(60, System.Math.Abs(p.x - x) + System.Math.Abs(p.y - y));
+				Assert.True(run.host.game.map_hit_get(run.app, 0, p.x / 60, p.y / 60) < run.app.atrWlk[1]);
+				x = p.x;
+				y = p.y;
+				steps++;
+			}
+			Assert.Equal((720, 420), (x, y));
+			Assert.Equal(9, steps);
+			// a wall tile: the nearest tile before it, negated
+			goal = gameSystem.GSYS.next_map_posi_get(720, 600, 720, 480, -1);
+			Assert.Equal((-720, -540), (goal.x, goal.y));
+			// a character: the path ends on it
+			goal = gameSystem.GSYS.next_map_posi_get(420, 600, 240, 360, 2);
+			Assert.Equal((240, 360), (goal.x, goal.y));
+			Assert.Equal(1, gameSystem.GSYS.route_ctrl_init(3));
+			gameSystem.GSYS.route_ctrl_init(0);
+			Assert.Equal(-1, gameSystem.GSYS.next_map_posi_ctrl(420, 600).x);
+		}
+	}
+
+	[Fact]
+	public void an_opened_chest_stays_open_when_the_field_loads_again()
+	{
+		using (Run run = new_game())
+		{
+			walk(run, 7, 3);
+			walk(run, 7, 0);
+			run.until(() => idle(run) && run.app.scr_hensu[299] == FIELD);
+			no_encounters(run);
+			walk(run, 15, 8);
+			walk(run, 15, 3);
+			read(run);
+			Assert.Equal(1, run.app.scr_hensu[319 + FIELD * 2] & 1);
+			Assert.Equal(1, run.app.scr_hensu[1105]);	// chests opened
+			walk(run, 10, 12);
+			walk(run, 10, 15);
+			run.until(() => idle(run) && run.app.scr_hensu[299] == ARDEL);
+			walk(run, 7, 0);
+			run.until(() => idle(run) && run.app.scr_hensu[299] == FIELD);
+			Assert.Equal(55, run.app.gchr_image_num[2]);	// the open chest
+			Assert.False((bool)Run.call(run.host.game, "Scr_event_go_chk_sub", run.app, (short)2, (sbyte)1));
+		}
+	}
+
+	[Fact]
+	public void answering_no_leaves_the_flag_clear()
+	{
+		using (Run run = new_game())
+		{
+			walk(run, 4, 6);
+			run.until(() => run.app.scr_msg_wait == 1 && run.app.scr_msg_put_cnt >= run.app.scr_msg_cnt_max);
+			run.frames(6);
+			run.host.tap(480, 300);
+			run.until(() => run.app.scr_msg_wait == 2 && run.host.buttons().Contains("13["));
+			run.frames(10);
+			run.host.tap(480, 583);	// No: the first tap picks it, the second answers
+			run.frames(10);
+			run.host.tap(480, 583);
+			run.until(() => run.host.text().Contains("give it some time"));
+			read(run);
+			Assert.Equal(0, run.app.scr_flg[500]);
+			Assert.Equal(1, run.app.scr_hensu[4]);	// the choice
+		}
+	}
+}
