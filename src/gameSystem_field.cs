@@ -107,19 +107,11 @@ public partial class gameSystem
 		return 0;
 	}
 
-	// Blocks (type 4) are pushed only while they stand still, are not dice on the way to an event
-	// and weigh at most the player can push (weight tens digit below 5).
+	// A block (type 4) is pushed only while it stands still and is not fixed by an event.
 	private bool psh_chk(GameLib app, int num)
 	{
-		if (app.gchr_x[num] != app.gchr_object_x[num] || app.gchr_y[num] != app.gchr_object_y[num])
-		{
-			return false;
-		}
-		if ((app.gchr_flg[num] & 0x20000000) != 0)
-		{
-			return false;
-		}
-		return app.gchr_weight[num] / 10 % 10 < 5;
+		return app.gchr_x[num] == app.gchr_object_x[num] && app.gchr_y[num] == app.gchr_object_y[num]
+			&& (app.gchr_flg[num] & 0x20000000) == 0;
 	}
 
 	// Corner heights of the box at the character's target position, each from its own tile.
@@ -243,20 +235,10 @@ public partial class gameSystem
 		ply_next_pos_init(app);
 	}
 
-	// One step of a slide on ice: the player keeps going while the tile underfoot is ice and the
-	// tile ahead lets it pass. Returns the step length, 0 when the slide ends.
+	// One step of a slide (the player keeps going after the keys are let go: movKey, or the
+	// special-key slide of mode 0): the step when the way ahead is free, else 0 and the slide ends.
 	private int mov_srp_chk(GameLib app, int num, int spd, int mode)
 	{
-		int mx = (app.gchr_x[num] + app.gchr_atr_size_x[num] / 2) / 60;
-		int my = (app.gchr_y[num] + app.gchr_atr_size_y[num] / 2) / 60;
-		int ice = (app.map_png_num >= 0 && app.map_png_num < KyukaTbl.Length) ? KyukaTbl[app.map_png_num] : -1;
-		bool on_ice = ice >= 0 && !map_over_chk(app, num, mx, my) && (app.map_data_put[mx][my] & 0xffff) == ice;
-		if (mode != 0 && !on_ice)
-		{
-			app.movKey = 0;
-			app.gchr_flg[num] &= ~192;
-			return 0;
-		}
 		sbyte vec = app.gchr_move_muki[num];
 		short x = muki_pos_get2(app, 0, app.gchr_x[num], vec, spd);
 		short y = muki_pos_get2(app, 1, app.gchr_y[num], vec, spd);
@@ -267,7 +249,6 @@ public partial class gameSystem
 			app.gchr_flg[num] &= ~192;
 			return 0;
 		}
-		app.ply_srp_cnt++;
 		return spd;
 	}
 
@@ -464,7 +445,6 @@ public partial class gameSystem
 	// A special character (dice or block) made on the map takes back its saved place and face.
 	private void sp_chr_req(GameLib app, int num)
 	{
-		app.gchr_weight[num] = 11;
 		int idx = sp_save_idx_get(app, app.scr_hensu[299], app.scr_hensu[300], num, false);
 		if (idx < 0)
 		{
