@@ -116,11 +116,10 @@ public class FieldTests
 			walk(run, 7, 0);
 			run.until(() => idle(run) && run.app.scr_hensu[299] == FIELD);
 			no_encounters(run);
-			walk(run, 15, 8);
-			walk(run, 15, 3);
+			walk(run, 16, 13);
 			read(run);
 			Assert.Equal(400, run.app.scr_hensu[308]);	// 100 gold
-			walk(run, 15, 3);
+			walk(run, 16, 13);
 			run.frames(30);
 			Assert.Equal(400, run.app.scr_hensu[308]);
 			Assert.Equal(0, run.app.scr_msg_wait);
@@ -243,8 +242,7 @@ public class FieldTests
 			walk(run, 7, 0);
 			run.until(() => idle(run) && run.app.scr_hensu[299] == FIELD);
 			no_encounters(run);
-			walk(run, 15, 8);
-			walk(run, 15, 3);
+			walk(run, 16, 13);
 			read(run);
 			Assert.Equal(1, run.app.scr_hensu[319 + FIELD * 2] & 1);
 			Assert.Equal(1, run.app.scr_hensu[1105]);	// chests opened
