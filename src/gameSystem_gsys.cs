@@ -220,8 +220,13 @@ public static class GSYS {
 		int w = app.map_size_x;
 		int t = ((py + 30) / 60) * w + (px + 30) / 60;
 		int i = System.Array.IndexOf(route_tbl, t, 0, route_cnt);
+		// Off the path (pushed aside on the way): the last half tile stood on, then where the path
+		// was asked from.
 		if (i < 0 && route_old_tx >= 0) {
 			i = System.Array.IndexOf(route_tbl, (route_old_ty * 30 + 30) / 60 * w + (route_old_tx * 30 + 30) / 60, 0, route_cnt);
+		}
+		if (i < 0 && route_old_x >= 0) {
+			i = System.Array.IndexOf(route_tbl, (route_old_y + 30) / 60 * w + (route_old_x + 30) / 60, 0, route_cnt);
 		}
 		if (i < 0) {
 			route_cnt = 0;
