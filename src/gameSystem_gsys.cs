@@ -111,7 +111,8 @@ public static class GSYS {
 		}
 	}
 
-	// 1 when the tile can be walked on as a path step.
+	// 1 when the tile can be walked on as a path step. Tiles only partly solid (the hedge, L and
+	// block groups) are left out; characters block only a party on foot.
 	private static bool route_tile_chk(gameSystem gs, GameLib app, int mx, int my) {
 		if (mx < 0 || my < 0 || mx >= app.map_size_x || my >= app.map_size_y) {
 			return false;
@@ -120,7 +121,7 @@ public static class GSYS {
 		if (hit >= app.atrWlk[1] || gs.map_hit_grp_chk(app, hit) >= 0) {
 			return false;
 		}
-		return gs.chr_hit_chk(app, app.plyIdx, (short)(mx * 60 + 30), (short)(my * 60 + 30), 2) < 0;
+		return gs.get_ride_num(app) != 0 || gs.chr_hit_chk(app, app.plyIdx, (short)(mx * 60 + 30), (short)(my * 60 + 30), 2) < 0;
 	}
 
 	// Path from the player at (px, py) to the tapped tile at (tx, ty) (pixels). talk_idx >= 0 names
