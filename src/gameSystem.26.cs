@@ -990,28 +990,30 @@ private sbyte[][] encount_hosuu_tbl = {	// [map] encounter steps, minimum steps
 	new sbyte[] { 30, 10 },	// 31
 };
 
-private static String[] map_str = { "", "アーデル", "ささやきの野" };	// [scr_hensu[260]] map name
-private static String[] e_map_str = { "", "Ardel", "Whisper Field" };
+// [scr_hensu[260]] map name; 38 marks an empty save slot (save_item_draw)
+private static String[] map_str = { "", "アーデル", "ささやきの野", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "データなし" };
+private static String[] e_map_str = { "", "Ardel", "Whisper Field", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "NO DATA" };
 // [category 0 items, 1 weapons, 2 armour, 3 gems and accessories, 4 key items] first item number
 private short[] item_base_tbl = { 0, 50, 150, 200, 264 };
-// [item 0..294] 0 kind bits (1 weapon, 2 armour, 4 accessory, 256 gem; 16 field use, 32 battle use), 1 weapon type / armour kind,
+// [item 0..294] 0 kind bits (1 weapon, 2 armour, 4 accessory, 256 gem; 16 field use, 32 not used up by a field use unless 64;
+// any of 16|32|128 lists it for battle and the item shop), 1 weapon type / armour kind,
 // 2 effect number (consumables) or equip limit (gems), 3 characters that may equip (bit per character) or gem shape << 8 | pattern
 private int[][] item_dat_tbl = {
-	new int[] { 48, 0, 1, 0 },	// 0 Potion
-	new int[] { 48, 0, 2, 0 },	// 1 Hi-Potion
+	new int[] { 16, 0, 1, 0 },	// 0 Potion
+	new int[] { 16, 0, 2, 0 },	// 1 Hi-Potion
 	new int[] { 0, 0, 0, 0 },	// 2
 	new int[] { 0, 0, 0, 0 },	// 3
 	new int[] { 0, 0, 0, 0 },	// 4
-	new int[] { 48, 0, 9, 0 },	// 5 Ether
+	new int[] { 16, 0, 9, 0 },	// 5 Ether
 	new int[] { 0, 0, 0, 0 },	// 6
 	new int[] { 0, 0, 0, 0 },	// 7
 	new int[] { 0, 0, 0, 0 },	// 8
 	new int[] { 0, 0, 0, 0 },	// 9
-	new int[] { 48, 0, 14, 0 },	// 10 Elixir
+	new int[] { 16, 0, 14, 0 },	// 10 Elixir
 	new int[] { 0, 0, 0, 0 },	// 11
 	new int[] { 0, 0, 0, 0 },	// 12
 	new int[] { 0, 0, 0, 0 },	// 13
-	new int[] { 48, 0, 18, 0 },	// 14 Remedy
+	new int[] { 16, 0, 18, 0 },	// 14 Remedy
 	new int[] { 0, 0, 0, 0 },	// 15
 	new int[] { 0, 0, 0, 0 },	// 16
 	new int[] { 0, 0, 0, 0 },	// 17

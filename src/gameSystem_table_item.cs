@@ -2001,9 +2001,11 @@ public partial class gameSystem
 		/* 96 */ 185290, 189160, 193070,
 	};
 
-	// [character] 0 level, 1..3, 4 weapon, 5 armour, 6 accessory or jewel (-1 none), 7..13 skill bits
+	// [character] 0 level, 1..3 magic kinds (scr_hensu[872..874 + chr*3]: 0 white, 1 black, -1 none; the
+	// field magic menu offers white/black only with one set), 4 weapon, 5 armour, 6 accessory or jewel
+	// (-1 none), 7..13 skills learnt
 	private short[][] ini_ply_data = {
-		new short[] { 1, -1, -1, -1, 50, 150, -1, 0, -1, -1, -1, -1, -1, -1 },	// 0
+		new short[] { 1, -1, 0, -1, 50, 150, -1, 0, -1, -1, -1, -1, -1, -1 },	// 0
 		new short[] { 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 1
 		new short[] { 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 2
 		new short[] { 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 3
@@ -2082,7 +2084,8 @@ public partial class gameSystem
 		{ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },	// 32
 	};
 
-	// [character] eye x, y, mouth x, y offsets on the portrait
+	// [character] eye x, y, mouth x, y offsets on the portrait (the bust cuts bupNN_ptn are empty, so no
+	// offset shows; zero until there is art)
 	private short[][] face_pos_tbl = {
 		new short[] { 0, 0, 0, 0 },	// 0
 		new short[] { 0, 0, 0, 0 },	// 1
@@ -2094,17 +2097,20 @@ public partial class gameSystem
 		new short[] { 0, 0, 0, 0 },	// 7
 	};
 
-	// [character] first menu face pattern
-	private int[] menu_bup_start_tbl = { 0, 0, 0, 0, 0, 0, 0, 0 };
+	// [character] first of the three menu face patterns (+0 face, +1 small face, +2 status panel): the cuts
+	// st_bupNN_ptn that menu_bup_img_set loads at 350 + 3 * chr (characters 0..4; 5..7 have none loaded)
+	private int[] menu_bup_start_tbl = { 350, 353, 356, 359, 362, 365, 368, 371 };
 
 	// [character] battle pattern base
 	private int[] btl_ptn_start = { 0, 0, 0, 0, 0, 0, 0, 0 };
 
-	// ---- Quests and their text: rows are quest numbers
+	// ---- Story log and quests (MEMO): rows are entry numbers; scr_flg[400 + entry] is its state
+	// (0 not shown, 1 in progress, 2 resolved, 3 available again). Entries 0..113 are story chapters
+	// (quest_narabi_tbl positions 0..113), 114 is the quest (position 114).
 
-	// [quest] name
+	// [entry] title
 	private string[] quest_name_tbl = {
-		/* 0 */ "", "", "", "", "", "", "", "",
+		/* 0 */ "序章　アーデルの町", "第一章　ささやきの野", "", "", "", "", "", "",
 		/* 8 */ "", "", "", "", "", "", "", "",
 		/* 16 */ "", "", "", "", "", "", "", "",
 		/* 24 */ "", "", "", "", "", "", "", "",
@@ -2118,11 +2124,11 @@ public partial class gameSystem
 		/* 88 */ "", "", "", "", "", "", "", "",
 		/* 96 */ "", "", "", "", "", "", "", "",
 		/* 104 */ "", "", "", "", "", "", "", "",
-		/* 112 */ "", "", "",
+		/* 112 */ "", "", "癒し手への薬草",
 	};
 
 	private string[] e_quest_name_tbl = {
-		/* 0 */ "", "", "", "", "", "", "", "",
+		/* 0 */ "Prologue: The Town of Ardel", "Chapter 1: Whisper Field", "", "", "", "", "", "",
 		/* 8 */ "", "", "", "", "", "", "", "",
 		/* 16 */ "", "", "", "", "", "", "", "",
 		/* 24 */ "", "", "", "", "", "", "", "",
@@ -2136,13 +2142,27 @@ public partial class gameSystem
 		/* 88 */ "", "", "", "", "", "", "", "",
 		/* 96 */ "", "", "", "", "", "", "", "",
 		/* 104 */ "", "", "", "", "", "", "", "",
-		/* 112 */ "", "", "",
+		/* 112 */ "", "", "Herbs for the Healer",
 	};
 
-	// [quest] 0 client, 1 place, then description lines
+	// [entry] text lines: a story chapter is its lines (about 10 fit); a quest is 0 client, 1 place,
+	// 2..n-4 the body and the last three the clear condition. An English line may hold one "\n".
 	private string[][] quest_setumei_tbl = {
-		new string[] { "", "", "" },	// 0
-		new string[] { "", "", "" },	// 1
+		new string[] {	// 0
+			"アルトは草原と丘に囲まれた静かな町",
+			"アーデルで育った。",
+			"近ごろ町のまわりには見慣れぬ魔物が",
+			"うろつき、街道を旅人が通らなくなった。",
+			"アルトは剣を取り、魔物がどこから",
+			"来るのかを確かめに行く。",
+		},
+		new string[] {	// 1
+			"アーデルの北にはささやきの野がある。",
+			"夕暮れには草がささやくという。",
+			"そこでは魔物がいっそう大胆になり、",
+			"道ばたには古い宝箱が半ば埋もれている。",
+			"アルトはその先の世界へと進む。",
+		},
 		new string[] { "", "", "" },	// 2
 		new string[] { "", "", "" },	// 3
 		new string[] { "", "", "" },	// 4
@@ -2255,12 +2275,35 @@ public partial class gameSystem
 		new string[] { "", "", "" },	// 111
 		new string[] { "", "", "" },	// 112
 		new string[] { "", "", "" },	// 113
-		new string[] { "", "", "" },	// 114
+		new string[] {	// 114
+			"アーデルの癒し手ミラ",
+			"ささやきの野",
+			"魔物のせいで薬草を摘む者が出られず、",
+			"ミラの薬草が尽きてしまった。",
+			"ささやきの野で薬草を集め、",
+			"アーデルのミラに届ける。",
+			"報酬：ポーション３個",
+		},
 	};
 
 	private string[][] e_quest_setumei_tbl = {
-		new string[] { "", "", "" },	// 0
-		new string[] { "", "", "" },	// 1
+		new string[] {	// 0
+			"Alto grew up in Ardel, a quiet town",
+			"ringed by meadows and low hills.",
+			"Of late, strange creatures roam the",
+			"fields around it, and travellers no",
+			"longer come down the roads.",
+			"Alto takes up his sword to learn",
+			"where the creatures come from.",
+		},
+		new string[] {	// 1
+			"North of Ardel lies Whisper Field,",
+			"where the grass is said to murmur",
+			"at dusk. The creatures grow bolder",
+			"there, and an old chest lies half",
+			"buried by the path.",
+			"Alto goes on towards the world beyond.",
+		},
 		new string[] { "", "", "" },	// 2
 		new string[] { "", "", "" },	// 3
 		new string[] { "", "", "" },	// 4
@@ -2373,33 +2416,62 @@ public partial class gameSystem
 		new string[] { "", "", "" },	// 111
 		new string[] { "", "", "" },	// 112
 		new string[] { "", "", "" },	// 113
-		new string[] { "", "", "" },	// 114
+		new string[] {	// 114
+			"Mira, the healer of Ardel",
+			"Whisper Field",
+			"Mira's stock of healing herbs has",
+			"run out while the creatures keep",
+			"the gatherers at home.",
+			"Gather herbs in Whisper Field",
+			"and bring them to Mira in Ardel.",
+			"Reward: 3 Potions",
+		},
 	};
 
-	// quest numbers in list order: 0..113 first list, 114.. second list
+	// [list position] entry shown there: 0..113 the story log, 114.. the quest log
 	private short[] quest_narabi_tbl = {
-		/* 0 */ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
-		/* 16 */ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
-		/* 32 */ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
-		/* 48 */ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
-		/* 64 */ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
-		/* 80 */ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
-		/* 96 */ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
-		/* 112 */ 0, 0, 0,
+		/* 0 */ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15,
+		/* 16 */ 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28, 29, 30, 31,
+		/* 32 */ 32, 33, 34, 35, 36, 37, 38, 39, 40, 41, 42, 43, 44, 45, 46, 47,
+		/* 48 */ 48, 49, 50, 51, 52, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62, 63,
+		/* 64 */ 64, 65, 66, 67, 68, 69, 70, 71, 72, 73, 74, 75, 76, 77, 78, 79,
+		/* 80 */ 80, 81, 82, 83, 84, 85, 86, 87, 88, 89, 90, 91, 92, 93, 94, 95,
+		/* 96 */ 96, 97, 98, 99, 100, 101, 102, 103, 104, 105, 106, 107, 108, 109, 110, 111,
+		/* 112 */ 112, 113, 114,
 	};
 
 	// [entry] 0 quest, 1 active flag, 2 kills needed, 3 kill count flag, 4 monster
 	private short[,] sub_quest_mon_cnt = new short[0, 5];
 
-	// record screen captions, one per line (at most 11)
+	// record screen (TROPHY) captions, one per counter of menu_rireki_draw (at most 11): steps 1097, enemies 1099,
+	// items and skills used 1101, 1085, 1003, damage 1103, critical hits 1010, best combo 1012, best overkill 1009,
+	// gold spent 1005, chests 1105
 	private string[] rireki_str_tbl = {
-		/* 0 */ "", "", "", "", "", "", "", "",
-		/* 8 */ "", "", "",
+		"歩いた歩数",
+		"倒した敵の数",
+		"アイテム・スキル使用回数",
+		"戦闘回数",
+		"獲得ゴールド",
+		"与えた総ダメージ",
+		"会心の一撃",
+		"最大コンボ数",
+		"最大オーバーキル",
+		"使ったゴールド",
+		"開けた宝箱",
 	};
 
 	private string[] e_rireki_str_tbl = {
-		/* 0 */ "", "", "", "", "", "", "", "",
-		/* 8 */ "", "", "",
+		"Steps Taken",
+		"Enemies Defeated",
+		"Items and Skills Used",
+		"Battles Fought",
+		"Gold Earned",
+		"Total Damage Dealt",
+		"Critical Hits",
+		"Highest Combo",
+		"Most Overkills",
+		"Gold Spent",
+		"Chests Opened",
 	};
 
 	// [scr_hensu[250]][0..3 by shop kind] shop greeting
