@@ -182,6 +182,26 @@ public class MenuTests
 		}
 	}
 
+	[Fact]
+	public void help_and_options_open_from_the_menu_and_go_back_to_it()
+	{
+		using (Run run = new_game())
+		{
+			open_menu(run);
+			entry(run, 8);
+			Assert.Contains("HELP | BACK | Basic Controls Moving Around", run.host.text());
+			tap(run, 240, 157);	// Basic Controls
+			Assert.Contains("Basic Controls | Touch the screen to play.", run.host.text());
+			back(run);
+			back_to_menu(run);
+			entry(run, 9);
+			tap(run, 456, 210);	// OPTION
+			Assert.Contains("OPTION | BACK | 1/3 | Music | Sound Effects | Voice", run.host.text());
+			tap_until(run, 30, 30, () => run.host.text().StartsWith("SYSTEM"));
+			back_to_menu(run);
+		}
+	}
+
 	static string saves(Run run, int n) => Path.Combine(run.save_dir, "savedata" + n);
 
 	// SYSTEM, SAVE, DATA.slot, Yes; the result is shown
