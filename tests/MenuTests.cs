@@ -6,15 +6,10 @@ using Xunit;
 public class MenuTests
 {
 	// a new game (EASY) standing in Ardel
-	static Run new_game(string from = null)
+	static Run new_game()
 	{
-		Run run = from == null ? Run.at_title() : new Run(from);
-		if (from != null)
-		{
-			run.until(() => run.app.gamPha == 7 && run.host.buttons().Contains("12["));
-			run.frames(10);
-		}
-		run.host.tap(run.host.buttons().Contains("24[") ? 485 : 333, 437);	// NEW GAME (beside CONTINUE when there is a quick save)
+		Run run = Run.at_title();
+		run.host.tap(333, 437);	// NEW GAME
 		run.until(() => run.app.gamPha == 57);
 		run.frames(10);
 		run.host.tap(333, 437);
