@@ -991,7 +991,8 @@ private sbyte[][] encount_hosuu_tbl = {	// [map] encounter steps, minimum steps
 };
 
 private static String[] map_str = { "", "アーデル", "ささやきの野" };	// [scr_hensu[260]] map name
-private static String[] e_map_str = { "", "Ardel", "Whisper Field" };
+// [38] the empty save slot (save_item_make)
+private static String[] e_map_str = { "", "Ardel", "Whisper Field", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "No Data" };
 // [category 0 items, 1 weapons, 2 armour, 3 gems and accessories, 4 key items] first item number
 private short[] item_base_tbl = { 0, 50, 150, 200, 264 };
 // [item 0..294] 0 kind bits (1 weapon, 2 armour, 4 accessory, 256 gem; 16 field use, 32 battle use), 1 weapon type / armour kind,

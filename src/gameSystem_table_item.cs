@@ -783,9 +783,10 @@ public partial class gameSystem
 	// [slot k searched by saikyou_soubi_set] item_soubi mode
 	private int[] soubi_type_tbl2 = { 0, 1 };
 
-	// [equipment slot] scr_hensu base of the worn item per character: weapon, armour, accessory
+	// [equipment slot] scr_hensu base of the worn item per character: weapon, armour, accessory,
+	// 3 the fourth slot (466, cleared with them by game_data_init; the shop compares gems with it)
 	private int[] soubi_idx_tbl = {
-		514, 522, 530,
+		514, 522, 530, 466,
 	};
 
 	// [item - 50] weapon attack (items 50..149)
@@ -1043,15 +1044,11 @@ public partial class gameSystem
 	// [effect 58..60 - 58] skill gauge added (gauge up to 900)
 	private static short[] item_skill_gage_add_tbl = { 0, 0, 0 };
 
-	// [paid shop entry] 0 price, 2 item, 3 count step, 4 owned count slot, 5 icon
+	// [paid shop entry] 0 price in points per step, 2 item, 3 count step, 4 most owned, 5 icon (entries from 6 on)
 	private int[,] kakin_item_para = {
-		{ 0, 0, 0, 0, 0, 0 },	// 0
-		{ 0, 0, 0, 0, 0, 0 },	// 1
-		{ 0, 0, 0, 0, 0, 0 },	// 2
-		{ 0, 0, 0, 0, 0, 0 },	// 3
-		{ 0, 0, 0, 0, 0, 0 },	// 4
-		{ 0, 0, 0, 0, 0, 0 },	// 5
-		{ 0, 0, 0, 0, 0, 0 },	// 6
+		{ 100, 0, 10, 1, 10, 0 },	// 0 Elixir, up to 10
+		{ 50, 0, 25, 3, 30, 0 },	// 1 Phoenix Down, 3 for 50, up to 30
+		{ 300, 0, 214, 1, 1, 0 },	// 2 Sapphire, one
 	};
 
 	// [boss-battle item 0..4] 2 full speed, 7 HP heal %, 8 energy heal % (negative drains), 9 duration, 10 icon tile, 11 display effect, 12 name (-1 none)
@@ -2408,6 +2405,6 @@ public partial class gameSystem
 	};
 
 	private string[,] e_shop_sel_msg_tbl = {
-		{ "", "", "", "" },
+		{ "Welcome! Will you rest here?", "Welcome! Supplies for your journey?", "Welcome! Arms and armour!", "Welcome!" },
 	};
 }

@@ -70,7 +70,7 @@ public class FieldTests
 				Assert.True(a.scr_hensu[394] > 0 && a.scr_hensu[394] == a.scr_hensu[402] + a.scr_hensu[546] + a.scr_hensu[722]);
 				Assert.Equal(300, a.scr_hensu[308]);
 				Assert.Equal(50, a.scr_hensu[514]);
-				Assert.Equal(7, a.eveChrCnt);
+				Assert.Equal(9, a.eveChrCnt);
 			}
 		}
 	}
@@ -116,12 +116,13 @@ public class FieldTests
 			walk(run, 7, 0);
 			run.until(() => idle(run) && run.app.scr_hensu[299] == FIELD);
 			no_encounters(run);
+			int potions = run.app.scr_flg[660];
 			walk(run, 16, 13);
 			read(run);
-			Assert.Equal(400, run.app.scr_hensu[308]);	// 100 gold
+			Assert.Equal(potions + 1, run.app.scr_flg[660]);	// a Potion
 			walk(run, 16, 13);
 			run.frames(30);
-			Assert.Equal(400, run.app.scr_hensu[308]);
+			Assert.Equal(potions + 1, run.app.scr_flg[660]);
 			Assert.Equal(0, run.app.scr_msg_wait);
 
 			run.app.scr_hensu[1106] = 4;

@@ -131,4 +131,65 @@ public class Run : IDisposable
 		run.frames(10);	// the title fades in before it takes taps
 		return run;
 	}
+
+	// a new game (EASY) standing in Ardel; texts show at once
+	public static Run new_game()
+	{
+		Run run = at_title();
+		run.host.tap(333, 437);
+		run.until(() => run.app.gamPha == 57);
+		run.frames(10);
+		run.host.tap(333, 437);
+		run.until(run.idle);
+		run.app.sys_save[6] = 2;
+		return run;
+	}
+
+	// the party stands still on the map, no event or message running
+	public bool idle()
+	{
+		gameSystem.GameLib a = app;
+		return a.gamPha == 13 && a.eveChrCnt > 0 && a.joy_wait == 0 && a.ply_next_pos_wait == 0 && a.ply_next_pos_set_wait == 0 && a.ply_next_pos_x == -1 && a.efe_draw_flg == 0 && a.scr_msg_wait == 0
+			&& a.scr_hensu[0] == 0 && a.scr_hensu[3] == 0 && a.scr_flg[36] == 0 && a.scr_hensu[301] == 0
+			&& a.gchr_x[a.plyIdx] == a.gchr_object_x[a.plyIdx] && a.gchr_y[a.plyIdx] == a.gchr_object_y[a.plyIdx];
+	}
+
+	// taps tile (tx, ty) of the map on screen and lets the party go there (or talk)
+	public void walk(int tx, int ty)
+	{
+		host.tap(tx * 60 + 30 - app.scr_x, ty * 60 + 30 - app.scr_y);
+		frames(2);
+		until(() => idle() || app.scr_msg_wait != 0 || app.gamPha != 13);
+	}
+
+	// waits for the choice of a message (scr_msg_wait 2) and taps answer n
+	public void answer(int n)
+	{
+		until(() => app.scr_msg_wait != 0);
+		for (int i = 0; i < 20 && !(app.scr_msg_wait == 2 && host.buttons().Contains("12[")); i++)
+		{
+			frames(6);
+			if (app.scr_msg_wait == 1) host.tap(480, 300);
+		}
+		frames(10);
+		host.tap(480, 517 + n * 66);
+		if (n != 0)	// a talk: the first tap on another answer moves the cursor there
+		{
+			frames(10);
+			host.tap(480, 517 + n * 66);
+		}
+		frames(2);
+	}
+
+	// taps through the message window until it closes
+	public void read()
+	{
+		until(() => app.scr_msg_wait != 0);
+		for (int i = 0; i < 20 && app.scr_msg_wait != 0; i++)
+		{
+			frames(6);
+			if (app.scr_msg_wait == 1) host.tap(480, 300);
+		}
+		until(() => app.scr_msg_wait == 0);
+	}
 }
