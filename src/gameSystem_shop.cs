@@ -41,6 +41,7 @@ public partial class gameSystem
 	}
 
 	// ショップ画面 (shop_menu_make で作った一覧): shop_mode 0 購入 (GOLD), 1 売却, 8 ポイント (LCP) で購入。
+	// shop_no は呼び出し元の要求 (scr_hensu[301] 1 買う 2 売る, 9 ポイント); 動きは shop_mode で決まる。
 	// shop_sel_flg 0 一覧, 1 個数選択。画面は cock_wrt の 0x1000 が描く。
 	private void select_shop_item(GameLib app, int shop_no)
 	{
