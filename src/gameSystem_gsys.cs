@@ -69,8 +69,17 @@ public static class GSYS {
 		tf.rotation = dst.rotation;
 	}
 
+	// Every material of the model in slot obj_idx takes the texture of tex_tbl[tex_idx].
 	public static void set_material(int obj_idx, int tex_idx, int blend, int flg, int reset_mode) {
-		throw new System.NotImplementedException();
+		if (cobj_data_obj[obj_idx] == null) {
+			return;
+		}
+		Texture2D tex = Glb.Wk.game_system.tex_tbl[tex_idx];
+		foreach (Renderer ren in cobj_data_obj[obj_idx].GetComponentsInChildren<Renderer>()) {
+			foreach (Material mat in ren.materials) {
+				mat.mainTexture = tex;
+			}
+		}
 	}
 
 	// ルート (mode 0 clear, 1 map change, 3 check); nonzero when a route was active
