@@ -252,16 +252,25 @@ public partial class gameSystem
 	}
 
 	// After a turn every fighter in the queue gains its agility in time count and the one that
-	// acted starts again from its own agility, behind everyone whose count is at least as high.
+	// acted pays the sum of them all, so each fighter acts as often as its share of the agility.
+	// It goes back behind everyone whose count is at least its own (btl_que_chr_sort); while its
+	// count is still the highest it stays first and acts again.
 	void btl_que_turn_end(GameLib app)
 	{
 		int a = app.btl_act_que_tbl[0];
-		for (int i = 0; i < app.btl_chr_max - app.btl_chr_death; i++)
+		int n = app.btl_chr_max - app.btl_chr_death;
+		int sum = 0;
+		for (int i = 0; i < n; i++)
 		{
-			app.btl_act_que_time_cnt[app.btl_act_que_tbl[i]] += btl_agl_get(app, app.btl_act_que_tbl[i]);
+			int g = btl_agl_get(app, app.btl_act_que_tbl[i]);
+			app.btl_act_que_time_cnt[app.btl_act_que_tbl[i]] += g;
+			sum += g;
 		}
-		app.btl_act_que_time_cnt[a] = btl_agl_get(app, a);
-		btl_que_chr_sort(app, a);
+		app.btl_act_que_time_cnt[a] -= sum;
+		if (n > 1 && app.btl_act_que_time_cnt[a] <= app.btl_act_que_time_cnt[app.btl_act_que_tbl[1]])
+		{
+			btl_que_chr_sort(app, a);
+		}
 	}
 
 	// The turn of the fighter at the head of the queue: an enemy acts by its pattern, a party
@@ -885,6 +894,8 @@ public partial class gameSystem
 		app.bcombo_num_idx = app.bcombo_num_max = 0;
 		app.btl_auto_flg = app.btl_auto_flg_keep = false;
 		app.btl_exp_up_flg = app.btl_gold_up_flg = app.btl_sp_up_flg = false;
+		// experience and gold rates of the battle, 1 for none (see btl_pha_result_ini_set)
+		app.get_exp_late = app.get_exp_late2 = app.get_gold_late = app.get_gold_late2 = 1;
 		app.zenmetu_flg = false;
 		app.battle_end_flg = false;
 		app.btl_end_flg = false;
@@ -1167,11 +1178,17 @@ public partial class gameSystem
 		// btl_que_turn_end): behind every fighter whose time count will still be at least its own.
 		int i;
 		int pos = 0;
+		int sum = 0;
 		int a = app.btl_act_que_tbl[0];
-		for (i = 1; i < app.btl_chr_max - app.btl_chr_death; i++)
+		int n = app.btl_chr_max - app.btl_chr_death;
+		for (i = 0; i < n; i++)
+		{
+			sum += btl_agl_get(app, app.btl_act_que_tbl[i]);
+		}
+		for (i = 1; i < n; i++)
 		{
 			int o = app.btl_act_que_tbl[i];
-			if (app.btl_act_que_time_cnt[o] + btl_agl_get(app, o) >= btl_agl_get(app, a))
+			if (app.btl_act_que_time_cnt[o] + btl_agl_get(app, o) >= app.btl_act_que_time_cnt[a] + btl_agl_get(app, a) - sum)
 			{
 				pos++;
 			}

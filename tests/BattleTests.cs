@@ -1,0 +1,319 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// J20 battle and J21 game over, from an encounter set up on the title screen.
+public class BattleTests
+{
+	// a party of `members` at level 1 with the given stats, on the title screen's game
+	static void party(gameSystem.GameLib app, int members, int hp, int atk, int def, int spd)
+	{
+		for (int i = 0; i < 6; i++) app.scr_hensu[269 + i] = (short)(i < members ? i : -1);
+		for (int c = 0; c < 8; c++)
+		{
+			app.scr_hensu[402 + c] = app.scr_hensu[394 + c] = (short)hp;
+			app.scr_hensu[418 + c] = app.scr_hensu[410 + c] = 30;
+			app.scr_hensu[474 + c] = (short)atk;
+			app.scr_hensu[490 + c] = (short)def;
+			app.scr_hensu[498 + c] = 20;
+			app.scr_hensu[506 + c] = (short)spd;
+			app.scr_hensu[514 + c] = app.scr_hensu[522 + c] = app.scr_hensu[530 + c] = app.scr_hensu[466 + c] = -1;
+			app.scr_hensu[738 + c] = 0;
+			// experience still needed for the next level
+			app.scr_hensu[746 + c * 2] = 1000;
+			app.scr_hensu[747 + c * 2] = 0;
+			app.scr_hensu[872 + c * 3] = app.scr_hensu[873 + c * 3] = app.scr_hensu[874 + c * 3] = -1;
+		}
+		app.sys_save[gameSystem.KEY_DIR_31] = (sbyte)members;
+	}
+
+	// an encounter with group `grp`, as the field's encounter effect ends it
+	public static Run battle(int grp, int members = 1, int hp = 300, int atk = 40, int def = 10, int spd = 20)
+	{
+		Run run = Run.at_title();
+		gameSystem.GameLib app = run.app;
+		party(app, members, hp, atk, def, spd);
+		app.scr_hensu[317] = (short)grp;
+		app.scr_btl_field = 1;
+		app.map_cel_size = 60;
+		// battle effects off: their particles are another part's work
+		app.sys_save[gameSystem.KEY_DIR_10] = 0;
+		// what phase 32 does for a battle (its route reset is the field's): the retry snapshot and
+		// the party models
+		Run.call(run.host.game, "btl_retry_data_init", app);
+		for (int i = 0; i < members; i++)
+		{
+			if (gameSystem.GSYS.cobj_data_obj[i] == null) gameSystem.GSYS.fbx_data_read(i, "cha/cha0" + i);
+		}
+		app.gamPha = gameSystem.KEY_DIR_MOVE;
+		return run;
+	}
+
+	// the faults of this run that are not the effect spawner's (ParticleScript2 is another part)
+	static System.Collections.Generic.List<Exception> other_faults()
+	{
+		System.Collections.Generic.List<Exception> l = new System.Collections.Generic.List<Exception>();
+		foreach (Exception e in StandIn.exceptions) if (!e.StackTrace.Contains("make_particle2")) l.Add(e);
+		return l;
+	}
+
+	// One frame. The effect spawner (ParticleScript2, another part) still throws; the stand-in
+	// catches that as Unity does, but paint_sub would then stay locked (paint_sub_flg), so it is
+	// let go on, as if the spawner had returned.
+	static void frame(Run run)
+	{
+		int n = StandIn.exceptions.Count;
+		run.host.frame();
+		if (StandIn.exceptions.Count > n && StandIn.exceptions[StandIn.exceptions.Count - 1].StackTrace.Contains("make_particle2"))
+		{
+			run.app.paint_sub_flg = 0;
+		}
+	}
+
+	static void until(Run run, Func<bool> cond, int limit = 600)
+	{
+		for (int i = 0; i < limit && !cond(); i++) frame(run);
+		Assert.True(cond(), "not reached in " + limit + " frames; phase " + run.app.gamPha + "/" + run.app.btl_pha + ", text: " + run.host.text());
+		Assert.Empty(other_faults());
+	}
+
+	// taps the centre of button slot once it is on screen
+	static void tap(Run run, int slot)
+	{
+		frame(run);
+		frame(run);
+		until(run, () => (" " + run.host.buttons()).Contains(" " + slot + "["));
+		string b = (" " + run.host.buttons()).Split(" " + slot + "[")[1].Split("]")[0];
+		string[] r = b.Split(",");
+		run.host.tap(int.Parse(r[0]) + int.Parse(r[2]) / 2, int.Parse(r[1]) + int.Parse(r[3]) / 2);
+		frame(run);
+	}
+
+	// the damage or healing (negative: damage) queued on fighter idx by the action now playing
+	static int queued(gameSystem.GameLib app, int idx)
+	{
+		int sum = 0;
+		for (int i = 0; i < app.dam_req_idx_max; i++) if (app.req_dam_tbl[i][0] == idx) sum += app.req_dam_tbl_num[i];
+		return sum;
+	}
+
+	// the party's turn: ATTACK, then the enemy chosen first
+	static void attack(Run run)
+	{
+		until(run, () => run.app.gamPha == gameSystem.KEY_DIR_22 ? run.app.btl_pha == 1 || run.app.btl_pha == 19 : run.app.gamPha == gameSystem.KEY_DIR_27 || run.app.gamPha == 71, 2000);
+		if (run.app.btl_pha != 1) return;
+		tap(run, 12);
+		tap(run, 12);
+	}
+
+	static object call(Run run, string name, params object[] args) => Run.call(run.host.game, name, args);
+
+	static int sint(Run run, int idx) => (int)call(run, "sint_get", run.app, run.app.scr_hensu, idx);
+
+	[Fact]
+	public void attack_lowers_the_enemy_hp_by_the_damage_dealt()
+	{
+		using (Run run = battle(0, atk: 20))
+		{
+			gameSystem.GameLib app = run.app;
+			until(run, () => app.btl_pha == 1, 1000);
+			Assert.Contains("ATTACK", run.host.text());
+			tap(run, 12);
+			Assert.Equal(7, app.btl_pha);
+			tap(run, 12);
+			until(run, () => app.btl_pha == gameSystem.KEY_DIR_20);
+			int tag = app.btl_tag_set_tbl[0];
+			int hp = app.btl_chr_hp[tag];
+			int dam = queued(app, tag);
+			Assert.True(tag >= app.btl_ply_max && dam < 0);
+			until(run, () => app.btl_pha != gameSystem.KEY_DIR_20);
+			Assert.Equal(Math.Max(0, hp + dam), app.btl_chr_hp[tag]);
+		}
+	}
+
+	[Fact]
+	public void enemies_attack_the_party_by_their_pattern()
+	{
+		using (Run run = battle(0, atk: 1, spd: 1))
+		{
+			gameSystem.GameLib app = run.app;
+			until(run, () => app.btl_pha == 4 && app.btl_act_que_tbl[0] >= app.btl_ply_max, 1000);
+			Assert.Contains(" attacks!", run.host.text());
+			until(run, () => app.btl_pha == gameSystem.KEY_DIR_20);
+			int dam = queued(app, 0);
+			Assert.True(dam < 0);
+			until(run, () => app.btl_pha != gameSystem.KEY_DIR_20);
+			Assert.Equal(300 + dam, app.btl_chr_hp[0]);
+			Assert.Equal(300 + dam, app.scr_hensu[394]);
+		}
+	}
+
+	[Fact]
+	public void winning_gives_experience_and_money_and_returns_to_the_map()
+	{
+		using (Run run = battle(0, atk: 200, spd: 90))
+		{
+			gameSystem.GameLib app = run.app;
+			int gold = sint(run, 308);
+			int exp = sint(run, 808);
+			for (int i = 0; i < 20 && app.btl_pha != 19; i++) attack(run);
+			Assert.Equal(19, app.btl_pha);
+			// Blob: 12 experience and 8 gold, Bat: 15 and 10; gold is paid at 120 %
+			Assert.Equal(27, app.btl_get_exp);
+			Assert.Equal(9 + 12, app.btl_get_gold);
+			// with the overkill bonus
+			Assert.Equal(gold + 21 + app.btl_get_gold_bonus, sint(run, 308));
+			Assert.Equal(exp + 27 + app.btl_get_exp_bonus, sint(run, 808));
+			until(run, () => run.host.text().Contains("Result"));
+			tap(run, 12);
+			until(run, () => app.gamPha == 71);
+		}
+	}
+
+	[Fact]
+	public void escape_leaves_the_battle()
+	{
+		using (Run run = battle(0))
+		{
+			gameSystem.GameLib app = run.app;
+			until(run, () => app.btl_pha == 1, 1000);
+			tap(run, 16);
+			until(run, () => app.btl_pha == 16);
+			Assert.Contains("ran away", run.host.text());
+			until(run, () => app.gamPha == 71);
+			Assert.Equal(0, app.btl_get_exp);
+		}
+	}
+
+	[Fact]
+	public void auto_battle_plays_the_turns_by_itself()
+	{
+		using (Run run = battle(0, atk: 200, spd: 90))
+		{
+			gameSystem.GameLib app = run.app;
+			until(run, () => app.btl_pha == 1, 1000);
+			// the right soft key, "Auto"
+			tap(run, 9);
+			Assert.True(app.btl_auto_flg);
+			until(run, () => app.btl_pha == 19 || app.btl_pha == 1, 2000);
+			Assert.Equal(19, app.btl_pha);
+		}
+	}
+
+	[Fact]
+	public void a_fallen_party_gets_game_over_where_retry_restarts_the_battle_and_title_leaves()
+	{
+		using (Run run = battle(0, hp: 20, atk: 5))
+		{
+			gameSystem.GameLib app = run.app;
+			until(run, () => app.gamPha == gameSystem.KEY_DIR_27 && run.host.buttons().Contains("13["), 2000);
+			Assert.Contains("Game Over", run.host.text());
+			Assert.Contains("Continue from start of battle", run.host.text());
+			// the first tap picks the row, the second confirms it
+			tap(run, 13);
+			tap(run, 13);
+			until(run, () => app.gamPha == gameSystem.KEY_DIR_22 && app.btl_pha == 0);
+			Assert.Equal(1, app.btl_retry_flg);
+			Assert.Equal(20, app.btl_chr_hp[0]);
+			Assert.Equal(3, app.btl_chr_max);
+			until(run, () => app.gamPha == gameSystem.KEY_DIR_27 && run.host.buttons().Contains("14["), 2000);
+			tap(run, 14);
+			tap(run, 14);
+			until(run, () => app.gamPha == 7);
+		}
+	}
+
+	// ---- rules
+
+	// a battle under way with its two enemies (1 and 2), waiting for the party's command
+	static Run at_command(int atk = 20, int def = 10)
+	{
+		Run run = battle(0, atk: atk, def: def, spd: 90);
+		until(run, () => run.app.btl_pha == 1, 1000);
+		return run;
+	}
+
+	[Fact]
+	public void damage_is_attack_squared_over_defence_within_a_tenth()
+	{
+		using (Run run = at_command())
+		{
+			gameSystem.GameLib app = run.app;
+			app.btl_com_dat = 1;
+			app.skillIdxSta = 0;
+			for (int i = 0; i < 50; i++)
+			{
+				// party member 0 (attack 20) on an enemy of defence 10: 40 +- 4
+				app.btl_chr_def[1] = 10;
+				int d = (int)call(run, "btl_damage_get", app, 0, 1, 0);
+				Assert.InRange(d, 36, 44);
+				// enemy 1 (attack 20) on the party member (defence 10, guarding halves):
+				// 40 +- 4, less a fifth of the defence
+				app.btl_chr_str[1] = 20;
+				d = (int)call(run, "btl_damage_get", app, 1, 0, 0);
+				Assert.InRange(d, 34, 42);
+				app.btl_chr_flg[0] |= 1;
+				d = (int)call(run, "btl_damage_get", app, 1, 0, 0);
+				Assert.InRange(d, 17, 21);
+				app.btl_chr_flg[0] &= ~1;
+			}
+		}
+	}
+
+	[Fact]
+	public void turns_come_as_often_as_agility()
+	{
+		using (Run run = at_command())
+		{
+			gameSystem.GameLib app = run.app;
+			// three fighters of agility 30, 20 and 10 take 60 turns: 30, 20 and 10 of them
+			app.btl_chr_agl[0] = 30;
+			app.btl_chr_agl[1] = 20;
+			app.btl_chr_agl[2] = 10;
+			for (int i = 0; i < 3; i++) app.btl_act_que_time_cnt[i] = 0;
+			int[] turns = new int[3];
+			for (int i = 0; i < 60; i++)
+			{
+				turns[app.btl_act_que_tbl[0]]++;
+				call(run, "btl_que_turn_end", app);
+			}
+			Assert.InRange(turns[0], 29, 31);
+			Assert.InRange(turns[1], 19, 21);
+			Assert.InRange(turns[2], 9, 11);
+		}
+	}
+
+	[Fact]
+	public void escape_works_only_where_the_battle_allows_it()
+	{
+		using (Run run = at_command())
+		{
+			gameSystem.GameLib app = run.app;
+			// a scripted battle (scr_hensu[276] set) cannot be escaped: surrounded, the turn passes
+			app.btl_esc_flg = false;
+			tap(run, 16);
+			until(run, () => app.btl_pha != 4);
+			Assert.Equal(5, app.btl_pha);
+			Assert.Contains("surrounded", app.btl_msg_log_tbl);
+			until(run, () => app.btl_pha == 1, 2000);
+			app.btl_esc_flg = true;
+			tap(run, 16);
+			until(run, () => app.btl_pha != 4);
+			Assert.Equal(16, app.btl_pha);
+		}
+	}
+
+	[Fact]
+	public void the_party_falling_ends_in_game_over()
+	{
+		using (Run run = at_command())
+		{
+			gameSystem.GameLib app = run.app;
+			call(run, "btl_death_set", app, 0, 0);
+			app.btl_pha = 5;
+			until(run, () => app.btl_pha == gameSystem.KEY_DIR_16);
+			Assert.True(app.zenmetu_flg);
+			until(run, () => app.gamPha == gameSystem.KEY_DIR_27);
+		}
+	}
+}
