@@ -304,7 +304,7 @@ public partial class gameSystem
 
 	// [monster_dat_tbl[][16] - 1][5] skills
 	private short[][] monster_skill_tbl = {
-		new short[] { 0, 0, 0, 0, 0 },
+		new short[] { 116, 0, 0, 0, 0 },	// 0: Dark Breath
 	};
 
 	// [monster] name

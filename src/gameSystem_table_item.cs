@@ -2045,11 +2045,12 @@ public partial class gameSystem
 	// [character] row 0..2 within a job_brain_tbl_sub type
 	private int[] chr_brain_idx_tbl = { 0, 0, 0, 0, 0, 0, 0, 0 };
 
-	// [AI type 0..10 * 3 + chr_brain_idx_tbl][14] AI preset copied to job_brain_tbl
+	// [AI type 0..10 * 3 + chr_brain_idx_tbl][14] AI preset copied to job_brain_tbl: seven pairs of
+	// chance, action (0 attack, 1 attack magic, 2 healing, 3 escape skill, 4 attack item, 5 healing item, 6 guard)
 	private sbyte[,] job_brain_tbl_sub = {
-		{ 100, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },	// 0
-		{ 100, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },	// 1
-		{ 100, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },	// 2
+		{ 60, 0, 20, 1, 20, 2, 100, 0, 0, 0, 0, 0, 0, 0 },	// 0
+		{ 60, 0, 20, 1, 20, 2, 100, 0, 0, 0, 0, 0, 0, 0 },	// 1
+		{ 60, 0, 20, 1, 20, 2, 100, 0, 0, 0, 0, 0, 0, 0 },	// 2
 		{ 100, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },	// 3
 		{ 100, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },	// 4
 		{ 100, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },	// 5

@@ -73,7 +73,7 @@ public class BattleTests
 	static void until(Run run, Func<bool> cond, int limit = 600)
 	{
 		for (int i = 0; i < limit && !cond(); i++) frame(run);
-		Assert.True(cond(), "not reached in " + limit + " frames; phase " + run.app.gamPha + "/" + run.app.btl_pha + ", text: " + run.host.text());
+		Assert.True(cond(), "not reached in " + limit + " frames; phase " + run.app.gamPha + "/" + run.app.btl_pha + ", text: " + run.host.text() + ", buttons: " + run.host.buttons());
 		Assert.Empty(other_faults());
 	}
 
@@ -87,6 +87,19 @@ public class BattleTests
 		string[] r = b.Split(",");
 		run.host.tap(int.Parse(r[0]) + int.Parse(r[2]) / 2, int.Parse(r[1]) + int.Parse(r[3]) / 2);
 		frame(run);
+	}
+
+	// Taps slot until cond holds. A button that takes the place of the one just tapped, under the
+	// same slot, may miss the first tap (the touch layer still holds the old press), as on the
+	// device, where one taps again.
+	static void tap_until(Run run, int slot, Func<bool> cond)
+	{
+		for (int i = 0; i < 3 && !cond(); i++)
+		{
+			tap(run, slot);
+			frame(run);
+		}
+		Assert.True(cond(), "tapping " + slot + " did not work; phase " + run.app.gamPha + "/" + run.app.btl_pha + ", buttons: " + run.host.buttons());
 	}
 
 	// the damage or healing (negative: damage) queued on fighter idx by the action now playing
@@ -156,6 +169,7 @@ public class BattleTests
 			gameSystem.GameLib app = run.app;
 			int gold = sint(run, 308);
 			int exp = sint(run, 808);
+			app.scr_hensu[746] = 10;	// 10 more experience to level 2
 			for (int i = 0; i < 20 && app.btl_pha != 19; i++) attack(run);
 			Assert.Equal(19, app.btl_pha);
 			// Blob: 12 experience and 8 gold, Bat: 15 and 10; gold is paid at 120 %
@@ -165,8 +179,57 @@ public class BattleTests
 			Assert.Equal(gold + 21 + app.btl_get_gold_bonus, sint(run, 308));
 			Assert.Equal(exp + 27 + app.btl_get_exp_bonus, sint(run, 808));
 			until(run, () => run.host.text().Contains("Result"));
+			// the level rises on the result screen, with the stats of the next level
+			until(run, () => app.scr_hensu[738] == 1);
+			Assert.Equal(app.btl_chr_hp_max[0], app.scr_hensu[394]);
 			tap(run, 12);
 			until(run, () => app.gamPha == 71);
+		}
+	}
+
+	[Fact]
+	public void a_skill_costs_its_points_and_takes_effect()
+	{
+		using (Run run = battle(0, hp: 300, spd: 90))
+		{
+			gameSystem.GameLib app = run.app;
+			// member 0 knows Heal (skill 0: 4 SP, heals 150 % of magic) and has white magic
+			call(run, "sint_bit_set", app, app.scr_hensu, 602, 15, 0 + 1, 1);
+			app.scr_hensu[872] = 0;
+			until(run, () => app.btl_pha == 1, 1000);
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 100;
+			tap(run, 13);	// SKILL
+			until(run, () => run.host.text().Contains("Heal"));
+			tap_until(run, 12, () => app.btl_pha == 6);	// its first row
+			tap_until(run, 12, () => app.btl_pha != 6);	// on member 0
+			until(run, () => app.btl_pha == gameSystem.KEY_DIR_20);
+			Assert.Equal(26, app.btl_chr_sp[0]);
+			Assert.Equal(26, app.scr_hensu[410]);
+			int heal = queued(app, 0);
+			Assert.Equal(30, heal);	// magic 20 x 150 %
+			until(run, () => app.btl_pha != gameSystem.KEY_DIR_20);
+			Assert.Equal(130, app.btl_chr_hp[0]);
+		}
+	}
+
+	[Fact]
+	public void an_item_heals_and_is_used_up()
+	{
+		using (Run run = battle(0, hp: 300, spd: 90))
+		{
+			gameSystem.GameLib app = run.app;
+			app.scr_flg[660 + 0] = 2;	// two Potions (HP +100)
+			until(run, () => app.btl_pha == 1, 1000);
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 150;
+			tap(run, 14);	// ITEM
+			until(run, () => run.host.text().Contains("Potion"));
+			tap_until(run, 12, () => app.btl_pha == 6);
+			tap_until(run, 12, () => app.btl_pha != 6);
+			until(run, () => app.btl_pha == gameSystem.KEY_DIR_20);
+			Assert.Equal(1, app.scr_flg[660]);
+			until(run, () => app.btl_pha != gameSystem.KEY_DIR_20);
+			Assert.Equal(250, app.btl_chr_hp[0]);
+			Assert.Equal(250, app.scr_hensu[394]);
 		}
 	}
 
@@ -203,10 +266,11 @@ public class BattleTests
 	[Fact]
 	public void a_fallen_party_gets_game_over_where_retry_restarts_the_battle_and_title_leaves()
 	{
-		using (Run run = battle(0, hp: 20, atk: 5))
+		using (Run run = battle(0, hp: 5, atk: 5))
 		{
 			gameSystem.GameLib app = run.app;
-			until(run, () => app.gamPha == gameSystem.KEY_DIR_27 && run.host.buttons().Contains("13["), 2000);
+			// the party guards until it falls
+			until(run, () => { if (app.btl_pha == 1 && run.host.buttons().Contains("15[")) tap(run, 15); return app.gamPha == gameSystem.KEY_DIR_27 && run.host.buttons().Contains("13["); }, 2000);
 			Assert.Contains("Game Over", run.host.text());
 			Assert.Contains("Continue from start of battle", run.host.text());
 			// the first tap picks the row, the second confirms it
@@ -214,9 +278,9 @@ public class BattleTests
 			tap(run, 13);
 			until(run, () => app.gamPha == gameSystem.KEY_DIR_22 && app.btl_pha == 0);
 			Assert.Equal(1, app.btl_retry_flg);
-			Assert.Equal(20, app.btl_chr_hp[0]);
+			Assert.Equal(5, app.btl_chr_hp[0]);
 			Assert.Equal(3, app.btl_chr_max);
-			until(run, () => app.gamPha == gameSystem.KEY_DIR_27 && run.host.buttons().Contains("14["), 2000);
+			until(run, () => { if (app.btl_pha == 1 && run.host.buttons().Contains("15[")) tap(run, 15); return app.gamPha == gameSystem.KEY_DIR_27 && run.host.buttons().Contains("14["); }, 2000);
 			tap(run, 14);
 			tap(run, 14);
 			until(run, () => app.gamPha == 7);
@@ -280,6 +344,24 @@ public class BattleTests
 			Assert.InRange(turns[0], 29, 31);
 			Assert.InRange(turns[1], 19, 21);
 			Assert.InRange(turns[2], 9, 11);
+		}
+	}
+
+	[Fact]
+	public void experience_raises_the_level_when_the_next_level_is_reached()
+	{
+		using (Run run = at_command())
+		{
+			gameSystem.GameLib app = run.app;
+			// level 1 (stored 0) needs 10 more; level 2 needs ply_next_lv[1] = 40 more
+			app.scr_hensu[746] = 10;
+			Assert.Equal(0, (int)call(run, "exp_dat_set", app, 0, 9));
+			Assert.Equal(1, sint(run, 746));
+			Assert.Equal(1, (int)call(run, "exp_dat_set", app, 0, 20));
+			Assert.Equal(1, app.lvup_cnt[0][0]);
+			Assert.Equal(40 - 19, sint(run, 746));
+			Assert.Equal(1, (int)call(run, "exp_dat_set", app, 0, 21));
+			Assert.Equal(2, app.lvup_cnt[0][0]);
 		}
 	}
 
