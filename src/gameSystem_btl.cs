@@ -16,6 +16,12 @@ public partial class gameSystem
 		int a = app.btl_act_que_tbl[0];
 		int i;
 		btl_msg_log_ctrl(app);
+		if (app.btl_auto_flg_keep && app.btl_pha != 1 && (app.joyTrg & 512) != 0)
+		{
+			// the right soft key ends auto battle from the next turn on
+			snd_req_sub(app, 14, 1);
+			app.btl_auto_flg_keep = false;
+		}
 		if (app.curTim2 == 0)
 		{
 			app.curTim2 = 1;
@@ -289,6 +295,8 @@ public partial class gameSystem
 			return;
 		}
 		app.btl_pha = 1;
+		app.sftKeyChg = 0;
+		app.sftKeyChg2 = 6;
 		if (app.btl_auto_flg)
 		{
 			auto_brain_set(app, a);
@@ -296,10 +304,7 @@ public partial class gameSystem
 			{
 				btl_atk_start(app, a, btl_emy_first_get(app));
 			}
-			return;
 		}
-		app.sftKeyChg = 0;
-		app.sftKeyChg2 = 6;
 	}
 
 	// the living enemy in the lowest area, or the first living one
@@ -920,8 +925,8 @@ public partial class gameSystem
 
 	private void btl_char_disp(GameLib app)
 	{
-		// Puts every fighter's model (and shadow model) on the 3D layer and places its screen
-		// anchor (btl_chr_down/cen) where the camera sees it.
+		// Puts every fighter's model (and shadow model) on the 3D layer, places its screen anchor
+		// (btl_chr_down/cen) where the camera sees it, and starts the effects that are due.
 		for (int i = 0; i < app.btl_chr_max; i++)
 		{
 			int obj = btl_obj_idx(app, i);
@@ -932,6 +937,9 @@ public partial class gameSystem
 			}
 			btl_chr_2d_pos_set(app, i, obj);
 		}
+		// effects whose wait has run out are spawned now (efe_control drops them once the action
+		// is over, see req_efe_idx in btl_main)
+		draw_req_effect(0, 500);
 	}
 
 	private void btl_cock_draw(GameLib app)

@@ -51,8 +51,10 @@ public partial class gameSystem
 		}
 	}
 
+	// The numbered data file set1_NNN (as effect_data_set names it) into buf from ofs; the bytes
+	// read, or -1 without the file.
 	private int res_data_read(GameLib app, int file_no, sbyte[] buf, int ofs)
 	{
-		throw new System.NotImplementedException();
+		return file_read(string.Format("set1_{0:D3}", file_no), buf, ofs, buf.Length - ofs);
 	}
 }

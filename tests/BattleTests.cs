@@ -58,8 +58,9 @@ public class BattleTests
 	}
 
 	// One frame. The effect spawner (ParticleScript2, another part) still throws; the stand-in
-	// catches that as Unity does, but paint_sub would then stay locked (paint_sub_flg), so it is
-	// let go on, as if the spawner had returned.
+	// catches that as Unity does, but paint_sub would then stay locked (paint_sub_flg) and the
+	// due effects would be spawned again each frame, so the frame goes on as if the spawner had
+	// returned: paint_sub is let go and the due effects count as spawned.
 	static void frame(Run run)
 	{
 		int n = StandIn.exceptions.Count;
@@ -67,14 +68,15 @@ public class BattleTests
 		if (StandIn.exceptions.Count > n && StandIn.exceptions[StandIn.exceptions.Count - 1].StackTrace.Contains("make_particle2"))
 		{
 			run.app.paint_sub_flg = 0;
+			for (int i = 0; i < 100; i++) if (run.app.efe_buff_data_mk_wait[i] <= 0) run.app.efe_buff_data_efe_file_no[i] = -1;
 		}
 	}
 
 	static void until(Run run, Func<bool> cond, int limit = 600)
 	{
 		for (int i = 0; i < limit && !cond(); i++) frame(run);
-		Assert.True(cond(), "not reached in " + limit + " frames; phase " + run.app.gamPha + "/" + run.app.btl_pha + ", text: " + run.host.text() + ", buttons: " + run.host.buttons());
 		Assert.Empty(other_faults());
+		Assert.True(cond(), "not reached in " + limit + " frames; phase " + run.app.gamPha + "/" + run.app.btl_pha + ", text: " + run.host.text() + ", buttons: " + run.host.buttons());
 	}
 
 	// taps the centre of button slot once it is on screen
@@ -115,8 +117,8 @@ public class BattleTests
 	{
 		until(run, () => run.app.gamPha == gameSystem.KEY_DIR_22 ? run.app.btl_pha == 1 || run.app.btl_pha == 19 : run.app.gamPha == gameSystem.KEY_DIR_27 || run.app.gamPha == 71, 2000);
 		if (run.app.btl_pha != 1) return;
-		tap(run, 12);
-		tap(run, 12);
+		tap_until(run, 12, () => run.app.btl_pha == 7);
+		tap_until(run, 12, () => run.app.btl_pha != 7);
 	}
 
 	static object call(Run run, string name, params object[] args) => Run.call(run.host.game, name, args);
