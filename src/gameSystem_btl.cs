@@ -22,10 +22,6 @@ public partial class gameSystem
 			snd_req_sub(app, 14, 1);
 			app.btl_auto_flg_keep = false;
 		}
-		if (app.curTim2 == 0)
-		{
-			app.curTim2 = 1;
-		}
 		switch (app.btl_pha)
 		{
 			case 0:

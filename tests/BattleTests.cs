@@ -153,7 +153,8 @@ public class BattleTests
 		{
 			gameSystem.GameLib app = run.app;
 			until(run, () => app.btl_pha == 4 && app.btl_act_que_tbl[0] >= app.btl_ply_max, 1000);
-			Assert.Contains(" attacks!", run.host.text());
+			// the Bat's pattern takes its Dark Breath three times in ten, else both attack
+			until(run, () => run.host.text().Contains(" attacks!") || run.host.text().Contains(": Dark Breath"));
 			until(run, () => app.btl_pha == gameSystem.KEY_DIR_20);
 			int dam = queued(app, 0);
 			Assert.True(dam < 0);
