@@ -109,7 +109,12 @@ public partial class gameSystem
 		new short[] { 30, -1, -1, -1, -1, -1 },	// 102
 	};
 
-	// [monster] values 0..2 of monster_dat_tbl (the rest come from set1_022)
+	// [monster] values 0..2 of monster_dat_tbl: image (low byte; colour in the next), size type,
+	// scale in percent (125 is 1.0). Columns 3..17 come from Resources/set1_022.bytes: a 16-bit
+	// monster count and a 16-bit column count (15), then per monster 15 little-endian ints: HP, SP,
+	// attack, defence, magic, magic defence, agility, element, experience, gold, item, rare item
+	// (-1 none), pattern row (btl_mon_thk_tbl), skill row + 1 (monster_skill_tbl, 0 none), traits.
+	// Monsters 30 (Blob) and 31 (Bat) are made; the others are a weak stand-in.
 	private int[][] monster_dat_tbl2 = {
 		new int[] { 0, 0, 125 },	// 0
 		new int[] { 0, 0, 125 },	// 1
