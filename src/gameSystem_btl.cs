@@ -282,6 +282,15 @@ public partial class gameSystem
 		btl_data_ini(app);
 		int a = app.btl_act_que_tbl[0];
 		app.act_chr_idx = (short)a;
+		// The acting fighter as the effect scripts read it (chr_mov, chr_rot, motion,
+		// parts_pos_mov): its model, its place and the motion an effect's "end" returns to.
+		int o = btl_obj_idx(app, a);
+		if (GSYS.cobj_data_obj[o] != null)
+		{
+			now_act_ply_obj = GSYS.cobj_data_obj[o];
+			now_act_ply_pos = now_act_ply_obj.transform.position;
+			now_ply_motion_name = GSYS.cobj_ply_motion_name[o];
+		}
 		app.btl_jump = 0;
 		// a guard lasts until the guarding fighter's next turn
 		app.btl_chr_flg[a] &= ~1;

@@ -8,7 +8,7 @@ public GameLib gameLibWork = new GameLib();
 private GameWork gameWork = new GameWork();
 
 // 画面
-private GameObject gcam;
+public GameObject gcam;		// the camera of the layer being drawn (effects' cam_set moves the battle one)
 private int disp_width;
 private int disp_height;
 private int sys_width;

@@ -36,8 +36,6 @@ public class BattleTests
 		app.scr_hensu[317] = (short)grp;
 		app.scr_btl_field = 1;
 		app.map_cel_size = 60;
-		// battle effects off: their particles are another part's work
-		app.sys_save[gameSystem.KEY_DIR_10] = 0;
 		// what phase 32 does for a battle (its route reset is the field's): the retry snapshot and
 		// the party models
 		Run.call(run.host.game, "btl_retry_data_init", app);
@@ -49,38 +47,17 @@ public class BattleTests
 		return run;
 	}
 
-	// the faults of this run that are not the effect spawner's (ParticleScript2 is another part)
-	static System.Collections.Generic.List<Exception> other_faults()
-	{
-		System.Collections.Generic.List<Exception> l = new System.Collections.Generic.List<Exception>();
-		foreach (Exception e in StandIn.exceptions) if (!e.StackTrace.Contains("make_particle2")) l.Add(e);
-		return l;
-	}
+	static void frame(Run run) => run.host.frame();
 
-	// One frame. The effect spawner (ParticleScript2, another part) still throws; the stand-in
-	// catches that as Unity does, but paint_sub would then stay locked (paint_sub_flg) and the
-	// due effects would be spawned again each frame, so the frame goes on as if the spawner had
-	// returned: paint_sub is let go and the due effects count as spawned.
-	static void frame(Run run)
-	{
-		int n = StandIn.exceptions.Count;
-		run.host.frame();
-		if (StandIn.exceptions.Count > n && StandIn.exceptions[StandIn.exceptions.Count - 1].StackTrace.Contains("make_particle2"))
-		{
-			run.app.paint_sub_flg = 0;
-			for (int i = 0; i < 100; i++) if (run.app.efe_buff_data_mk_wait[i] <= 0) run.app.efe_buff_data_efe_file_no[i] = -1;
-		}
-	}
-
-	static void until(Run run, Func<bool> cond, int limit = 600)
+	internal static void until(Run run, Func<bool> cond, int limit = 600)
 	{
 		for (int i = 0; i < limit && !cond(); i++) frame(run);
-		Assert.Empty(other_faults());
+		Assert.Empty(StandIn.exceptions);
 		Assert.True(cond(), "not reached in " + limit + " frames; phase " + run.app.gamPha + "/" + run.app.btl_pha + ", text: " + run.host.text() + ", buttons: " + run.host.buttons());
 	}
 
 	// taps the centre of button slot once it is on screen
-	static void tap(Run run, int slot)
+	internal static void tap(Run run, int slot)
 	{
 		frame(run);
 		frame(run);

@@ -239,8 +239,16 @@ public sealed class Light : Behaviour {
 	public LightShadows shadows { set { shadows_ = value; } }
 }
 
+// Clear draws nothing; the calls are counted for the host (StandIn.gl_clears)
 public sealed class GL {
-	public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
+	internal static int clears;
+	internal static Color clear_color;
+
+	public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth)
+	{
+		clears++;
+		if (clearColor) clear_color = backgroundColor;
+	}
 }
 
 // Vibrate does nothing; a movie request is recorded for the host (StandIn.movie_requests) and

@@ -96,6 +96,9 @@ public static class StandIn {
 	public static IReadOnlyList<string> opened_urls => Application.urls;
 	public static IReadOnlyList<string> movie_requests => Handheld.movies;
 	public static IReadOnlyList<Exception> exceptions => exceptions_;
+	// GL.Clear calls so far, and the last colour cleared to
+	public static int gl_clears => GL.clears;
+	public static Color gl_clear_color => GL.clear_color;
 
 	// the text on screen: the glyph quads of font atlases in the active meshes (as the last flush
 	// left them), one string per line, top to bottom, words split where the gap is wider than a space
@@ -161,6 +164,8 @@ public static class StandIn {
 		Input.mouse = new Vector3(0f, 0f, 0f);
 		Application.quit = false; Application.urls.Clear();
 		Handheld.movies.Clear();
+		GL.clears = 0;
+		GL.clear_color = new Color(0f, 0f, 0f, 0f);
 		Resources.cache.Clear();
 	}
 
