@@ -604,7 +604,7 @@ public partial class gameSystem
 				}
 				// The shop touch key exists only while btl_jump is 0; otherwise the entry is drawn
 				// greyed and cannot be tapped.
-				draw_win_cur_area (app, 238, 340, 484, 80, r, (app.btl_jump == 0 ? gameSystem._KEY_DIR_5 : 0));
+				draw_win_cur_area (app, 238, 340, 484, 80, r, (app.btl_jump == 0 ? gameSystem.KEY_DIR_5 : 0));
 				if (japan) {
 					drawString_sub(app, "レファルシアポイントショップ", 480, 368, v);
 				} else {
