@@ -977,10 +977,10 @@ public partial class gameSystem
 						int num23 = 0;
 						app.joy_wait = 2L;
 						int num24 = app.have_item_list[(int)app.itemIdx];
-						int num25 = (int)gameSystem.skill_data_tbl[num24][2];
-						int num26 = (int)gameSystem.skill_data_tbl[num24][8];
-						int num27 = (int)gameSystem.skill_data_tbl[num24][9];
-						num23 = this.ace_shouhi_sp_get(app, this.btl_narabi_idx_get(app, (int)app.use_item_chr), (int)gameSystem.skill_data_tbl[num24][0], num24);
+						int num25 = (int)skill_data_tbl[num24][2];
+						int num26 = (int)skill_data_tbl[num24][8];
+						int num27 = (int)skill_data_tbl[num24][9];
+						num23 = this.ace_shouhi_sp_get(app, this.btl_narabi_idx_get(app, (int)app.use_item_chr), (int)skill_data_tbl[num24][0], num24);
 						int num28 = this.heel_hp_damage_get(app, app.scr_hensu[498 + (int)app.use_item_chr] + app.scr_hensu[586 + (int)app.use_item_chr] + app.scr_hensu[952 + (int)app.use_item_chr], num24, this.btl_narabi_idx_get(app, (int)app.use_item_chr));
 						int j;
 						int num30;
@@ -989,7 +989,7 @@ public partial class gameSystem
 						// slot 0.
 						if (num25 == 9 || num26 == KEY_DIR_6 || num27 == KEY_DIR_6)
 						{
-							if (gameSystem.skill_data_tbl[num24][3] == 0)
+							if (skill_data_tbl[num24][3] == 0)
 							{
 								j = (int)app.selUse;
 								num30 = j + 1;
@@ -1089,9 +1089,9 @@ public partial class gameSystem
 								{
 									num33 = 9999;
 								}
-								if (gameSystem.skill_data_tbl[num24][8] == 59)
+								if (skill_data_tbl[num24][8] == 59)
 								{
-									num28 = num33 * (int)gameSystem.skill_data_tbl[num24][7] / 100;
+									num28 = num33 * (int)skill_data_tbl[num24][7] / 100;
 								}
 								if ((int)app.scr_hensu[394 + num32] < num33)
 								{

@@ -174,10 +174,10 @@ public partial class gameSystem
 			}
 		}
 		app.btl_pha = 32;
-		if ((int)skill_data_tbl[app.skillIdxSta][8] == 23)
+		if ((int)this.skill_data_tbl[app.skillIdxSta][8] == 23)
 		{
 			app.Attack_Target = (short)target;
-			if ((int)skill_data_tbl[app.skillIdxSta][11] >= 4)
+			if ((int)this.skill_data_tbl[app.skillIdxSta][11] >= 4)
 			{
 				start = 0;
 				end = app.btl_ply_max;
@@ -215,7 +215,7 @@ public partial class gameSystem
 						}
 						if (this.ace_shade_chk(app, chr) == 0 && damage_point != 0 && (app.btl_chr_flg[chr] & 16777216) == 0)
 						{
-							if ((int)skill_data_tbl[app.skillIdxSta][11] == 5)
+							if ((int)this.skill_data_tbl[app.skillIdxSta][11] == 5)
 							{
 								// Mode 5 splits a fifth of the damage over the living side. For
 								// example, 100 over 2 gives 10 each. Every split shows at least 1.
@@ -234,7 +234,7 @@ public partial class gameSystem
 									dam = 1;
 								}
 								this.dam_draw_req(app, chr, dam, 0, 20, 24 + wait);
-								if ((int)skill_data_tbl[app.skillIdxSta][11] == 6)
+								if ((int)this.skill_data_tbl[app.skillIdxSta][11] == 6)
 								{
 									// Mode 6 adds a second number, a quarter of the share, 10
 									// frames after the first.
@@ -261,7 +261,7 @@ public partial class gameSystem
 				this.drain_dam_set(app, 18 + app.damage_wait, 1);
 			}
 			// Mode 3 draws a single effect on the target and deals no damage.
-			if ((int)skill_data_tbl[app.skillIdxSta][11] == 3)
+			if ((int)this.skill_data_tbl[app.skillIdxSta][11] == 3)
 			{
 				if (!app.btl_auto_flg && app.sys_save[22] == 1)
 				{

@@ -71,33 +71,33 @@ public partial class gameSystem : MonoBehaviour
 				hp = app.scr_hensu[394 + app.scr_hensu[269 + this.yell_link_chr_idx[app.btl_act_que_tbl[0]][1]]];
 			}
 		}
-		dba_num = skill_data_tbl[skl_no][11];
-		if (skill_data_tbl[skl_no][8] == KEY_ALL_WORK_IDX)
+		dba_num = this.skill_data_tbl[skl_no][11];
+		if (this.skill_data_tbl[skl_no][8] == KEY_ALL_WORK_IDX)
 		{
 			// Adds srnd modulo (column KEY_DIR_1 + 1) to the base count from column 11.
-			dba_num += srnd(app) % (skill_data_tbl[skl_no][KEY_DIR_1] + 1);
+			dba_num += srnd(app) % (this.skill_data_tbl[skl_no][KEY_DIR_1] + 1);
 		}
-		else if (skill_data_tbl[skl_no][8] == 172)
+		else if (this.skill_data_tbl[skl_no][8] == 172)
 		{
-			if (skill_data_tbl[skl_no][11] == 0)
+			if (this.skill_data_tbl[skl_no][11] == 0)
 			{
 				// Hit counts come from decimal digits. With hp 1234: type 0 gives 4, type 1 gives
 				// 3/2+1 = 2, type 2 gives 3, type 6 gives (3+4)/2 = 3, other types give 7.
 				dba_num = (int)(hp % 10);
 			}
-			else if (skill_data_tbl[skl_no][11] == 1)
+			else if (this.skill_data_tbl[skl_no][11] == 1)
 			{
 				dba_num = (int)(hp % 100 / 10 / 2 + 1);
 			}
-			else if (skill_data_tbl[skl_no][11] == 2)
+			else if (this.skill_data_tbl[skl_no][11] == 2)
 			{
 				dba_num = (int)(hp % 100 / 10);
 			}
-			else if (skill_data_tbl[skl_no][11] == 5)
+			else if (this.skill_data_tbl[skl_no][11] == 5)
 			{
 				dba_num = (int)abs(app, hp % 100 / 10 - sp % 100 / 10);
 			}
-			else if (skill_data_tbl[skl_no][11] == 6)
+			else if (this.skill_data_tbl[skl_no][11] == 6)
 			{
 				dba_num = (int)(hp % 100 / 10 + hp % 10) / 2;
 			}
@@ -111,12 +111,12 @@ public partial class gameSystem : MonoBehaviour
 				dba_num = 1;
 			}
 		}
-		else if (skill_data_tbl[skl_no][8] == 188)
+		else if (this.skill_data_tbl[skl_no][8] == 188)
 		{
 			// The tens digit of sp, plus the tens digits of sp of every other living member of the
 			// actor's side. Combo use always counts the player side.
 			emy_num = sp % 100 / 10;
-			if (skill_data_tbl[skl_no][11] == 0 || skill_data_tbl[skl_no][11] == 5)
+			if (this.skill_data_tbl[skl_no][11] == 0 || this.skill_data_tbl[skl_no][11] == 5)
 			{
 				if (app.btl_act_que_tbl[0] < app.btl_ply_max || (app.bcombo_ply_flg))
 				{
@@ -138,7 +138,7 @@ public partial class gameSystem : MonoBehaviour
 						}
 					}
 				}
-				if (skill_data_tbl[skl_no][11] == 0)
+				if (this.skill_data_tbl[skl_no][11] == 0)
 				{
 					dba_num = emy_num / 2;
 				}
@@ -147,15 +147,15 @@ public partial class gameSystem : MonoBehaviour
 					dba_num = emy_num;
 				}
 			}
-			else if (skill_data_tbl[skl_no][11] == 2)
+			else if (this.skill_data_tbl[skl_no][11] == 2)
 			{
 				dba_num = emy_num + (int)(sp % 1000 / 100) + sp % 10;
 			}
-			else if (skill_data_tbl[skl_no][11] == 3)
+			else if (this.skill_data_tbl[skl_no][11] == 3)
 			{
 				dba_num = (int)(sp % 10 + emy_num) / 2;
 			}
-			else if (skill_data_tbl[skl_no][11] == 4)
+			else if (this.skill_data_tbl[skl_no][11] == 4)
 			{
 				dba_num = (int)(sp % 10);
 			}
@@ -164,11 +164,11 @@ public partial class gameSystem : MonoBehaviour
 				dba_num = emy_num;
 			}
 		}
-		else if (skill_data_tbl[skl_no][8] == 163)
+		else if (this.skill_data_tbl[skl_no][8] == 163)
 		{
-			dba_num = app.fast_emy_num * skill_data_tbl[skl_no][11];
+			dba_num = app.fast_emy_num * this.skill_data_tbl[skl_no][11];
 		}
-		if (skill_data_tbl[skl_no][8] == 164)
+		if (this.skill_data_tbl[skl_no][8] == 164)
 		{
 			// Counts the living characters on the targeted side, minus the actor when the actor is
 			// on that side.

@@ -173,7 +173,7 @@ public partial class gameSystem {
         // Skills below 55 and skills of type 9 or 10 play the casting pose. The end pose is 13
         // when any status bit in 0x3f00 is set or HP is under a fifth of max (max 250: HP 49 or
         // less), otherwise 1.
-        if (app.skillIdxSta < 55 || skill_data_tbl[app.skillIdxSta][2] == 10 || skill_data_tbl[app.skillIdxSta][2] == 9) {
+        if (app.skillIdxSta < 55 || this.skill_data_tbl[app.skillIdxSta][2] == 10 || this.skill_data_tbl[app.skillIdxSta][2] == 9) {
             this.btl_animation_req(c, 8, 0.05f, 1);
             this.btl_animation_req(c, 9, 0.0f, 2);
             if ((app.btl_chr_stat[app.btl_act_que_tbl[0]] & 0x3f00) != 0 || app.btl_chr_hp[app.btl_act_que_tbl[0]] < app.btl_chr_hp_max[app.btl_act_que_tbl[0]] / 5) {
@@ -182,7 +182,7 @@ public partial class gameSystem {
                 this.obj_ani_end_set(app, 1, c, 5);
 			}
         }
-        if (skill_data_tbl[app.skillIdxSta][4] - 10 != 0) {
+        if (this.skill_data_tbl[app.skillIdxSta][4] - 10 != 0) {
 			int[] pos = new int[3];
 			// The particle is named per character so GameObject.Find can fetch it into
 			// btl_efe_obj_id[c].
@@ -290,7 +290,7 @@ public partial class gameSystem {
             }
         }
         if (rap != 0) {
-            if (app.btl_pha != 6 || skill_data_tbl[app.skillIdxSta][11] != -2) {
+            if (app.btl_pha != 6 || this.skill_data_tbl[app.skillIdxSta][11] != -2) {
                 // Blinks 9 sysTim ticks on, 9 off.
                 if (app.sysTim % 18 < 9) {
                     this.draw_ptn(app, 291, que_x + ((rap - 1) * 20) - 5, 0 - this.screen_ofy);
@@ -445,7 +445,7 @@ public partial class gameSystem {
             this.skl_item_act_set(app, 1, (byte)act_num, (int)this.item_effect_no_tbl[app.have_item_list[i_idx]][1], 0);
             this.skl_item_act_set(app, 2, (byte)act_num, (int)this.item_effect_no_tbl[app.have_item_list[i_idx]][1], 32);
         }
-        if (skill_data_tbl[app.skillIdxSta][2] == 1) {
+        if (this.skill_data_tbl[app.skillIdxSta][2] == 1) {
             int skl_atk_num = this.skl_atk_num_get(app, app.skillIdxSta, (int)app.btl_chr_hp_write[app.btl_act_que_tbl[0]], (int)app.btl_chr_sp_write[app.btl_act_que_tbl[0]]);
 			this.efe_pos_set(app, app.Attack_Target, 0, pos);
             for (i = 0; i < skl_atk_num; i++) {
@@ -515,7 +515,7 @@ public partial class gameSystem {
             // A skill is learned when its required level (column 6, negative means never) is at
             // most level + 1. Bit i + 1 of the 15-word set at 0x25a + character * 15 records it,
             // so it is added once.
-            if (skill_data_tbl[i][6] >= 0 && skill_data_tbl[i][6] <= app.scr_hensu[896 + total + (h_zoku * 8)] + 1 && this.sint_bit_get(app, app.scr_hensu, 0x25a + (total * 15), 15, i + wunit_num) == 0) {
+            if (this.skill_data_tbl[i][6] >= 0 && this.skill_data_tbl[i][6] <= app.scr_hensu[896 + total + (h_zoku * 8)] + 1 && this.sint_bit_get(app, app.scr_hensu, 0x25a + (total * 15), 15, i + wunit_num) == 0) {
                 this.sint_bit_set(app, app.scr_hensu, 0x25a + (total * 15), 15, i + wunit_num, 1);
                 // Only party slots record new skills, up to 30 per slot.
                 if (idx < app.btl_ply_max) {
@@ -609,7 +609,7 @@ public partial class gameSystem {
             y = 115;
         }
         for (i = KEY_DIR_ALL + (chk * KEY_DIR_0); i < y; i++) {
-            if (app.scr_hensu[738 + r] + 1 >= skill_data_tbl[i][6] && this.sint_bit_get(app, app.scr_hensu, 0x25a + (r * 15), 15, i + 1) == 0) {
+            if (app.scr_hensu[738 + r] + 1 >= this.skill_data_tbl[i][6] && this.sint_bit_get(app, app.scr_hensu, 0x25a + (r * 15), 15, i + 1) == 0) {
                 this.sint_bit_set(app, app.scr_hensu, 0x25a + (r * 15), 15, i + 1, 1);
                 // Only mode 0 records into btl_get_skill, where idx is a battle slot. The other
                 // modes only set the learned bit.

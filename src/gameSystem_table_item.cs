@@ -1172,7 +1172,7 @@ public partial class gameSystem
 	// ---- Skills: rows are skill numbers 0..239 (learned: bit skill + 1 of the 15 words at scr_hensu[602 + character * 15])
 
 	// [skill 0..239: 0..18 white, 19..37 black, 38..54 mix, 55..114 weapon (5 types x 3 families x 4 ranks), 115.. monster] 0 SP, 1 element bits, 2 type (0 magic, 1 multi-hit, 3 physical, 9 heal, 10 support, 12..17 passive), 3 range (0 one, 1 whole side), 4 cast effect (10 none), 6 learn level (learned once element level + 1, for weapon skills character level + 1, reaches it; 999 never), 7 power %, 8 effect, 9 effect 2, 11 heal cap (-1 none) or count, 12, 13 heal minimum
-	private static short[][] skill_data_tbl = {
+	private short[][] skill_data_tbl = {
 		new short[] { 4, 1, 9, 0, 0, 0, 1, 150, 0, 0, 0, -1, 0, 10 },	// 0 Heal
 		new short[] { 3, 1, 9, 0, 0, 0, 3, 0, 17, 0, 0, -1, 0, 0 },	// 1 Cure
 		new short[] { 0, 0, 0, 0, 0, 0, 999, 0, 0, 0, 0, 0, 0, 0 },	// 2

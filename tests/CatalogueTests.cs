@@ -5,7 +5,7 @@ using Xunit;
 // The shared skill rules the menus and the battle rest on.
 public class CatalogueTests
 {
-	static short[][] skills => (short[][])typeof(gameSystem).GetField("skill_data_tbl", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+	static short[][] skills => (short[][])typeof(gameSystem).GetField("skill_data_tbl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Glb.Wk.game_system);
 
 	static List<short> list(gameSystem.GameLib app)
 	{
