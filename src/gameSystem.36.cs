@@ -950,6 +950,7 @@ public partial class gameSystem {
 		hen_gold_add( app, app.btl_get_gold);
 
 		hen_gold_add( app, app.btl_get_gold_bonus);
+		Update_Counter( app, 1003, app.btl_get_gold + app.btl_get_gold_bonus);
 
 		app.genCnt			= 0;
 		app.result_phase		= 0;

@@ -324,6 +324,10 @@ public partial class gameSystem
                             {
                                 data_idx_load(app, app.sys_save, 0, app.sys_save.Length);
                                 snd_vol_chg(app);
+                                if (app.sys_save[KEY_DIR_ANA_ALL] == 1)
+                                {
+                                    gc_resign_in_chk(app);
+                                }
                                 // Two 16-bit values are stored low byte first: bytes 200 and 201
                                 // give the first, and bytes 202 and 203 the second. For example,
                                 // 0x34 at 200 and 0x12 at 201 give 0x1234. The & 0xFF keeps each

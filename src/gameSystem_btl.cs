@@ -815,7 +815,7 @@ public partial class gameSystem
 	{
 		// Empties the fighters, the action queue, the damage, sound and animation request tables
 		// and the battle results before phase 76 builds the new battle. A retry keeps the enemy
-		// groups, their areas and the first try's surprise roll.
+		// groups, their areas and the first try's surprise roll. Each call counts a battle fought.
 		int i;
 		int j;
 		app.btl_chr_max = app.btl_ply_max = app.btl_emy_max = 0;
@@ -908,6 +908,7 @@ public partial class gameSystem
 		app.get_exp_late = app.get_exp_late2 = app.get_gold_late = app.get_gold_late2 = 1;
 		app.zenmetu_flg = false;
 		app.battle_end_flg = false;
+		Update_Counter(app, 1085, 1);
 		app.btl_end_flg = false;
 		app.btl_result_flg = false;
 		app.result_phase = 0;

@@ -229,7 +229,7 @@ public partial class gameSystem
 				app.item_chk_cnt = num;
 				if (app.shop_mode == 0)
 				{
-					this.sint_add(app, app.scr_hensu, 308, -app.shop_all_price);
+					this.hen_gold_add(app, -app.shop_all_price);
 					this.item_chk(app, item, 1);
 				}
 				else if (app.shop_mode == 8)
@@ -240,8 +240,7 @@ public partial class gameSystem
 				}
 				else
 				{
-					int gold = this.sint_get(app, app.scr_hensu, 308) + app.shop_all_price;
-					this.sint_set(app, app.scr_hensu, 308, (gold > 99999999) ? 99999999 : gold);
+					this.hen_gold_add(app, app.shop_all_price);
 					this.item_chk(app, item, 0);
 				}
 				set_num(0);

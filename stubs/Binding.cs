@@ -1,6 +1,7 @@
 // Stand-in for the native platform plugin "Binding" (device paths, purchase "point" plugin, tamper
 // check, web pages, news banner, analytics). It answers as a device without the plugin's services:
-// the build is not verified, nothing is bought, there is no network, and the rest does nothing.
+// the build is not verified, nothing is bought, the network is the machine's, and the rest does
+// nothing.
 // Pages and the contact form it would open are only recorded, where the host reads the addresses
 // Application.OpenURL was asked for. Saves go to $GAME_SAVE_DIR, or to save/ under the working
 // directory.
@@ -28,7 +29,8 @@ public static class Binding {
 	public static bool sdcard_read_chk() { return false; }
 	public static string model_name_get() { return "stand-in"; }
 	public static string ver_str_get() { return "1.0.0"; }
-	public static bool netWorkCheck() { return false; }
+	// the machine's own network state
+	public static bool netWorkCheck() { return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable(); }
 
 	// Purchases: the dialog is closed (-1) and the store has no points for the player, so none
 	// are added. Only a test sets point_add (points paid for and not yet given to the game); the

@@ -158,6 +158,9 @@ public class BattleTests
 			// with the overkill bonus
 			Assert.Equal(gold + 21 + app.btl_get_gold_bonus, sint(run, 308));
 			Assert.Equal(exp + 27 + app.btl_get_exp_bonus, sint(run, 808));
+			// the play record: Battles Fought, Gold Earned
+			Assert.Equal(1, sint(run, 1085));
+			Assert.Equal(21 + app.btl_get_gold_bonus, sint(run, 1003));
 			until(run, () => run.host.text().Contains("Result"));
 			// the level rises on the result screen, with the stats of the next level
 			until(run, () => app.scr_hensu[738] == 1);

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -164,6 +165,47 @@ public class ServiceTests
 			{
 				PlayGames.signed_in = false;
 			}
+		}
+	}
+
+	[Fact]
+	public void a_player_signed_in_is_signed_in_again_on_the_next_start()
+	{
+		using (Run run = Run.at_title())
+		{
+			try
+			{
+				Run.call(run.host.game, "gpg_key_init", run.app);
+				run.app.joyTrg = 1L << gameSystem.KEY_DIR_30;
+				Run.call(run.host.game, "gpg_key_ctrl", run.app);
+				run.app.joyTrg = 0;
+				PlayGames.sign_out();	// the service's session ends with the app
+				run.host = new Host(null);
+				run.until(() => run.app.gamPha == 7);
+				Assert.True(PlayGames.signed_in);
+			}
+			finally
+			{
+				PlayGames.signed_in = false;
+			}
+		}
+	}
+
+	[Fact]
+	public void the_web_view_opens_its_page_and_the_soft_key_closes_it()
+	{
+		using (Run run = Run.new_game())
+		{
+			ShopTests.open_point_menu(run);
+			// what the point shop's legal notice (group 3) does in a verified build
+			run.app.selGrp = 3;
+			run.app.selSys = 1;
+			string url = gameSystem.data_url + "asct.html";
+			Run.call(run.host.game, "web_view_req", url, 30, 100, 900, 500);
+			run.until(() => StandIn.opened_urls.Contains(url), 5);
+			run.host.tap(30, 30);	// BACK
+			run.until(() => run.app.selSys == 0, 5);
+			Assert.Equal(0, get(run.host.game, "web_view_ctrl_pha"));
 		}
 	}
 }

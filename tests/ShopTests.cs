@@ -34,8 +34,8 @@ public class ShopTests
 		run.until(() => run.app.scr_hensu[301] != 0 && run.host.buttons().Contains("12["));
 	}
 
-	// talks to the merchant (the point shop) and opens its item list
-	static void open_point_shop(Run run)
+	// talks to the merchant (the point shop), up to its menu
+	internal static void open_point_menu(Run run)
 	{
 		run.walk(13, 5);
 		run.walk(13, 2);
@@ -46,6 +46,12 @@ public class ShopTests
 		}
 		run.until(() => run.host.text().Contains("Use LCP to get item."), 10);
 		tap(run, 480, 460, 15);	// OK: the first visit's notice
+	}
+
+	// the merchant's item list
+	static void open_point_shop(Run run)
+	{
+		open_point_menu(run);
 		tap(run, 480, 120, 15);	// Purchase Items
 		tap(run, 480, 360, 15);	// Proceed to Shop Screen
 		tap(run, 480, 310, 15);	// Purchase Items
@@ -77,6 +83,7 @@ public class ShopTests
 			confirm(run);
 			Assert.Equal(110, gold(run));
 			Assert.Equal(1, have(run, PHOENIX));
+			Assert.Equal(190, (int)Run.call(run.host.game, "sint_get", run.app, run.app.scr_hensu, 1005));	// Gold Spent
 
 			cell(run, 3);	// 110 GOLD left: refused
 			run.frames(10);
