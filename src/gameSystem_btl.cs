@@ -1011,10 +1011,15 @@ public partial class gameSystem
 
 	private void btl_moji_disp(GameLib app)
 	{
-		// The battle message lines and, while a skill is used, its name at the top.
+		// The battle message lines and, while a skill is used, its name at the top. Once the
+		// opening's Preemptive Attack / Taken by Surprise (bits 4 and 8) has shown, btl_main runs.
 		if (app.moji_time > 0)
 		{
 			app.moji_time--;
+		}
+		else
+		{
+			app.btl_moji_flg &= ~KEY_DIR_0;
 		}
 		if ((app.btl_moji_flg & 0x800) != 0 && (app.btl_pha == 4 || app.btl_pha == KEY_DIR_20) && app.btl_com_dat == 2)
 		{

@@ -114,7 +114,9 @@ public partial class gameSystem
 	// monster count and a 16-bit column count (15), then per monster 15 little-endian ints: HP, SP,
 	// attack, defence, magic, magic defence, agility, element, experience, gold, item, rare item
 	// (-1 none), pattern row (btl_mon_thk_tbl), skill row + 1 (monster_skill_tbl, 0 none), traits.
-	// Monsters 30 (Blob) and 31 (Bat) are made; the others are a weak stand-in.
+	// Monsters 30 (Blob: HP 60, attack 15, defence 10, agility 12) and 31 (Bat: HP 45, attack 18,
+	// defence 8, agility 10, Dark Breath) are made so that a new party at level 1 wins against two
+	// of them; the others are a weak stand-in.
 	private int[][] monster_dat_tbl2 = {
 		new int[] { 0, 0, 125 },	// 0
 		new int[] { 0, 0, 125 },	// 1

@@ -171,6 +171,25 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void a_new_easy_party_beats_a_pair_of_whisper_field_monsters()
+	{
+		using (Run run = Run.new_game())
+		{
+			gameSystem.GameLib app = run.app;
+			app.scr_hensu[317] = 0;	// the group of two Blobs or Bats
+			app.scr_btl_field = 1;
+			Run.call(run.host.game, "btl_retry_data_init", app);
+			if (gameSystem.GSYS.cobj_data_obj[0] == null) gameSystem.GSYS.fbx_data_read(0, "cha/cha00");
+			app.gamPha = gameSystem.KEY_DIR_MOVE;
+			until(run, () => app.btl_pha == 1, 1000);
+			Assert.Equal(2, app.btl_emy_max);
+			for (int i = 0; i < 10 && app.btl_pha != 19; i++) attack(run);
+			Assert.Equal(19, app.btl_pha);
+			Assert.True(app.btl_chr_hp[0] > 0);
+		}
+	}
+
+	[Fact]
 	public void a_skill_costs_its_points_and_takes_effect()
 	{
 		using (Run run = battle(0, hp: 300, spd: 90))
@@ -213,6 +232,21 @@ public class BattleTests
 			until(run, () => app.btl_pha != gameSystem.KEY_DIR_20);
 			Assert.Equal(250, app.btl_chr_hp[0]);
 			Assert.Equal(250, app.scr_hensu[394]);
+		}
+	}
+
+	[Theory]
+	[InlineData(1, 1)]	// Preemptive Attack!: the party acts first
+	[InlineData(2, 4)]	// Taken by Surprise!: the enemies act first
+	public void a_preemptive_or_surprise_opening_goes_on_to_the_first_turn(int mode, int pha)
+	{
+		using (Run run = battle(0))
+		{
+			gameSystem.GameLib app = run.app;
+			until(run, () => app.gamPha == gameSystem.KEY_DIR_22);
+			call(run, "btl_que_tbl_set", app, mode);	// as the opening's roll sets it
+			until(run, () => app.btl_pha == pha, 1000);
+			Assert.Equal(mode == 1, app.btl_act_que_tbl[0] < app.btl_ply_max);
 		}
 	}
 

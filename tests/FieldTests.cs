@@ -149,6 +149,10 @@ public class FieldTests
 			run.until(() => run.host.text().Contains("I knew you would!"));
 			read(run);
 			Assert.Equal(1, run.app.scr_flg[500]);
+			// flag 500 set: she no longer asks
+			walk(run, 4, 6);
+			run.until(() => run.host.text().Contains("Ardel is a little brighter | with you around!"));
+			Assert.DoesNotContain("Do you like", run.host.text());
 		}
 	}
 
