@@ -33,18 +33,24 @@ public class BattleTests
 		Run run = Run.at_title();
 		gameSystem.GameLib app = run.app;
 		party(app, members, hp, atk, def, spd);
+		app.map_cel_size = 60;
+		encounter(run, grp, members);
+		return run;
+	}
+
+	// what phase 32 does for a battle with group `grp` (its route reset is the field's): the retry
+	// snapshot and the party models
+	static void encounter(Run run, int grp, int members)
+	{
+		gameSystem.GameLib app = run.app;
 		app.scr_hensu[317] = (short)grp;
 		app.scr_btl_field = 1;
-		app.map_cel_size = 60;
-		// what phase 32 does for a battle (its route reset is the field's): the retry snapshot and
-		// the party models
 		Run.call(run.host.game, "btl_retry_data_init", app);
 		for (int i = 0; i < members; i++)
 		{
 			if (gameSystem.GSYS.cobj_data_obj[i] == null) gameSystem.GSYS.fbx_data_read(i, "cha/cha0" + i);
 		}
 		app.gamPha = gameSystem.KEY_DIR_MOVE;
-		return run;
 	}
 
 	static void frame(Run run) => run.host.frame();
@@ -176,11 +182,7 @@ public class BattleTests
 		using (Run run = Run.new_game())
 		{
 			gameSystem.GameLib app = run.app;
-			app.scr_hensu[317] = 0;	// the group of two Blobs or Bats
-			app.scr_btl_field = 1;
-			Run.call(run.host.game, "btl_retry_data_init", app);
-			if (gameSystem.GSYS.cobj_data_obj[0] == null) gameSystem.GSYS.fbx_data_read(0, "cha/cha00");
-			app.gamPha = gameSystem.KEY_DIR_MOVE;
+			encounter(run, 0, 1);	// the group of two Blobs or Bats
 			until(run, () => app.btl_pha == 1, 1000);
 			Assert.Equal(2, app.btl_emy_max);
 			for (int i = 0; i < 10 && app.btl_pha != 19; i++) attack(run);
