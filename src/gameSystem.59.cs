@@ -558,11 +558,11 @@ public partial class gameSystem {
 									}
 								}
 							}else if( app.ply_up_cnt > 0 ){
-								app.ply_up_cnt = 0;
-								if( app.plyIdx == 0 ){
+								if( app.plyIdx == 0 && app.ply_up_cnt < KEY_DIR_8 ){
 									app.joyTrg |= 16777216L;
 									app.joy |= 16777216L;
 								}
+								app.ply_up_cnt = 0;
 							}
 						}else{
 							app.joy &= ~16777216L;

@@ -292,6 +292,7 @@ public partial class gameSystem{
 		gameSystem._katamuki_key_work.base_degx = gameSystem._katamuki_key_work.base_degy = gameSystem._katamuki_key_work.base_degz = 0;
 		gameSystem._katamuki_key_work.mv_degx = gameSystem._katamuki_key_work.mv_degy = gameSystem._katamuki_key_work.mv_degz = 0;
 		gameSystem._katamuki_key_work._katamuki_key = 0;
+		gameSystem._katamuki_key_work._key_asobix = asobix;
 		gameSystem._katamuki_key_work._key_asobiy = asobiy;
 		gameSystem._katamuki_key_work._katamuki_key_pos.x = gameSystem._katamuki_key_work._katamuki_key_pos.y = gameSystem._katamuki_key_work._katamuki_key_pos.z = 9999;
 		gameSystem._katamuki_key_work._katamuki_key_pos_old.x = gameSystem._katamuki_key_work._katamuki_key_pos_old.y = gameSystem._katamuki_key_work._katamuki_key_pos_old.z = 9999;

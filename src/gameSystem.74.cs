@@ -295,6 +295,8 @@ public partial class gameSystem
             else
             {
                 joy = icade_joy_data_get(icade_btn_num);
+                l_code_escape_on = code_escape_on;
+                menu_on = code_menu_on;
                 if (icade_btn_on_cnt > 0)
                 {
                     gameLibWork.joyTrg |= joy;
@@ -333,6 +335,8 @@ public partial class gameSystem
                     sys_key_flg = 2;
                 }
                 joy = icade_joy_data_get(icade_btn_num) | trg;
+                l_code_escape_on = code_escape_on;
+                menu_on = code_menu_on;
                 if ((tag_typ_flg & 0x2000) != 0)
                 {
                     joy &= ~64L;

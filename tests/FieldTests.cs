@@ -281,4 +281,27 @@ public class FieldTests
 			Assert.Equal(1, run.app.scr_hensu[4]);	// the choice
 		}
 	}
+
+	[Fact]
+	public void the_action_button_held_to_a_long_press_gives_no_tap_on_release()
+	{
+		using (Run run = new_game())
+		{
+			gameSystem.GameLib a = run.app;
+			foreach (int held in new[] { 3, 20 })
+			{
+				for (int i = 0; i < held; i++)
+				{
+					a.joy = a.joyAdd = 16777216L;
+					a.joyTrg = a.joyAddTrg = i == 0 ? 16777216L : 0L;
+					Run.call(run.host.game, "gctrl_player_main", a);
+				}
+				Assert.Equal(held, a.ply_up_cnt);
+				a.joy = a.joyAdd = a.joyTrg = a.joyAddTrg = 0L;
+				Run.call(run.host.game, "gctrl_player_main", a);
+				Assert.Equal(held < 20 ? 16777216L : 0L, a.joyTrg & 16777216L);	// a tap only when let go early
+				Assert.Equal(0, a.ply_up_cnt);
+			}
+		}
+	}
 }
