@@ -539,7 +539,7 @@ public partial class gameSystem {
 						
 						// Bit 24 (16777216) becomes a long press: it is masked out while held, and
 						// after KEY_DIR_8 frames bit 22 (4194304) is raised once. Letting go
-						// earlier gives bit 24 back as a tap, for player 0 only. 50331648 is bits
+						// earlier, or where no long press is raised, gives bit 24 back as a tap, for player 0 only. 50331648 is bits
 						// 24 and 25 together.
 						if( app.sys_save[KEY_DIR_1] == 0 ){
 							if( (app.joy & 16777216L) != 0L || (app.joyTrg & 16777216L) != 0L
@@ -558,7 +558,7 @@ public partial class gameSystem {
 									}
 								}
 							}else if( app.ply_up_cnt > 0 ){
-								if( app.plyIdx == 0 && app.ply_up_cnt < KEY_DIR_8 ){
+								if( app.plyIdx == 0 && (app.ply_up_cnt < KEY_DIR_8 || app.scr_flg[KEY_DIR_25] != 0) ){
 									app.joyTrg |= 16777216L;
 									app.joy |= 16777216L;
 								}
