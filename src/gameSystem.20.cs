@@ -18,7 +18,7 @@ public partial class gameSystem
 			{
 				// With flg 1, item 0 means the item number comes from scr_hensu[302], which is
 				// cleared once read.
-				num = (int)app.scr_hensu[302];
+				item_no = num = (int)app.scr_hensu[302];
 				app.scr_hensu[302] = 0;
 			}
 		}

@@ -814,13 +814,13 @@ public partial class gameSystem
                                         {
                                                 key = 0;
                                         }
-                                        sb.Length = 0;
                                         if (key == chknum || key == 9999)
                                         {
                                                 ret = start + adr + 1;
                                                 app.scr_now_chk_msg = key;
                                         }
                                 }
+                                sb.Length = 0;
                                 // Resume one byte past this marker so the same marker is not found
                                 // again.
                                 start++;

@@ -66,7 +66,7 @@ public partial class gameSystem {
 						if (k >= 0) {
 							app.scr_hensu[394 + k] = ((short)(app.scr_hensu[402 + k] + app.scr_hensu[546 + k] + app.scr_hensu[722 + k]));
 							app.scr_hensu[410 + k] = ((short)(app.scr_hensu[418 + k] + app.scr_hensu[554 + k] + app.scr_hensu[730 + k]));
-							app.scr_hensu[864 + k] &= ((sbyte)(f = 32768));
+							app.scr_hensu[864 + k] &= ((short)(f = 32768));
 						}
 					}
 				} else {
@@ -77,7 +77,7 @@ public partial class gameSystem {
 								if (k == app.msg_num[j]) {
 									app.scr_hensu[394 + k] = ((short)(app.scr_hensu[402 + k] + app.scr_hensu[546 + k] + app.scr_hensu[722 + k]));
 									app.scr_hensu[410 + k] = ((short)(app.scr_hensu[418 + k] + app.scr_hensu[554 + k] + app.scr_hensu[730 + k]));
-									app.scr_hensu[864 + k] &= ((sbyte)(f = 32768));
+									app.scr_hensu[864 + k] &= ((short)(f = 32768));
 								}
 							}
 						}
@@ -253,7 +253,7 @@ public partial class gameSystem {
 				for (i = 0; i < 5; i++) {
 					app.mem_hensu[394 + i] = ((short)(app.mem_hensu[402 + i] + app.mem_hensu[546 + i] + app.mem_hensu[722 + i]));
 					app.mem_hensu[410 + i] = ((short)(app.mem_hensu[418 + i] + app.mem_hensu[554 + i] + app.mem_hensu[730 + i]));
-					app.mem_hensu[864 + i] &= ((sbyte)(f = 32768));
+					app.mem_hensu[864 + i] &= ((short)(f = 32768));
 				}
 				app.mem_hensu[3] = 0;
 				app.mem_hensu[0] = 0;

@@ -583,7 +583,7 @@ public partial class gameSystem
                         // worp_ret is reset before the search so a value from an earlier call
                         // cannot mark this target as the warp character.
                         app.worp_ret = -1;
-                        if (mode == 0 || (app.map_data[mapX][mapY] & 4095 & 8192
+                        if (mode == 0 || (app.map_data[mapX][mapY] & 8192
                             ) != 0)
                         {
                             hit = gctrl_chr_idx_search(app, num, (short)chkX, (short)chkY, 128 | btnFlg | 

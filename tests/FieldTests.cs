@@ -262,6 +262,54 @@ public class FieldTests
 	}
 
 	[Fact]
+	public void an_item_given_through_variable_302_is_named_and_listed_as_itself()
+	{
+		using (Run run = new Run())
+		{
+			gameSystem.GameLib a = run.app;
+			a.scr_hensu[302] = 5;	// item 0 with flag 1: the item is the one in variable 302, an Ether
+			a.item_chk_cnt = 1;
+			Run.call(run.host.game, "item_chk", a, 0, 1);
+			Assert.Equal((1, 0), ((int)a.scr_flg[665], (int)a.scr_hensu[302]));
+			Assert.Equal("Ether", a.code_put_work_str[0]);
+			Assert.Equal(5, a.scr_hensu[288]);	// category 0, offset 5
+			Assert.Equal(1, Run.call(run.host.game, "have_item_list_chk", a, 5));
+		}
+	}
+
+	[Fact]
+	public void a_message_is_found_by_its_number_after_a_marker_that_is_not_one()
+	{
+		using (Run run = new Run())
+		{
+			sbyte[] d = run.app.scr_data;
+			byte[] s = { 92, (byte)'1', (byte)'K', 92, (byte)'2', 0, (byte)'A', 0xFF, 0xFC };	// \1K then message 2
+			for (int i = 0; i < s.Length; i++) d[i] = (sbyte)s[i];
+			Assert.Equal(6, Run.call(run.host.game, "chk_scr_msg", run.app, 0, 2));
+			Assert.Equal(2, run.app.scr_now_chk_msg);
+		}
+	}
+
+	[Fact]
+	public void the_rest_and_clear_save_commands_keep_only_bit_32768_of_the_status()
+	{
+		using (Run run = new Run())
+		{
+			gameSystem.GameLib a = run.app;
+			a.scr_hensu[269] = 0;
+			for (int i = 270; i < 275; i++) a.scr_hensu[i] = -1;
+			a.scr_hensu[864] = unchecked((short)(32768 | 0x200));	// bit 32768 and an ailment
+			a.msg_cmd_str = "clrsav";
+			Run.call(run.host.game, "msg_cmd_str_chk", a);
+			a.msg_cmd_str = "yad";
+			a.msg_num_cnt = 1;
+			Run.call(run.host.game, "msg_cmd_str_chk", a);
+			Assert.Equal(unchecked((short)32768), a.mem_hensu[864]);
+			Assert.Equal(unchecked((short)32768), a.scr_hensu[864]);
+		}
+	}
+
+	[Fact]
 	public void answering_no_leaves_the_flag_clear()
 	{
 		using (Run run = new_game())
