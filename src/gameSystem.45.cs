@@ -520,9 +520,11 @@ public partial class gameSystem {
         // val is 3*20 = 60, idx_start is 6, then clamped below to 10 - 6 = 4.
         idx_start = ((val/next_dist) * retu);  /*  整列して  */
         // Keeps the last page full: list_max is rounded up to whole rows before disp_max is
-        // subtracted.
+        // subtracted. A list shorter than the view starts at 0.
         if( (idx_start + disp_max) > list_max )
             idx_start = ((list_max + (retu-1)) / retu) * retu - disp_max;
+        if( idx_start < 0 )
+            idx_start = 0;
     }
     /// <summary>
     /// Gives 0 for skills 0..18, 1 for 19..37 and 2 for any other number.

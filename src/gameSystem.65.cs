@@ -185,6 +185,9 @@ public partial class gameSystem {
                                 app.help_idx_ana_y = (short) shared_data.analog_gage_y_w[1];
                             } else if (app.help_idx_sta > (length - 15) * 24) {
                                 app.help_idx_sta = (short)((length - 15) * 24);
+                                if (app.help_idx_sta < 0) {
+                                    app.help_idx_sta = 0;
+                                }
                                 app.help_idx_sta_bk = app.help_idx_sta;
                                 app.help_idx_ana_y = (short) shared_data.analog_gage_y_w[1];
                             }
@@ -239,13 +242,17 @@ public partial class gameSystem {
                             if (japan) {
                                 // Stepping down when already exactly at the bottom wraps to the
                                 // top. Otherwise the step is clamped so the window's bottom edge
-                                // (offset + 360) stops at the text end.
+                                // (offset + 360) stops at the text end; a text shorter than
+                                // the window stays at 0.
                                 if ((app.help_idx_sta + 360) == j_help[app.help_sub_idx].Length * 24) {
                                     app.help_idx_sta = 0;
                                 } else {
                                     app.help_idx_sta += (short)(6 * app.genCnt);
                                     if ((app.help_idx_sta + 360) > j_help[app.help_sub_idx].Length * 24) {
                                         app.help_idx_sta = (short)(j_help[app.help_sub_idx].Length * 24 - 360);
+                                        if (app.help_idx_sta < 0) {
+                                            app.help_idx_sta = 0;
+                                        }
                                     }
                                 }
                             } else {
@@ -255,6 +262,9 @@ public partial class gameSystem {
                                     app.help_idx_sta += (short)(6 * app.genCnt);
                                     if ((app.help_idx_sta + 360) > e_help[app.help_sub_idx].Length * 24) {
                                         app.help_idx_sta = (short)(e_help[app.help_sub_idx].Length * 24 - 360);
+                                        if (app.help_idx_sta < 0) {
+                                            app.help_idx_sta = 0;
+                                        }
                                     }
                                 }
                             }
@@ -284,6 +294,9 @@ public partial class gameSystem {
                                     app.help_idx_sta += 168;
                                     if ((app.help_idx_sta + 360) > j_help[app.help_sub_idx].Length * 24) {
                                         app.help_idx_sta = (short)(j_help[app.help_sub_idx].Length * 24 - 360);
+                                        if (app.help_idx_sta < 0) {
+                                            app.help_idx_sta = 0;
+                                        }
                                     }
                                 }
                             } else {
@@ -293,6 +306,9 @@ public partial class gameSystem {
                                     app.help_idx_sta += 168;
                                     if ((app.help_idx_sta + 360) > e_help[app.help_sub_idx].Length * 24) {
                                         app.help_idx_sta = (short)(e_help[app.help_sub_idx].Length * 24 - 360);
+                                        if (app.help_idx_sta < 0) {
+                                            app.help_idx_sta = 0;
+                                        }
                                     }
                                 }
                             }

@@ -93,21 +93,29 @@ public partial class gameSystem
             this.draw_kazu(app, value, 1, 400 + i / 2 * 240, 427 + i % 2 * 40);
         }
         this.draw_ptn(app, 144, 273, 530);
-        stat = (int)(app.scr_hensu[474 + chr] + app.scr_hensu[562 + chr] + app.scr_hensu[928 + chr]);
+        stat = (int)(app.scr_hensu[474 + chr] + app.scr_hensu[562 + chr] + app.scr_hensu[928 + chr] + app.scr_hensu[968 + chr]);
         // Weapon item numbers start at 50, so item 62 adds wep_str_tbl[12]. Smaller values add
         // nothing.
         if (app.scr_hensu[514 + chr] >= 50)
         {
             stat += (int)this.wep_str_tbl[app.scr_hensu[514 + chr] - 50];
         }
+        if (stat > 9999)
+        {
+            stat = 9999;
+        }
         baseStat[4] = stat;
         this.draw_kazu(app, stat, 1, 400, 530);
         this.draw_ptn(app, 145, 513, 530);
-        stat = (int)(app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[936 + chr]);
+        stat = (int)(app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[936 + chr] + app.scr_hensu[976 + chr]);
         // Armour item numbers start at 150, indexed into amr_def_tbl the same way.
         if (app.scr_hensu[522 + chr] >= 150)
         {
             stat += (int)this.amr_def_tbl[app.scr_hensu[522 + chr] - 150];
+        }
+        if (stat > 9999)
+        {
+            stat = 9999;
         }
         baseStat[5] = stat;
         this.draw_kazu(app, stat, 1, 640, 530);

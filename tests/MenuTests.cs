@@ -368,6 +368,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void a_list_shorter_than_its_view_starts_at_its_first_item_when_the_bar_is_dragged()
+	{
+		using (Run run = Run.at_title())
+		{
+			// three items, six shown two to a row
+			object[] args = { run.app, 2, 141, 403, 98, 0, 3, 6, 2, 5 };
+			Run.call(run.host.game, "analog_item_start_idx_move", args);
+			Assert.Equal(0, args[9]);
+		}
+	}
+
+	[Fact]
 	public void a_saved_slot_loads_back_the_same_game()
 	{
 		using (Run run = new_game())

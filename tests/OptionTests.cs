@@ -92,6 +92,28 @@ public class OptionTests
 	}
 
 	[Fact]
+	public void a_help_section_shorter_than_the_window_stays_at_its_top_when_scrolled_down()
+	{
+		using (Run run = Run.at_title())
+		{
+			run.host.tap(330, 550);
+			run.until(() => run.app.gamPha == 18 && run.host.buttons().Contains("19["));
+			run.frames(15);
+			gameSystem.japan = true;	// the Japanese sections are one line each
+			try
+			{
+				tap(run, 700, 150);
+				press(run, "DownArrow");	// a line
+				Assert.Equal(0, run.app.help_idx_sta);
+				press(run, "RightArrow");	// a page
+				Assert.Equal(0, run.app.help_idx_sta);
+				Assert.Empty(StandIn.exceptions);
+			}
+			finally { gameSystem.japan = false; }
+		}
+	}
+
+	[Fact]
 	public void a_volume_stays_between_0_and_100_and_wraps_at_the_ends()
 	{
 		using (Run run = Run.at_title())
