@@ -366,8 +366,8 @@ public partial class gameSystem {
                         posX = posX - dam_cen_tbl[5][0];
                         posY = posY - dam_cen_tbl[5][1];
                     } else {
-                        posX = posX - dam_cen_tbl[app.gchr_dam_atb[i]][0];
-                        posY = posY - dam_cen_tbl[app.gchr_dam_atb[i]][1];
+                        posX = posX - dam_cen_tbl[app.brk_hit_atr[i]][0];
+                        posY = posY - dam_cen_tbl[app.brk_hit_atr[i]][1];
                     }
                     draw_chr(app, KEY_DIR_21, posX, posY, pat, posY);
                     // Hit effects stay on screen without counting down while a menu or magic

@@ -56,6 +56,7 @@ public partial class gameSystem
                 speed = 0;
             }
             code = app.gchr_old_move[num];
+            x = code;
         }
 
         app.gchr_spd[num] = (short)speed;

@@ -135,7 +135,7 @@ public partial class gameSystem
 					{
 						app.gchr_y[ num ] =
 						(short)(app.ply_act_mov_pos[ sta_num + 1 ] -
-							(app.gchr_atr_size_y[num] / 2));
+							(app.gchr_atr_size_y[num] - 1));
 					}
 					if (num < 2)
 						app.ply_fmov_y[num] = app.gchr_y[num]*65536;

@@ -208,6 +208,36 @@ public class FieldTests
 	}
 
 	[Fact]
+	public void a_repeated_move_goes_the_last_way_and_a_lifted_character_lands_on_its_target()
+	{
+		using (Run run = new_game())
+		{
+			gameSystem.GameLib a = run.app;
+			object g = run.host.game;
+			// from (7, 10) code -1 repeats the last move, up
+			a.gchr_object_x[0] = a.gchr_x[0] = 420;
+			a.gchr_object_y[0] = a.gchr_y[0] = 600;
+			a.ply_fmov_x[0] = 420 * 65536;
+			a.ply_fmov_y[0] = 600 * 65536;
+			a.gchr_old_move[0] = 1;
+			Run.call(g, "gctrl_gchr_move", a, 0, (sbyte)-1, (short)15, 0, 15, 1);
+			Assert.Equal((420, 585), ((int)a.gchr_object_x[0], (int)a.gchr_object_y[0]));
+			// lifted (action 2) with a vertical speed too small to step: the foot is set on the target
+			a.ply_act_flg = 2;
+			a.ply_act_mov_pos[4] = 450;
+			a.ply_act_mov_pos[5] = 500;
+			a.gchr_x[1] = (short)(450 - a.gchr_atr_size_x[1] / 2);
+			a.gchr_y[1] = (short)(500 - 20 - (a.gchr_atr_size_y[1] - 1));
+			a.gchr_spd_x[1] = 0;
+			a.gchr_spd_y[1] = 16;
+			Run.call(g, "ply_act_go", a, 1);
+			Assert.Equal(500, a.gchr_y[1] + a.gchr_atr_size_y[1] - 1);
+			Run.call(g, "ply_act_go", a, 1);
+			Assert.Equal(-1, a.ply_act_flg);
+		}
+	}
+
+	[Fact]
 	public void the_route_goes_round_walls_and_stops_short_of_what_cannot_be_reached()
 	{
 		using (Run run = new_game())

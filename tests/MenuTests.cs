@@ -380,6 +380,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void spikes_stop_once_taken_off()
+	{
+		using (Run run = new_game())
+		{
+			run.app.spike_time = 5;	// charged while worn; now nothing worn has spikes
+			Run.call(run.host.game, "spike_chk", run.app);
+			Assert.False((bool)Run.call(run.host.game, "spike_chk", run.app));
+			Assert.Equal(0, run.app.spike_time);
+		}
+	}
+
+	[Fact]
 	public void a_saved_slot_loads_back_the_same_game()
 	{
 		using (Run run = new_game())
