@@ -33,7 +33,7 @@ public partial class gameSystem
 				    {
 					    if(app.btl_chr_hp_write[app.btl_act_que_tbl[0]] - 1 < mcnt)
 					    {
-						    mcnt = app.btl_chr_hp_write[app.btl_act_que_tbl[0]];
+						    mcnt = app.btl_chr_hp_write[app.btl_act_que_tbl[0]] - 1;
 					    }
 					    // The cost is passed negated.
 					    dam_draw_req(app, app.btl_act_que_tbl[0], mcnt*-1, 8, 14, 5);

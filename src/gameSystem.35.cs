@@ -27,7 +27,7 @@ public partial class gameSystem{
 						// [0] (column KEY_DIR_1), 2 always tries slot [1] (column 14), and any
 						// other value gives 85% to slot [0] and 15% to slot [1].
 						if (((srnd(app) % 100 < 85) || (skill_data_tbl[app.skillIdxSta][KEY_DIR_0] == 0)) && (skill_data_tbl[app.skillIdxSta][KEY_DIR_0] != 2)){
-							if (!app.steal_end_chk[idx - app.btl_ply_max][0] && app.monster_dat_tbl[app.Attack_Target - app.btl_ply_max][KEY_DIR_1] != -1){
+							if (!app.steal_end_chk[idx - app.btl_ply_max][0] && app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_1] != -1){
 								app.steal_item_no[(int)app.steal_msg_idx] = (short)app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_1];
 								app.steal_end_chk[idx - app.btl_ply_max][0] = true;
 							}

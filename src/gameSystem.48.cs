@@ -929,9 +929,9 @@ public partial class gameSystem
     //---======----======----======----======---- HP自動回復 ----======----======----======---- 
     private int hp_auto_heal(GameLib app)
     {
-        // Heals the party with skills and deducts their cost from each caster. Returns 1 if nobody
-        // was hurt, 2 if someone was hurt but nobody could cast, 0 if everyone ended full, and 3
-        // if casters ran out first.
+        // Heals the party with skills and deducts their cost from each caster. Returns 1 if no
+        // living member was hurt, 2 if one was hurt but nobody could cast, 0 if all ended full,
+        // and 3 if casters ran out first.
         int i, j, no, heal, mp, target, start, end;
         int max_slp_int = 0;
         int cnt = 3;
@@ -993,9 +993,12 @@ public partial class gameSystem
                     }
 
                     // mp here is missing HP: the three max parts minus current HP. A total of 0
-                    // means everyone is full.
+                    // means every living member is full.
                     mp = app.scr_hensu[402 + no] + app.scr_hensu[546 + no] + app.scr_hensu[722 + no] - app.scr_hensu[394 + no];
-                    max_slp_int += mp;
+                    if (app.scr_hensu[394 + no] > 0)
+                    {
+                        max_slp_int += mp;
+                    }
                 }
             }
             if (max_slp_int == 0 || int_num > 0 || sal_num > 0)
@@ -1056,11 +1059,11 @@ public partial class gameSystem
             for (no = 0; no < 6; no++)
             {
                 j = app.scr_hensu[269 + no];
-                if (j != -1)
+                if (j != -1 && app.scr_hensu[394 + j] > 0)
                 {
                     mp = app.scr_hensu[402 + j] + app.scr_hensu[546 + j] + app.scr_hensu[722 + j] - app.scr_hensu[394 + j];
                     max_slp_int += mp;
-                    // The target is the first party slot whose member is missing HP.
+                    // The target is the first party slot whose living member is missing HP.
                     if (mp != 0 && target < 0)
                     {
                         target = j;

@@ -108,6 +108,9 @@ public class BattleTests
 
 	static int sint(Run run, int idx) => (int)call(run, "sint_get", run.app, run.app.scr_hensu, idx);
 
+	// row n of this game's skill table
+	static short[] skill(Run run, int n) => ((short[][])typeof(gameSystem).GetField("skill_data_tbl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(run.host.game))[n];
+
 	[Fact]
 	public void attack_lowers_the_enemy_hp_by_the_damage_dealt()
 	{
@@ -401,6 +404,63 @@ public class BattleTests
 			tap(run, 16);
 			until(run, () => app.btl_pha != 4);
 			Assert.Equal(16, app.btl_pha);
+		}
+	}
+
+	[Fact]
+	public void an_hp_cost_leaves_the_caster_at_one_hp()
+	{
+		using (Run run = at_command())
+		{
+			gameSystem.GameLib app = run.app;
+			// skill 2 made one of effect 172 that costs 10 HP, used alone with 5 HP
+			short[] s = skill(run, 2);
+			s[8] = 172;
+			s[gameSystem.KEY_DIR_1] = 10;
+			app.skillIdxSta = 2;
+			int me = app.btl_act_que_tbl[0];
+			app.btl_chr_hp_write[me] = 5;
+			app.bcombo_num_idx = 0;
+			app.dam_ref_flg = false;
+			int before = queued(app, me);
+			call(run, "ref_dam_set", app, me);
+			Assert.Equal(-4, queued(app, me) - before);
+		}
+	}
+
+	[Fact]
+	public void the_members_able_to_act_are_counted()
+	{
+		using (Run run = battle(0, members: 2, spd: 90))
+		{
+			gameSystem.GameLib app = run.app;
+			until(run, () => app.btl_pha == 1, 1000);
+			Assert.Equal(2, (int)call(run, "now_action_chr_chk", app, -1, 0));
+			app.btl_chr_stat[1] |= 0x400;
+			Assert.Equal(1, (int)call(run, "now_action_chr_chk", app, -1, 0));
+		}
+	}
+
+	[Fact]
+	public void steal_takes_the_item_of_the_enemy_it_is_used_on()
+	{
+		using (Run run = at_command())
+		{
+			gameSystem.GameLib app = run.app;
+			// skill 0 (column KEY_DIR_0 is 0) tries the first item: enemy 1 holds a Potion, the
+			// stored target, enemy 2, nothing
+			int e = app.btl_ply_max;
+			app.skillIdxSta = 0;
+			app.monster_dat_tbl[0][gameSystem.KEY_DIR_1] = 0;
+			app.monster_dat_tbl[1][gameSystem.KEY_DIR_1] = app.monster_dat_tbl[1][14] = -1;
+			app.Attack_Target = (short)(e + 1);
+			for (int i = 0; i < 20 && !app.steal_end_chk[0][0]; i++)
+			{
+				app.steal_msg_idx = 0;
+				call(run, "skill_steal_set", app, e);
+			}
+			Assert.True(app.steal_end_chk[0][0]);
+			Assert.Equal("Stole Potion", app.steal_msg[0]);
 		}
 	}
 

@@ -346,6 +346,27 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void auto_heal_passes_over_a_fallen_member()
+	{
+		using (Run run = new_game())
+		{
+			short[] s = run.app.scr_hensu;
+			// member 1, fallen, in the first slot; member 0 (Heal: 4 SP, 15 HP) behind, hurt
+			s[269] = 1;
+			s[270] = 0;
+			s[402 + 1] = 50;
+			s[394 + 1] = 0;
+			s[394] = 20;
+			Assert.Equal(0, (int)Run.call(run.host.game, "hp_auto_heal", run.app));
+			Assert.Equal((64, 4), (hp(run), (int)s[410]));	// three casts, capped at the maximum
+			// only the fallen member is short of HP: nothing to heal and no points spent
+			s[410] = 16;
+			Assert.Equal(1, (int)Run.call(run.host.game, "hp_auto_heal", run.app));
+			Assert.Equal((0, 16), ((int)s[394 + 1], (int)s[410]));
+		}
+	}
+
+	[Fact]
 	public void equipment_changes_attack_defence_and_the_stats_it_raises_and_goes_back_to_stock()
 	{
 		using (Run run = new_game())
