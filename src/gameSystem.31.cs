@@ -387,7 +387,7 @@ public partial class gameSystem {
             st_end = st_start + 1;
         }
         for (int i = st_start; i < st_end; i++) {
-            if (app.btl_chr_hp[i] > 0 && (app.btl_chr_stat[i] & st_all) == 0 && i < app.btl_ply_max) {
+            if (app.btl_chr_hp[i] > 0 && (app.btl_chr_stat[i] & st_all) == 0 && (chr_idx < 0 || i >= app.btl_ply_max)) {
                 cnt++;
             }
         }
