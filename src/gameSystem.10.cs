@@ -160,7 +160,7 @@ public partial class gameSystem
 			}
 			for (u = g; u < e; u += 1)
 			{
-				if (((int)app.map_ex_data[r][u] & 0x3F) != 255)
+				if (((int)app.map_ex_data[r][u] & 0xFF) != 255)
 				{
 					// Overlay codes map to patterns from 1099 on; all_ptn holds four entries per
 					// pattern, so the pattern starts at y * 4.

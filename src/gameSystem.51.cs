@@ -204,7 +204,7 @@ public partial class gameSystem
 
                 if (nako == 0xFFFF)
                 {
-                    nako = map_null_parts_idx_tbl[app.null_parts_map_num] & 0xFF;
+                    nako = map_null_parts_idx_tbl[app.null_parts_map_num];
                 }
 
                 if (nako == 0xFFFF)

@@ -382,4 +382,18 @@ public class FieldTests
 			}
 		}
 	}
+
+	[Fact]
+	public void the_overlay_pass_skips_empty_cells()
+	{
+		using (Run run = new_game())
+		{
+			// Ardel has no overlay tiles: every cell holds the empty marker -1
+			System.Reflection.FieldInfo req_cnt = typeof(gameSystem).GetField("req_cnt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			Assert.Equal(-1, run.app.map_ex_data[0][0]);
+			req_cnt.SetValue(run.host.game, 0);
+			Run.call(run.host.game, "map_write_ex", run.app);
+			Assert.Equal(0, req_cnt.GetValue(run.host.game));
+		}
+	}
 }

@@ -105,4 +105,18 @@ public class StartTests
 			Assert.Equal(title, run.host.text());
 		}
 	}
+
+	[Fact]
+	public void the_float_rectangle_helper_draws_its_four_sides()
+	{
+		using (Run run = new Run())
+		{
+			run.until(() => run.app.gamPha == 79);
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			System.Reflection.FieldInfo req_cnt = typeof(gameSystem).GetField("req_cnt", flags);
+			req_cnt.SetValue(run.host.game, 0);
+			typeof(gameSystem).GetMethod("drawRect", flags, new[] { typeof(float), typeof(float), typeof(float), typeof(float) }).Invoke(run.host.game, new object[] { 10f, 20f, 30f, 40f });
+			Assert.Equal(4, req_cnt.GetValue(run.host.game));
+		}
+	}
 }
