@@ -12,6 +12,14 @@ public class OptionTests
 		run.frames(15);	// the screen slides in before it takes taps
 	}
 
+	// the title's HELP, once its sections are on screen
+	static void open_help(Run run)
+	{
+		run.host.tap(330, 550);
+		run.until(() => run.app.gamPha == 18 && run.host.buttons().Contains("19["));
+		run.frames(15);
+	}
+
 	static void tap(Run run, int x, int y)
 	{
 		run.host.tap(x, y);
@@ -74,9 +82,7 @@ public class OptionTests
 	{
 		using (Run run = Run.at_title())
 		{
-			run.host.tap(330, 550);
-			run.until(() => run.app.gamPha == 18 && run.host.buttons().Contains("19["));
-			run.frames(15);
+			open_help(run);
 			tap(run, 700, 150);	// Moving Around
 			Assert.Contains("The move pad", run.host.text());
 			press(run, "RightArrow");
@@ -96,9 +102,7 @@ public class OptionTests
 	{
 		using (Run run = Run.at_title())
 		{
-			run.host.tap(330, 550);
-			run.until(() => run.app.gamPha == 18 && run.host.buttons().Contains("19["));
-			run.frames(15);
+			open_help(run);
 			gameSystem.japan = true;	// the Japanese sections are one line each
 			try
 			{
