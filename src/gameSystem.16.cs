@@ -180,7 +180,7 @@ private void auto_brain_set (GameLib app, int chr_idx) {
 
 							// SPを回復する魔法を使う優先度
 							// スキルでは回復できないので
-							int sp_min_chr = hp_down_chr_get (app, 0, -1);			// SPが全体の80%以下の者の中で1番SPが少ない者
+							int sp_min_chr = sp_down_chr_get (app, KEY_DIR_ANA_ALL, -1);			// SPが全体の50%以下の者の中で1番SPが少ない者
 							if (sp_min_chr != -1) {
 								item = have_item_list_idx_get (app, KEY_DIR_3, 0);			// ぽかぽかの実
 								if (item != -1) {

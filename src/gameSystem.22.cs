@@ -597,7 +597,7 @@ public partial class gameSystem
                     app.efe_wait_pha = 0;
                     app.efe_draw_flg = 0;
                 }
-                if(app.efe_end_next_pha != 0)
+                if(app.efe_end_next_pha > 0)
                 {
                     app.gamPha = app.efe_end_next_pha;
                     app.efe_end_next_pha = -1;

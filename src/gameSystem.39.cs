@@ -1186,6 +1186,7 @@ public partial class gameSystem {
 					this.zoom_tx = (this.zoom_ty = -1);
 					if (app.gchr_hp[(int)app.plyIdx] == 0)
 					{
+						app.scr_idx += 2;
 						break;
 					}
 					efe_wait_set(app, 1);

@@ -646,6 +646,7 @@ public partial class gameSystem{
 	if(read_siz > buff.Length){
 	  read_siz = buff.Length;
 	}
+	System.Array.Resize(ref buff, 8);
 	System.Buffer.BlockCopy(buff, 0, game_center_save, 0, 4);
 	System.Buffer.BlockCopy(buff, 4, game_center_save_trans, 0, 4);
 	return read_siz;

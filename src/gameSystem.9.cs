@@ -1221,7 +1221,7 @@ public partial class gameSystem
                                             }
                                             else
                                             {
-                                                if (sub_download_file_make(storagePath, data_download_tbl[(int)data_download_idx]) != 0)
+                                                if (sub_download_file_make(storagePath, zz) != 0)
                                                 {
                                                     app.gamMod = KEY_DIR_18;
                                                     data_download_end_flg = 3;

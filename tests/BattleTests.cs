@@ -442,6 +442,24 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void the_auto_battle_gives_sp_to_the_ally_low_on_sp()
+	{
+		using (Run run = battle(0, members: 2, spd: 90))
+		{
+			gameSystem.GameLib app = run.app;
+			until(run, () => app.btl_pha == 1, 1000);
+			// member 0 always casts and knows skill 15, a heal-type one; member 1 is low on SP
+			app.job_brain_tbl[0, 0] = 101;
+			app.job_brain_tbl[0, 1] = 2;
+			call(run, "sint_bit_set", app, app.scr_hensu, 602, 15, 16, 1);
+			skill(run, 15)[2] = 9;
+			app.btl_chr_sp_write[1] = 5;
+			call(run, "auto_brain_set", app, 0);
+			Assert.Equal((15, 1), ((int)app.skillIdxSta, (int)app.Attack_Target));
+		}
+	}
+
+	[Fact]
 	public void steal_takes_the_item_of_the_enemy_it_is_used_on()
 	{
 		using (Run run = at_command())

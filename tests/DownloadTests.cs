@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Security.Cryptography;
 using UnityEngine;
 using Xunit;
@@ -22,6 +23,30 @@ public class DownloadTests
 			Assert.False((bool)Run.call(run.host.game, "chk_md5", f, h));
 			File.Delete(h);
 			Assert.False((bool)Run.call(run.host.game, "chk_md5", f, h));
+		}
+	}
+
+	// data00 fails its check; data01, in two parts that check out, has lost its whole file: it is
+	// built again from its own parts and only data00 is left to download
+	[Fact]
+	public void a_split_file_missing_whole_is_rebuilt_from_its_own_parts()
+	{
+		using (Run run = new Run(Run.installed()))
+		{
+			string dir = run.save_dir;
+			((int[])typeof(gameSystem).GetField("sub_download_file_tbl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run.host.game))[1] = 2;
+			byte[][] parts = { new byte[] { 1, 2 }, new byte[] { 3 } };
+			for (int p = 0; p < 2; p++)
+			{
+				File.WriteAllBytes(Path.Combine(dir, "X0" + p + "data01.bin"), parts[p]);
+				File.WriteAllBytes(Path.Combine(dir, "X0" + p + "data01_hs.bin"), MD5.HashData(parts[p]));
+			}
+			File.WriteAllBytes(Path.Combine(dir, "data01_hs.bin"), MD5.HashData(new byte[] { 1, 2, 3 }));
+			File.Delete(Path.Combine(dir, "data01.bin"));
+			File.WriteAllBytes(Path.Combine(dir, "data00.bin"), new byte[] { 1 });
+			run.until(() => run.app.gamMod == gameSystem.KEY_DIR_15 && run.host.buttons().Contains("12[") || run.app.gamMod == gameSystem.KEY_DIR_18);
+			Assert.Equal(gameSystem.KEY_DIR_15, run.app.gamMod);
+			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(dir, "data01.bin")));
 		}
 	}
 

@@ -180,6 +180,21 @@ public class FieldTests
 	}
 
 	[Fact]
+	public void an_effect_ending_after_a_phase_switch_keeps_the_phase()
+	{
+		using (Run run = new Run())
+		{
+			gameSystem.GameLib a = run.app;
+			a.gamPha = 13;
+			a.efe_end_next_pha = -1;	// left by an effect end that switched the phase this frame
+			Run.call(run.host.game, "efe_set", a, gameSystem.KEY_DIR_1, 1, 0, 0, 0);
+			Run.call(run.host.game, "disp_efe_ctrl", a);
+			Assert.True((bool)Run.call(run.host.game, "disp_efe_ctrl", a));
+			Assert.Equal(13, a.gamPha);
+		}
+	}
+
+	[Fact]
 	public void walls_and_the_map_edge_stop_a_move_and_floor_lets_it()
 	{
 		using (Run run = new_game())
@@ -317,6 +332,22 @@ public class FieldTests
 			for (int i = 0; i < s.Length; i++) d[i] = (sbyte)s[i];
 			Assert.Equal(6, Run.call(run.host.game, "chk_scr_msg", run.app, 0, 2));
 			Assert.Equal(2, run.app.scr_now_chk_msg);
+		}
+	}
+
+	[Fact]
+	public void a_warp_with_the_player_down_skips_its_operand()
+	{
+		using (Run run = new_game())
+		{
+			gameSystem.GameLib a = run.app;
+			a.gchr_hp[a.plyIdx] = 0;
+			sbyte[] d = a.scr_data;
+			d[0] = 33;	// warp to map 0, then the end
+			d[1] = d[2] = d[3] = 0;
+			a.scr_idx = 0;
+			Run.call(run.host.game, "scr_go", a, 0);
+			Assert.Equal(4, a.scr_idx);
 		}
 	}
 

@@ -107,6 +107,19 @@ public class ServiceTests
 	}
 
 	[Fact]
+	public void an_achievement_file_cut_short_is_read_as_far_as_it_goes()
+	{
+		using (Run run = Run.at_title())
+		{
+			File.WriteAllBytes(gc_save(run), new byte[] { 8, 0, 0 });
+			run.host = new Host(null);
+			run.until(() => run.app.gamPha == 7);
+			Assert.Empty(StandIn.exceptions);
+			Assert.Equal(new sbyte[] { 8, 0, 0, 0 }, get(run.host.game, "game_center_save"));
+		}
+	}
+
+	[Fact]
 	public void a_sync_reports_each_earned_achievement_once_and_only_when_signed_in()
 	{
 		using (Run run = Run.at_title())
