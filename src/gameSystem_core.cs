@@ -855,10 +855,10 @@ public partial class gameSystem
 		hen = get_sqrt(app,phx);
 		
 		ans = (int)(((long)y2-(long)y1)*65535/hen);
-		a = ans;
+		a = Math.Abs(ans);
 		for(i = 0; i < 90; i++) {
 			if(a >= sin90_tbl[i] && a <= sin90_tbl[i+1]) {
-				if((a-sin90_tbl[i]) > (sin90_tbl[i]-a)) {
+				if((a-sin90_tbl[i]) > (sin90_tbl[i+1]-a)) {
 					i++;
 				}
 				break;

@@ -253,6 +253,18 @@ public class FieldTests
 	}
 
 	[Fact]
+	public void the_angle_to_a_point_is_the_nearest_degree_above_and_below()
+	{
+		using (Run run = new Run())
+		{
+			run.frames(2);
+			// y grows downwards: up-right is 45, up-left 135, down-right 315
+			foreach ((int x, int y, int deg) in new[] { (100, -100, 45), (-100, -100, 135), (100, 100, 315) })
+				Assert.Equal((short)deg, Run.call(run.host.game, "sub_deg_get", run.app, 0, 0, x, y));
+		}
+	}
+
+	[Fact]
 	public void the_route_goes_round_walls_and_stops_short_of_what_cannot_be_reached()
 	{
 		using (Run run = new_game())
