@@ -93,7 +93,8 @@ public class chr_mov : MonoBehaviour {
 						d = 1.0f;
 						end_flg[i] = true;
 					}
-					kp_act_obj.transform.position = Vector3.Lerp( now_pos, new Vector3(mv_dat[i].x, mv_dat[i].y, mv_dat[i].z), d );
+					// Mode 1 gives the target relative to the position captured when the effect was made.
+					kp_act_obj.transform.position = Vector3.Lerp( now_pos, new Vector3(mv_dat[i].x, mv_dat[i].y, mv_dat[i].z) + (mv_dat[i].mode == 1 ? kp_pos : Vector3.zero), d );
 				}
 			}
 		}

@@ -223,6 +223,8 @@ public partial class gameSystem
 		public float y;
 		public float r;		// 右端
 		public float b;	
+		public float sx;	// 文字の拡大率
+		public float sy;
 		public UnityEngine.Color col;
 
 		public  int flg;	// 使われているかどうか

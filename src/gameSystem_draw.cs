@@ -688,12 +688,17 @@ public partial class gameSystem
 		y -= vert.y * sx;
 		float right = x + vert.width * sx;
 		float bottom = y - vert.height * sy;
+		// Nothing is queued when the glyph lies wholly outside the clip rect.
+		if (right <= clip_x || x >= clip_x + clip_w || bottom <= clip_y || y >= clip_y + clip_h)
+			return;
 
 		FontStrReqPos fsr = new FontStrReqPos();
 		fsr.x = x;
 		fsr.y = y;
 		fsr.r = right;
 		fsr.b = bottom;
+		fsr.sx = sx;
+		fsr.sy = sy;
 		fsr.col = col;
 		fsr.flg = flg;
 		fsr.str = ((char)cinfo.index).ToString();
@@ -733,21 +738,22 @@ public partial class gameSystem
 				float r = p.r;
 				float b = p.b;
 				// c, d, e and f are the screen amounts cut from the left, top, right and bottom,
-				// and are turned into UV amounts below.
+				// divided by the glyph's scale into atlas texels, and are turned into UV amounts
+				// below.
 				if(x<p.cx) {
-					c = p.cx-x;
+					c = (p.cx-x)/p.sx;
 					x = p.cx;
 				}
 				if(y<p.cy) {
-					d = p.cy-y;
+					d = (p.cy-y)/p.sy;
 					y = p.cy;
 				}
 				if(r>p.cx+p.cw) {
-					e = r-(p.cx+p.cw);
+					e = (r-(p.cx+p.cw))/p.sx;
 					r = p.cx+p.cw;
 				}
 				if(b>p.cy+p.ch) {
-					f = b-(p.cy+p.ch);
+					f = (b-(p.cy+p.ch))/p.sy;
 					b = p.cy+p.ch;
 				}
 				req_tno[n] = 199;

@@ -59,7 +59,7 @@ public class motion : MonoBehaviour {
 
 				// ブレンド時間を終えていたら再生中のアニメーションをストップ
 				if ( act_time - mo_dat[i].wait >= mo_dat[i].fade_time ){
-					// del_motion_name holds the last non-"end" motion that was started and is
+					// del_motion_name holds the last non-"end" motion whose fade has ended and is
 					// shared through game_system. If it is empty, the player's original motion is
 					// stopped instead.
 					if ( Glb.Wk.game_system.del_motion_name == string.Empty ){
@@ -81,16 +81,15 @@ public class motion : MonoBehaviour {
 					}
 					else{
 						motnam = mo_dat[i].mo_name;
-						Glb.Wk.game_system.del_motion_name = mo_dat[i].mo_name;
 					}
 					
 					// モーション開始
 					if ( mo_dat[i].fade_time == 0.0f ){
 						kp_act_obj.animation.Play( motnam );
 					}
-					// 逆再生の時は巻き戻し
+					// 逆再生の時もクロスフェード（終端からの再生は速度設定で行う）
 					else if ( mo_dat[i].ply_spd < 0.0f ){
-						kp_act_obj.animation.Rewind( motnam );
+						kp_act_obj.animation.CrossFade( motnam, mo_dat[i].fade_time );
 					}
 					// フェードの時はBlendで対応
 					else if ( motnam == kp_motion_name ){
@@ -105,7 +104,8 @@ public class motion : MonoBehaviour {
 					if ( mo_dat[i].ply_spd != 0.0f ){
 						// 逆再生
 						if ( mo_dat[i].ply_spd < 0.0f ){
-							kp_act_obj.animation[motnam].speed = mo_dat[i].ply_spd * -1.0f;
+							kp_act_obj.animation[motnam].speed = mo_dat[i].ply_spd;
+							kp_act_obj.animation[motnam].time = kp_act_obj.animation[motnam].length;
 						}
 						// 順再生
 						else{
@@ -118,6 +118,10 @@ public class motion : MonoBehaviour {
 				
 				// 全てのワークをクリア
 				if ( act_time - mo_dat[i].wait >= mo_dat[i].fade_time ){
+					// Only now is this step's motion the one that the next step's fade stops.
+					if ( mo_dat[i].mo_name != "end" ){
+						Glb.Wk.game_system.del_motion_name = mo_dat[i].mo_name;
+					}
 					// Emptying the name retires the step for good once its fade time has passed.
 					mo_dat[i].mo_name = string.Empty;
 				}

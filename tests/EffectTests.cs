@@ -113,6 +113,25 @@ public class EffectTests
 	}
 
 	[Fact]
+	public void chr_mov_mode_1_moves_relative_to_where_the_character_stood()
+	{
+		using (Run run = Run.at_title())
+		{
+			GameObject a = actor(run, new Vector3(1f, 0f, 7f));
+			// 2 forward in half a second, back to the start at 1 s
+			prefab<chr_mov>(6).mv_dat = new[] {
+				new MoveData { mode = 1, x = 0f, y = 0f, z = -2f, wait = 0f, time = 0.5f },
+				new MoveData { mode = 1, x = 0f, y = 0f, z = 0f, wait = 1f, time = 0f },
+			};
+			spawn(run, 6, new Vector3(0f, 0f, 0f));
+			run.frames(20);
+			near(new Vector3(1f, 0f, 5f), a.transform.position);
+			run.frames(15);
+			near(new Vector3(1f, 0f, 7f), a.transform.position);
+		}
+	}
+
+	[Fact]
 	public void chr_rot_turns_the_acting_character_by_its_angle_over_its_time()
 	{
 		using (Run run = Run.at_title())
@@ -224,6 +243,39 @@ public class EffectTests
 			run.frames(2);
 			Assert.False(a.animation.IsPlaying("act00"));
 			Assert.Empty(StandIn.exceptions);
+		}
+	}
+
+	[Theory]
+	[InlineData(0f)]
+	[InlineData(0.2f)]
+	public void motion_with_a_negative_speed_plays_back_from_the_end(float fade)
+	{
+		using (Run run = Run.at_title())
+		{
+			GameObject a = actor(run, new Vector3(0f, 0f, 7f));
+			a.animation.Play("wait00");
+			prefab<motion>(10).mo_dat = new[] { new MotionData { mo_name = "act00", fade_time = fade, wait = 0f, ply_spd = -1f } };
+			spawn(run, 10, new Vector3(0f, 0f, 0f));
+			run.frames(4);
+			Assert.True(a.animation.IsPlaying("act00"));
+			Assert.InRange(a.animation["act00"].time, 0.8f, 0.99f);
+		}
+	}
+
+	[Fact]
+	public void motion_keeps_the_motion_it_faded_in_once_the_fade_ends()
+	{
+		using (Run run = Run.at_title())
+		{
+			GameObject a = actor(run, new Vector3(0f, 0f, 7f));
+			a.animation.Play("wait00");
+			prefab<motion>(10).mo_dat = new[] { new MotionData { mo_name = "act00", fade_time = 0.2f, wait = 0f } };
+			spawn(run, 10, new Vector3(0f, 0f, 0f));
+			run.frames(12);
+			Assert.True(a.animation.IsPlaying("act00"));
+			Assert.False(a.animation.IsPlaying("wait00"));
+			Assert.Equal("act00", run.host.game.del_motion_name);
 		}
 	}
 

@@ -119,4 +119,28 @@ public class StartTests
 			Assert.Equal(4, req_cnt.GetValue(run.host.game));
 		}
 	}
+
+	[Fact]
+	public void a_clipped_glyph_is_cut_at_its_scale_and_one_wholly_outside_the_clip_is_not_queued()
+	{
+		using (Run run = new Run())
+		{
+			run.until(() => run.app.gamPha == 79);
+			gameSystem g = run.host.game;
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			System.Reflection.FieldInfo req_cnt = typeof(gameSystem).GetField("req_cnt", flags);
+			req_cnt.SetValue(g, 0);
+			Run.call(g, "set_font_type2", 15);	// half the atlas's size 30
+			Run.call(g, "setClip2", 105, 0, 960, 640);
+			Run.call(g, "tex_font_req", "\u3042", 100f, 200f, new UnityEngine.Color(1f, 1f, 1f, 1f));
+			Run.call(g, "tex_font_req", "\u3042", 50f, 200f, new UnityEngine.Color(1f, 1f, 1f, 1f));
+			Assert.Equal(1, req_cnt.GetValue(g));
+			Run.call(g, "dynamic_font_pos_recalc");
+			UnityEngine.Vector3[] v = ((UnityEngine.Vector3[][])typeof(gameSystem).GetField("req_vert", flags).GetValue(g))[0];
+			UnityEngine.Vector2[] uv = ((UnityEngine.Vector2[][])typeof(gameSystem).GetField("req_uv", flags).GetValue(g))[0];
+			int w = ((UnityEngine.Texture2D[])typeof(gameSystem).GetField("tex_tbl", flags).GetValue(g))[199].width;
+			// the 10 screen units left show 20 texels of the glyph
+			Assert.Equal(2 * (v[1].x - v[0].x), (uv[1].x - uv[0].x) * w, 2);
+		}
+	}
 }

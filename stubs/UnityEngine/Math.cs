@@ -31,7 +31,9 @@ public struct Vector3 {
 		return new Vector3(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t, from.z + (to.z - from.z) * t);
 	}
 
-	// internal helpers (Unity's operators are not part of the surface the game uses)
+	public static Vector3 operator +(Vector3 a, Vector3 b) => add(a, b);
+
+	// internal helpers (Unity's other operators are not part of the surface the game uses)
 	internal static Vector3 add(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 	internal static Vector3 sub(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 	internal static Vector3 mul(Vector3 a, float s) => new Vector3(a.x * s, a.y * s, a.z * s);
