@@ -654,8 +654,8 @@ public partial class gameSystem
 				// press
 				case TouchPhase.Began:
 				case TouchPhase.Stationary:
-					// Every touch that has a slot is marked. A down event is sent only for a
-					// marked slot whose old_mv_x is -1, which means it is not already down.
+					// Every touch that has a slot and is not ending is marked. A down event is sent
+					// only for a marked slot whose old_mv_x is -1, which means it is not already down.
 					for (j = 0 ; j < 3 ; j++)
 					{
 						key_flgp[j] = 0;
@@ -665,7 +665,7 @@ public partial class gameSystem
 						x = key_newx[j];
 						y = key_newy[j];
 						mx = key_newidx[j];
-						if (mx != -1)
+						if (mx != -1 && Input.GetTouch(j).phase != TouchPhase.Ended && Input.GetTouch(j).phase != TouchPhase.Canceled)
 						{
 							key_flgp[j] = 1;
 						}
@@ -682,8 +682,8 @@ public partial class gameSystem
 							sys_key_old_cnt += 1;
 						}
 					}
-					// Only the first two touches update touch_pos.
-					if (i < 2)
+					// Only the first two touches with a slot update touch_pos.
+					if (i < 2 && key_newidx[i] != -1)
 					{
 						set_touch_pos(key_newidx[i] ,key_newx[i] ,key_newy[i]);
 						if(touch.phase == TouchPhase.Began)
@@ -714,7 +714,7 @@ public partial class gameSystem
 							mx = key_newidx[j];
 							if (mx != -1)
 							{
-								key_flgp[j] = 0;
+								key_flgp[mx] = 0;
 							}
 						}
 						if (key_newidx[idx] != -1)
@@ -724,11 +724,11 @@ public partial class gameSystem
 
 						for(j = 0 ; j < 3 ; j++)
 						{
-							if(key_flgp[j] != 0 && key_newidx[j] != -1)
+							if(key_flgp[j] != 0)
 							{
-								if (old_mv_x[key_newidx[j]] != -1)
+								if (old_mv_x[j] != -1)
 								{
-									onTouchEventSub(key_newidx[j] ,old_mv_x[j] ,old_mv_y[j] ,1);
+									onTouchEventSub(j ,old_mv_x[j] ,old_mv_y[j] ,1);
 									len -= 1;
 								}
 							}
@@ -745,7 +745,10 @@ public partial class gameSystem
 							}
 						}
 					}
-					set_last_touch_pos(key_newidx[i] ,key_newx[i] ,key_newy[i]);
+					if (key_newidx[i] != -1)
+					{
+						set_last_touch_pos(key_newidx[i] ,key_newx[i] ,key_newy[i]);
+					}
 					sys_key_old_cnt = len;
 					len = len_temp;
 					break;

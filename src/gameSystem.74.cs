@@ -138,7 +138,7 @@ public partial class gameSystem
                             double_touch_chk_time[fid] = 0;
                         }
                     }
-                    else
+                    if (double_touch_stat[fid] == 0)
                     {
                         if (t.phase == TouchPhase.Began)//タップ
                         {
@@ -582,11 +582,12 @@ public partial class gameSystem
                 x = y = 0;
 
                 // Skip empty cells (-1) after a move. Moving right jumps to column 0 of the row,
-                // so running off the right end wraps to the first button. Moving left, or any move
-                // with icade_cur_loop_typ 0, steps left until a filled cell is found. The loop can
-                // leave x at -1, which is clamped below.
+                // so running off the right end (or past column 9) wraps to the first button.
+                // Moving left, or any move with icade_cur_loop_typ 0, steps left until a filled
+                // cell is found, as does a move down with loop type 1 once its jump to row 0 finds
+                // no cell. The loop can leave x at -1, which is clamped below.
                 while ((check_dim_key_csr_x >= 0 && check_dim_key_csr_y >= 0)
-                        && (check_key_dim_tbl[check_dim_key_csr_x][check_dim_key_csr_y] == -1))
+                        && (check_dim_key_csr_x >= 10 || check_key_dim_tbl[check_dim_key_csr_x][check_dim_key_csr_y] == -1))
                 {
 
                     if (addx > 0)
@@ -594,7 +595,7 @@ public partial class gameSystem
                         check_dim_key_csr_x = 0;
                         x = 1;
                     }
-                    else if (addx < 0 || icade_cur_loop_typ == 0)
+                    else if (addx < 0 || icade_cur_loop_typ == 0 || y > 0)
                     {
                         check_dim_key_csr_x--;
                         x = -1;

@@ -157,6 +157,23 @@ public class FieldTests
 	}
 
 	[Fact]
+	public void a_double_tap_after_a_pause_skips_the_talk()
+	{
+		using (Run run = new_game())
+		{
+			walk(run, 4, 6);
+			run.until(() => run.host.text().Contains("Double tap to skip"));
+			run.host.tap(480, 100);	// one tap, then a pause of over 0.3 s
+			run.frames(12);
+			run.host.tap(480, 100);
+			run.frames(4);
+			run.host.tap(480, 100);
+			run.frames(2);
+			Assert.Equal(2, run.app.scr_flg[136]);	// the talk is skipped
+		}
+	}
+
+	[Fact]
 	public void the_world_map_opens_and_travel_to_whisper_field_loads_its_map()
 	{
 		using (Run run = new_game(653))

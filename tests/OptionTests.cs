@@ -32,6 +32,15 @@ public class OptionTests
 		run.frames(5);
 	}
 
+	// a tap by finger f
+	static void tap_by(Run run, int f, int x, int y)
+	{
+		StandIn.touch(f, x, 640 - y, TouchPhase.Began);
+		run.host.frame();
+		StandIn.touch(f, x, 640 - y, TouchPhase.Ended);
+		run.frames(15);
+	}
+
 	[Fact]
 	public void options_change_the_volumes_and_the_move_pad_and_keep_them_after_a_restart()
 	{
@@ -55,6 +64,50 @@ public class OptionTests
 			open_options(run);
 			tap(run, 900, 320);
 			Assert.Contains("Move Pad Large", run.host.text());
+		}
+	}
+
+	[Fact]
+	public void taps_of_a_second_finger_each_reach_the_buttons()
+	{
+		using (Run run = Run.at_title())
+		{
+			tap_by(run, 1, 650, 550);	// OPTIONS
+			run.until(() => run.app.gamPha == 19 && run.host.buttons().Contains("51["));
+			run.frames(15);
+			tap_by(run, 1, 30, 30);	// BACK
+			run.until(() => run.app.gamPha == 7);
+		}
+	}
+
+	[Fact]
+	public void a_touch_in_the_corner_is_taken_when_touches_find_their_slot_by_position()
+	{
+		using (Run run = Run.at_title())
+		{
+			run.app.sys_save[18] = 1;	// the slot search by position
+			tap_by(run, 0, 0, 0);
+			Assert.Empty(StandIn.exceptions);
+		}
+	}
+
+	[Fact]
+	public void the_move_pad_stops_when_its_finger_lifts_while_another_finger_stays()
+	{
+		using (Run run = Run.new_game())
+		{
+			gameSystem.GameLib a = run.app;
+			a.sys_save[28] = 1;	// the pad
+			run.frames(2);
+			// finger 0 right of the pad's centre for six frames, finger 1 on the map from the sixth on
+			for (int i = 0; i < 37; i++)
+			{
+				if (i < 7) StandIn.touch(0, 40, 270, i == 0 ? TouchPhase.Began : i < 6 ? TouchPhase.Stationary : TouchPhase.Ended);
+				if (i >= 5) StandIn.touch(1, 700, 340, i == 5 ? TouchPhase.Began : TouchPhase.Stationary);
+				run.host.frame();
+				if (i == 6) Assert.Equal(8, a.gchr_x[a.plyIdx] / 60);	// the tile where finger 0 lifts
+			}
+			Assert.Equal(8, a.gchr_x[a.plyIdx] / 60);
 		}
 	}
 
