@@ -39,12 +39,12 @@ public class Host
 	public gameSystem.GameLib app => game.gameLibWork;
 	public bool quit => StandIn.quit_requested;
 
-	// a touch on the 960x640 game screen: down this frame, up the next
-	public void tap(int x, int y)
+	// a touch on the 960x640 game screen by finger 0 (or another): down this frame, up the next
+	public void tap(int x, int y, int finger = 0)
 	{
 		float px = x, py = StandIn.screen_height - y;
-		StandIn.touch(0, px, py, TouchPhase.Began);
-		next_frame.Add(() => StandIn.touch(0, px, py, TouchPhase.Ended));
+		StandIn.touch(finger, px, py, TouchPhase.Began);
+		next_frame.Add(() => StandIn.touch(finger, px, py, TouchPhase.Ended));
 	}
 
 	// a key pressed this frame, released the next

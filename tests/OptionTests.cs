@@ -32,15 +32,6 @@ public class OptionTests
 		run.frames(5);
 	}
 
-	// a tap by finger f
-	static void tap_by(Run run, int f, int x, int y)
-	{
-		StandIn.touch(f, x, 640 - y, TouchPhase.Began);
-		run.host.frame();
-		StandIn.touch(f, x, 640 - y, TouchPhase.Ended);
-		run.frames(15);
-	}
-
 	[Fact]
 	public void options_change_the_volumes_and_the_move_pad_and_keep_them_after_a_restart()
 	{
@@ -72,10 +63,10 @@ public class OptionTests
 	{
 		using (Run run = Run.at_title())
 		{
-			tap_by(run, 1, 650, 550);	// OPTIONS
+			run.host.tap(650, 550, 1);	// OPTIONS
 			run.until(() => run.app.gamPha == 19 && run.host.buttons().Contains("51["));
 			run.frames(15);
-			tap_by(run, 1, 30, 30);	// BACK
+			run.host.tap(30, 30, 1);	// BACK
 			run.until(() => run.app.gamPha == 7);
 		}
 	}
@@ -86,7 +77,8 @@ public class OptionTests
 		using (Run run = Run.at_title())
 		{
 			run.app.sys_save[18] = 1;	// the slot search by position
-			tap_by(run, 0, 0, 0);
+			run.host.tap(0, 0);
+			run.frames(16);
 			Assert.Empty(StandIn.exceptions);
 		}
 	}
